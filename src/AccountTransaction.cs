@@ -1,0 +1,2502 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.Vbe.Interop.Forms;
+using Microsoft.Office.Interop.Excel;
+using System.Windows.Forms;
+using SolnoMex.Tools;
+using System.Linq;
+using SolnoMex.Classes.Inner_Object;
+
+namespace SolnoMex
+{
+    [Guid("b353f61d-e931-49ce-9b98-5bb8eff0143e")]
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    public class AccountTransaction : Data, IAccountTransaction
+    {
+        private string[,] pScope = new string[3, 2];
+        private string[] pRange = new string[2];
+        private const string CODEEURO = "EUR";
+        private const string CENTRREP67 = "REP67";
+        private bool SocYear1BefYear2Eur;
+        private Decimal TotClasse67;
+
+        private bool m_SocIsFullReport;
+
+        private string m_nCategoryFilter = "";
+        private bool m_bIsAccessToAllAccounts;
+        private Options m_Options;
+        private string m_strThePeriodRange;
+        private Int32 m_nTheBookyearNum;
+        private Boolean m_bnWithMatched;
+        private Param m_Param;
+
+        public bool SocIsFullReport
+        {
+            get { return m_SocIsFullReport; }
+            set { m_SocIsFullReport = value; }
+        }
+
+        /// <summary>
+        /// 0 -> GL 
+        /// 1 -> CUST 
+        /// 2 -> SUPP 
+        /// </summary>
+        public Int32 Type
+        {
+            get
+            {
+                return m_Type;
+            }
+            set
+            {
+                m_Type = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the boolean to se wheter all account are accessible or not
+        /// </summary>
+        public bool IsAccessToAllAccounts
+        {
+            get { return m_bIsAccessToAllAccounts; }
+            set { m_bIsAccessToAllAccounts = value; }
+        }
+
+        /// <summary>
+        /// Filters on the category of accouts / customers / suppliers
+        /// </summary>
+        public string CategoryFilter
+        {
+            get { return m_nCategoryFilter; }
+            set { m_nCategoryFilter = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the options chosen by le user
+        /// <para> only ClearSheet and NewSheet are used</para>
+        /// </summary>
+        public Options Options
+        {
+            get { return m_Options; }
+            set { m_Options = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the range of period
+        /// Warning -> it depends on the language
+        /// Warning set to "" for all period
+        /// </summary>
+        public String ThePeriodRange
+        {
+            get { return m_strThePeriodRange; }
+            set { m_strThePeriodRange = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the bookyear to work on
+        /// <para>Warning set to 0 to work on all the transaction</para>
+        /// </summary>
+        public Int32 TheBookyearNum
+        {
+            get { return m_nTheBookyearNum; }
+            set { m_nTheBookyearNum = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the boolean it it with or without the matched transaction 
+        /// <para>Waring true if with the matched transaction else if false without</para>
+        /// </summary>
+        public Boolean WithMatched
+        {
+            get { return m_bnWithMatched; }
+            set { m_bnWithMatched = value; }
+        }
+
+        /// <summary>
+        /// Get or set the param object
+        /// </summary>
+        public Param Param
+        {
+            get { return m_Param; }
+            set { m_Param = value; }
+        }
+
+        /// <summary>
+        /// Looks up the active book year's period list at index 1 and lets it turn a period label
+        /// into its number string. It throws when the book year has fewer than two periods.
+        /// </summary>
+        private string TranformPeriodToVal(string per)
+        {
+            BookYear activeBookyear = Param.BookYears.GetBookYearWithBookYearNum(Param.CurrentBookYearNumber);
+            Period activePeriod = activeBookyear.Periods.ElementAt(1);
+            return activePeriod.NumOfPeriod(per);
+        }
+
+        /// <summary>
+        /// Default constructor
+        /// </summary>
+        public AccountTransaction()
+        {
+            m_strThePeriodRange = "";
+            m_bnWithMatched = false;
+        }
+
+        /// <summary>
+        /// Retrieves the value of a field regardless the type
+        /// 
+        /// Exemple To get the account number of an account transaction:
+        /// AT->fieldvalue("ACCOUNTGL")
+        /// ATC->fieldvalue("NUMBER")
+        /// ATR->fieldvalue("ACCOUNTRP")
+        /// </summary>
+        /// <param name="FieldName"></param>
+        /// <returns></returns>
+        public object fieldvalue(string FieldName)
+        {
+
+            // Always reads from the first record of "LIST", so the value belongs to the account
+            // selected by Number or DetermineCompte. A null field returns "".
+            string tst = FieldName.ToUpper();
+            Db.ActivateQuery("LIST");
+            Db.MoveTop();
+            object val = null;
+            val = Db.GetFieldValue(tst);
+            if (val != null)
+            {
+                return val;
+            }
+            else
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Exemple To get the FieldNum field of an account transaction:
+        /// AT->fieldvalue(FieldNum)
+        /// </summary>
+        /// <param name="FieldNum"></param>
+        /// <returns></returns>
+        public object fieldvalue(int FieldNum)
+        {
+            string FieldName = m_FieldS.Item(FieldNum).Name;
+
+            Db.ActivateQuery("LIST");
+            Db.MoveTop();
+            object val = null;
+            val = Db.GetFieldValue(FieldName);
+            if (val != null)
+            {
+                return val;
+            }
+            else
+            {
+                return "";
+            }
+        }
+
+
+        /// <summary>
+        /// Gets or sets the account number where the Type property determines the type of the account
+        /// </summary>
+        public string Number
+        {
+
+            get
+            {
+                return ai;
+            }
+            // Stores the number, seeks its master record in "LIST", then defines and opens
+            // "EXTRACTTRANSACTION" for that one account. The scope uses double quotes here, where
+            // Range uses single quotes. The Db null check covers only the seek part; the query
+            // part below uses Db regardless.
+            set
+            {
+                // -> set [AT]
+                ai = value;
+
+                if (!(Db == null))
+                {
+                    switch (Type)
+                    {
+                        case 1:
+                            Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "1" + value, "1" + value, "");
+                            Db.ActivateQuery("LIST");
+                            Db.SeekKey("1" + value.Trim());
+                            break;
+                        case 2:
+                            Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "2" + value, "2" + value, "");
+                            Db.ActivateQuery("LIST");
+                            Db.SeekKey("2" + value.Trim());
+                            break;
+                        case 0:
+                            // The index name is GLNUMBER followed by the year index from SocParam,
+                            // so the GL lookup follows the current year.
+                            Db.AddQuery("ACF", "LIST", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + value, "3" + value, "");
+                            Db.ActivateQuery("LIST");
+                            Db.SeekKey("3" + value.Trim());
+                            break;
+                    }
+                }
+
+                // The Query
+                string[] Periode = new string[2];
+
+                Periode[0] = Tools.Tools.GetItemFromList(ThePeriodRange, 1).Replace("\"", "");
+                Periode[1] = Tools.Tools.GetItemFromList(ThePeriodRange, 2).Replace("\"", "");
+
+                string DefScope = "";
+                Db.sx_SetScope("", "");
+
+                // The Bookyear
+
+                if (TheBookyearNum != 0)
+                {
+                    string BookyearYear = Tools.Tools.ValYear(SocParam.GetBookyearNumFromName(SocParam.ShortLabel(TheBookyearNum)));
+
+                    DefScope = ConstVariables.FISCANNUS + "=\"" + BookyearYear + "\"";
+                }
+
+                if (WithMatched != true)
+                {
+                    // The condition joins with " .AND. " only when a condition already exists, so
+                    // the scope never starts with a connector.
+                    DefScope = DefScope + (DefScope.Trim() == "" ? "" : " .AND. ") + "ISMATCHED =.F.";
+                }
+
+                // The periode range
+                if (!(Periode[0].Trim() == "" | Periode[1].Trim() == ""))
+                {
+                    if (DefScope.Trim() == "")
+                        DefScope = "PERIOD>=\"" + Periode[0] + "\" .AND. PERIOD<=\"" + Periode[1] + "\"";
+                    else
+                        DefScope = DefScope + " .AND. PERIOD>=\"" + Periode[0] + "\" .AND. PERIOD<=\"" + Periode[1] + "\"";
+                }
+
+
+
+                switch (Type)
+                {
+                    case 0:
+                        Db.AddQuery("ACT", "EXTRACTTRANSACTION", "GL", DefScope, 0, value, value, "NO COMMENT");
+                        Db.ActivateQuery("EXTRACTTRANSACTION");
+                        Db.MoveTop();
+                        break;
+                    case 1:
+                        Db.AddQuery("ACT", "EXTRACTTRANSACTION", "GLCUSTSUPP", DefScope, 0, "1" + value, "1" + value, "NO COMMENT");
+                        Db.ActivateQuery("EXTRACTTRANSACTION");
+                        Db.MoveTop();
+                        break;
+                    case 2:
+                        Db.AddQuery("ACT", "EXTRACTTRANSACTION", "GLCUSTSUPP", DefScope, 0, "2" + value, "2" + value, "NO COMMENT");
+                        Db.ActivateQuery("EXTRACTTRANSACTION");
+                        Db.MoveTop();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// set a range of account number
+        /// <para>Avaible only for ExportExcelWithReport</para>
+        /// </summary>
+        public string Range
+        {
+            // Stores the first and second list items as the from/to account numbers for the
+            // current Type; a blank "to" repeats the "from". Period labels are turned into
+            // numbers, a scope is built, and the "LIST" query is defined. Type must be set before
+            // Range. Balance, FastBalance, Turnover and the exports read pScope and pRange
+            // afterwards.
+            set
+            {
+                pScope[Type, 0] = Tools.Tools.GetItemFromList(value, 1);
+                pScope[Type, 1] = Tools.Tools.GetItemFromList(value, 2);
+                if (pScope[Type, 1].Trim() == "") { pScope[Type, 1] = pScope[Type, 0]; }
+
+                // Transform the period in number
+                // If there is a period range
+                try
+                {
+                    int dummy;
+                    // When the first character is not a digit, the range is treated as period
+                    // labels and rewritten as "n1,n2". Example: two labels become "01,12". An
+                    // empty range makes Substring throw, and the catch only turns null into "".
+                    if ((!int.TryParse(ThePeriodRange.Substring(0, 1), out dummy) && ThePeriodRange.Substring(0, 1) != "0"))
+                    {
+                        string per1 = TranformPeriodToVal(Tools.Tools.GetItemFromList(ThePeriodRange, 1));
+                        string per2 = TranformPeriodToVal(Tools.Tools.GetItemFromList(ThePeriodRange, 2));
+
+                        ThePeriodRange = per1 + "," + per2;
+                    }
+                }
+                catch
+                {
+                    if (ThePeriodRange == null) { ThePeriodRange = ""; }
+                }
+
+
+                // The Query
+                pRange[0] = Tools.Tools.GetItemFromList(ThePeriodRange, 1).Replace("'", "");
+                pRange[1] = Tools.Tools.GetItemFromList(ThePeriodRange, 2).Replace("'", "");
+
+                string DefScope = "";
+                Db.sx_SetScope("", "");
+
+                // The Bookyear
+
+                if (TheBookyearNum != 0)
+                {
+                    string BookyearYear = Tools.Tools.ValYear(SocParam.GetBookyearNumFromName(SocParam.ShortLabel(TheBookyearNum)));
+                    DefScope = ConstVariables.FISCANNUS + "='" + BookyearYear + "'";
+
+                }
+                else
+                {
+                    DefScope = "DBKCODE <> 'REOPEN'";
+                    pRange[0] = "";
+                    pRange[1] = "";
+                }
+
+                if (WithMatched != true)
+                {
+                    DefScope = DefScope + (DefScope.Trim() == "" ? "" : " .AND. ") + "ISMATCHED =.F.";
+                }
+
+
+                // The periode range
+                if (!(pRange[0].Trim() == "" | pRange[1].Trim() == ""))
+                {
+                    if (DefScope.Trim() == "")
+                        DefScope = "PERIOD>='" + pRange[0] + "' .AND. PERIOD<='" + pRange[1] + "'";
+                    else
+                        DefScope = DefScope + " .AND. PERIOD>='" + pRange[0] + "' .AND. PERIOD<='" + pRange[1] + "'";
+                }
+
+
+
+                switch (Type)
+                {
+                    case 0:
+                        Db.AddQuery("ACT", "LIST", "GL", DefScope, 0, pScope[0, 0], pScope[0, 1], "NO COMMENT");
+                        break;
+                    case 1:
+                        Db.AddQuery("ACT", "LIST", "GLCUSTSUPP", DefScope, 0, "1" + pScope[1, 0], "1" + pScope[1, 1], "NO COMMENT");
+                        break;
+                    case 2:
+                        Db.AddQuery("ACT", "LIST", "GLCUSTSUPP", DefScope, 0, "2" + pScope[2, 0], "2" + pScope[2, 1], "NO COMMENT");
+                        break;
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Export the transactions in excel sheet
+        /// </summary> 
+        public void ExportXL()
+        {
+
+
+        }
+
+        #region THREADS
+        protected Microsoft.Vbe.Interop.Forms.TextBox m_pObj_callBack;
+
+        public void InitializeCallBack(Microsoft.Vbe.Interop.Forms.TextBox CallbackObject)
+        {
+            m_pObj_callBack = CallbackObject;
+        }
+        #endregion
+
+        #region PRIVATE
+
+        /// <summary>
+        /// Returns the carried-forward balance of the current record in the active alias. For
+        /// "ACF", accounts whose number starts with 6 or 7 are skipped unless the full-report flag
+        /// is set. With IsYear1BEFYear2EUR, year-1 totals are divided by COURSEURO and rounded to 2
+        /// decimals. The one exception is a euro account whose CENTRALID starts with "F", which
+        /// takes totcur1 as is. Total "D" keeps only a positive result and "C" only a negative one;
+        /// any other value keeps the signed result.
+        /// </summary>
+        private Decimal CalcReport(string GNlorCOU, string QueryName = "", string Total = "")
+        {
+
+            Decimal Amount;
+            Amount = 0;
+
+            if (GNlorCOU == "ACF")
+            {
+                // The test reads the first character of NUMBER and looks for it in "67". An empty
+                // NUMBER would make Substring(0, 1) throw.
+                if ("67".IndexOf(Db.sx_GetString("NUMBER").Substring(0, 1)) == -1 || SocIsFullReport == true)
+                {
+                    if (this.SocParam.IsYear1BEFYear2EUR == false)
+                    {
+                        Amount = Db.sx_GetDouble("totdeb1") - Db.sx_GetDouble("totcre1");
+                    }
+                    else
+                    {
+
+                        // A space is appended to CENTRALID so that Substring(0, 1) still works
+                        // when the field is empty.
+                        if (Db.sx_GetString("ACF->CURRENCY") == CODEEURO && ((Db.sx_GetString("ACF->CENTRALID") + " ").Substring(0, 1)) == "F")
+                        {
+                            Amount = Db.sx_GetDouble("totcur1");
+                        }
+                        else
+                        {
+                            // Example: totdeb1 1000, totcre1 193.30 gives 806.70 / 40.3399, which
+                            // rounds to 20.00.
+                            Amount = Math.Round((Db.sx_GetDouble("totdeb1") - Db.sx_GetDouble("totcre1")) / COURSEURO, 2);
+                        }
+                    }
+                }
+
+
+                // The REP67 central account replaces any amount set above. It takes the class 6/7
+                // total gathered by Solde67, converted by COURSEURO when IsYear1BEFYear2EUR is
+                // set. In full-report mode it becomes zero only when SocYear1BefYear2Eur is set.
+                if (Db.sx_GetString("CENTRALID").Trim() == CENTRREP67)
+                {
+                    if (SocIsFullReport == false)
+                    {
+                        if (this.SocParam.IsYear1BEFYear2EUR == false)
+                        {
+                            // Solde67 moves the cursor. Passing the caller's query name lets it
+                            // reactivate that query, rather than "LIST", when it returns.
+                            if (QueryName.Trim() != "")
+                            {
+                                Solde67(QueryName);
+                            }
+                            else
+                            {
+                                Solde67();
+                            }
+                            Amount = TotClasse67;
+                        }
+                        else
+                        {
+                            // Solde67 is not called in this branch, so TotClasse67 keeps whatever
+                            // value an earlier call left.
+                            Amount = Math.Round(TotClasse67 / COURSEURO, 2);
+                        }
+                    }
+                    else if (SocYear1BefYear2Eur == true)
+                    {
+                        Amount = 0;
+                    }
+                }
+            }
+            else
+            {
+                if (this.SocParam.IsYear1BEFYear2EUR == false)
+                {
+                    Amount = Amount + Db.sx_GetDouble("totdeb1") - Db.sx_GetDouble("totcre1");
+                }
+                else
+                {
+                    // Exchange at the euro rate
+                    Amount += Math.Round((Db.sx_GetDouble("totdeb1") - Db.sx_GetDouble("totcre1")) / COURSEURO, 2);
+                }
+            }
+
+            switch (Total)
+            {
+                case "D":
+                    if (Amount < 0) { Amount = 0; }
+                    break;
+                case "C":
+                    if (Amount > 0) { Amount = 0; }
+                    break;
+                default:
+                    break;
+            }
+
+            return Amount;
+        }
+
+
+        /// <summary>
+        /// Sums TOTDEB1 minus TOTCRE1 over the "ACF" keys from "36" to "37" into TotClasse67.
+        /// Afterwards it reactivates QueryName, or "LIST" when QueryName is empty, and moves back
+        /// to the record number saved on entry. Callers can therefore keep looping on their own
+        /// query.
+        /// </summary>
+        private void Solde67(string QueryName = "")
+        {
+
+
+
+            if (Db == null)
+            {
+                ObdalinObject64.Log.Error = "No db object initialized";
+                return;
+            }
+
+            // Save the Query
+            int LastRecord;
+            string ActQueryName = "";
+            if (QueryName != "")
+            {
+                ActQueryName = QueryName;
+            }
+
+            // Must be read before the query is swapped, because MoveAbsolute at the end returns to
+            // this record.
+            LastRecord = Db.RecNo();
+
+            // Chaning the query
+            Db.AddQuery("ACF", "UPD67", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "36", "37", "NO COMMENT");
+            Db.ActivateQuery("UPD67");
+
+            // Reset here so that repeated calls do not add up across accounts.
+            TotClasse67 = 0;
+
+
+            // Boucle
+            Db.MoveTop();
+            while (Db.SelectionEof() == false)
+            {
+                TotClasse67 += Db.sx_GetDouble("TOTDEB1") - Db.sx_GetDouble("TOTCRE1");
+                Db.MoveNext();
+            }
+
+            if (QueryName != "")
+            {
+                Db.ActivateQuery(ActQueryName);
+            }
+            else
+            {
+                Db.ActivateQuery("LIST");
+            }
+            Db.MoveAbsolute(LastRecord);
+
+
+
+
+
+        }
+
+        //Exchange the euro in Franc
+        private const Decimal COURSEURO = 40.3399m;
+
+        /// <summary>
+        /// Reads SECRET from the current record of the active query. The argument is not used. A
+        /// null field counts as not confidential.
+        /// </summary>
+        private bool IsConfidential(string StrNew)
+        {
+            object result = this.Db.GetFieldValue("ACF->SECRET");
+            if (result != null && Convert.ToBoolean(result.ToString()) == true)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Scans forward from the current record and returns true at the first one with SECRET set.
+        /// Otherwise it leaves the cursor at EOF, so callers must MoveTop again before reusing the
+        /// query.
+        /// </summary>
+        private bool IsAccountConfidential()
+        {
+            while (Db.SelectionEof() == false)
+            {
+                object result = Db.GetFieldValue("ACF->SECRET");
+                if (result != null)
+                {
+                    if (Convert.ToBoolean(result.ToString()) == true)
+                    {
+                        return true;
+                    }
+                }
+                Db.MoveNext();
+            }
+
+            return false;
+        }
+        #endregion
+
+        #region ExportationExcel
+
+        /// <summary>
+        /// Starts the report export on a new thread and returns at once. IsThreadRunning can be
+        /// polled to see when it ends. m_Thread is replaced on each call.
+        /// </summary>
+        public void ExportExcelWithReport2(string docname)
+        {
+            // Starts the worker thread
+            m_docname = docname;
+            m_Thread = new System.Threading.Thread(ExportExcelWithReport2Thread);
+
+            try
+            {
+                m_Thread.Start();
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex.Message);
+            }
+        }
+
+        private System.Threading.Thread m_Thread;
+        private string m_docname;
+
+        /// <summary>
+        /// Worker-thread body of ExportExcelWithReport2. For each master account in "BROWGEN", the
+        /// account's transaction list is rebuilt through Range, a report line is written when the
+        /// carried balance is not zero, and then its transactions are written row by row. Range and
+        /// Type must be set before it runs. Screen updating and automatic calculation are turned
+        /// off during the export and restored at the end.
+        /// </summary>
+        private void ExportExcelWithReport2Thread()
+        {
+            Int32 Line, DbKNum, DBKLine, Ntime, i;
+            Int32 colncol = 0;
+            string CategoryScope = "";
+            string GNlorCOU = "";
+            bool MasqueAmount = false;
+
+            Decimal solde;
+            solde = 0;
+
+
+            if (ExcelApp == null)
+            {
+                ObdalinObject64.Log.Error = "No excel object";
+                return;
+            }
+
+            if (m_Options == null)
+            {
+                ObdalinObject64.Log.Error = "No option object";
+                return;
+            }
+
+            // Open the excel file in the desktop
+            Workbooks Wkbs = ExcelApp.Workbooks;
+
+            // With no workbook open, one is created with three sheets so that ActiveWorkbook is
+            // not null.
+            if (Wkbs.Count == 0)
+            {
+                ExcelApp.SheetsInNewWorkbook = 3;
+                Wkbs.Add(System.Type.Missing);
+            }
+
+            ExcelApp.ScreenUpdating = false;
+            ExcelApp.Calculation = XlCalculation.xlCalculationManual;
+            Workbook Wkb = ExcelApp.ActiveWorkbook;
+            // Add a new worksheet
+
+            Sheets Ssheet = Wkb.Sheets;
+
+            if (this.Options.NewSheet == true)
+            {
+                Ssheet.Add(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            }
+            else if (this.Options.ClearSheet == true)
+            {
+                ResetSheet();
+            }
+
+
+            // Single quotes are removed from the filter so that it cannot end the quoted value in
+            // the scope.
+            if (CategoryFilter != null && CategoryFilter.Trim() != String.Empty)
+            {
+                CategoryScope = "CATEGORY='" + CategoryFilter.Replace("'", "") + "'";
+            }
+
+            switch (Type)
+            {
+                case 0:
+                    Db.AddQuery("ACF", "BROGEN", "GLNUMBER2", CategoryScope, 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "");
+                    Db.ActivateQuery("BROGEN");
+                    Db.MoveTop();
+                    GNlorCOU = "ACF";
+                    break;
+                case 1:
+                    Db.AddQuery("CSF", "BROGEN", "NUMBER", CategoryScope, 0, "1" + pScope[Type, 0], "1" + pScope[Type, 1], "");
+                    Db.ActivateQuery("BROGEN");
+                    Db.MoveTop();
+                    GNlorCOU = "CSF";
+                    break;
+                case 2:
+                    Db.AddQuery("CSF", "BROGEN", "NUMBER", CategoryScope, 0, "2" + pScope[Type, 0], "2" + pScope[Type, 1], "");
+                    Db.ActivateQuery("BROGEN");
+                    Db.MoveTop();
+                    GNlorCOU = "CSF";
+                    break;
+            }
+
+            // At least two sheets are ensured before the active sheet is read.
+            if (Ssheet.Count < 2)
+            {
+                Ssheet.Add(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            }
+            // The current worksheet
+            Worksheet WkSheet;
+
+            // The range
+
+            WkSheet = (Worksheet)ExcelApp.ActiveWindow.ActiveSheet;
+
+            Range RgActive = ExcelApp.ActiveCell;
+            Range ActiveCell = (Range)(RgActive);
+            // Output starts at the user's active cell. DbKNum keeps that first row for the sort
+            // and the sum formulas.
+            Line = ActiveCell.Row;
+            DbKNum = Line;
+            Ntime = ActiveCell.Column;
+            Cursor.Current = Cursors.WaitCursor;
+
+            //'Add the title row
+            colncol = 0;
+            if (this.Options.WithTitle)
+            {
+                for (i = 1; i <= FieldS.Count; i++)
+                {
+                    if (FieldS.Item(i).Visible)
+                    {
+                        Range Cell = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                        Cell.FormulaArray = FieldS.Item(i).Name;
+                        try
+                        {
+                            Cell.AddComment();
+                        }
+                        catch
+                        {
+
+                        }
+                        Cell.Comment.Text(Cell.Comment.Text() + FieldS.Item(i).Caption, System.Type.Missing, System.Type.Missing);
+                        Cell.Interior.ColorIndex = 15;
+                        colncol += 1;
+
+                        Marshal.ReleaseComObject(Cell);
+                        Cell = null;
+                    }
+                }
+                Line = Line + 1;
+            }
+
+            //'Export champ
+            DBKLine = Db.SelectionRecCount;
+
+            Range activeCell = WkSheet.Cells;
+            while (Db.SelectionEof() == false)
+            {
+                colncol = -1;
+                Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
+                Db.ActivateAlias("ACT");
+                // Setting Range to "n,n" rebuilds the "LIST" query for this single account. It is
+                // a side-effecting property set, and it also overwrites pScope for the current
+                // Type.
+                Range = Db.GetFieldValue(GNlorCOU + "->NUMBER")?.ToString() + "," + Db.GetFieldValue(GNlorCOU + "->NUMBER")?.ToString();
+                Db.ActivateQuery("LIST");
+                Db.MoveTop();
+                // CalcReport reads the totals fields from the master record, so the master alias
+                // must be active here.
+                Db.ActivateAlias(GNlorCOU);
+                switch (Type)
+                {
+                    case 0:
+
+                        solde = CalcReport("ACF", "BROGEN");
+                        break;
+                    case 1:
+
+                        solde = CalcReport("CSF");
+                        break;
+                    case 2:
+
+                        solde = CalcReport("CSF");
+                        break;
+                }
+
+                // Switches back to the transaction alias before looping over the transactions of
+                // the account.
+                Db.ActivateAlias("ACT");
+
+                // The report line of the account
+                if (solde != 0)
+                {
+                    Range RangePlage2;
+                    Range RangePlage21;
+                    Range RangePlage22;
+
+                    RangePlage21 = (Range)WkSheet.Cells[Line, 1];
+                    RangePlage22 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+
+                    RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
+                    for (i = 1; i <= FieldS.Count; i++)
+                    {
+                        MyValues.SetValue("", (int)(Ntime + colncol));
+                        if (FieldS.Item(i).Visible)
+                        {
+                            if (FieldS.Item(i).Name.Trim() == "AMOUNTEUR")
+                            {
+                                if (IsConfidential(Db.sx_GetString("ACCOUNTGL")))
+                                {
+                                    MyValues.SetValue("*************", Ntime + colncol);
+                                }
+                                else
+                                {
+                                    MyValues.SetValue(solde, Ntime + colncol);
+                                }
+
+                            }
+                            else if (FieldS.Item(i).Name.Trim() == "COMMENT")
+                            {
+                                MyValues.SetValue(LanguageSwitcher.Translate(2020, "F"), Ntime + colncol);
+                            }
+                            else if (FieldS.Item(i).Name.Trim() == "ACCOUNTGL" && Type == 0)
+                            {
+                                object rslt = Db.GetFieldValue("ACF->NUMBER");
+                                if (rslt != null)
+                                {
+                                    MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                }
+                            }
+                            else if (FieldS.Item(i).Name.Trim() == "ACCOUNTRP" && Type != 0)
+                            {
+                                object rslt = Db.GetFieldValue("CSF->NUMBER");
+                                if (rslt != null)
+                                {
+                                    MyValues.SetValue(rslt.ToString(), Ntime + colncol);
+                                }
+                            }
+
+                            colncol = colncol + 1;
+                        }
+
+                    }
+
+                    RangePlage2.set_Value(System.Type.Missing, MyValues);
+                    Marshal.ReleaseComObject(RangePlage2);
+                    RangePlage2 = null;
+
+                    Marshal.ReleaseComObject(RangePlage22);
+                    RangePlage22 = null;
+
+                    Marshal.ReleaseComObject(RangePlage21);
+                    RangePlage21 = null;
+                    Line = Line + 1;
+                }
+
+                // The transactions of the account
+                while (Db.SelectionEof() == false)
+                {
+                    Range RangePlage3;
+                    Range RangePlage31;
+                    Range RangePlage32;
+                    RangePlage31 = (Range)WkSheet.Cells[Line, 1];
+                    RangePlage32 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+
+                    RangePlage3 = WkSheet.Range[RangePlage31, RangePlage32];
+                    for (i = 1; i <= FieldS.Count; i++)
+                    {
+                        // Blanks every slot so that values from the previous row are not written
+                        // again.
+                        MyValues.SetValue("", i - 1);
+                    }
+                    if (IsAccessToAllAccounts == true)
+                    {
+                        colncol = -1;
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+
+                                if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                    }
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                        {
+                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        }
+                                        else
+                                        {
+                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        }
+                                    }
+                                }
+
+
+                                colncol = colncol + 1;
+                            }
+
+
+                        }
+                    }
+                    else if (IsConfidential(Db.sx_GetString("ACCOUNTGL")))
+                    {
+                        colncol = 0;
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            MyValues.SetValue("", Ntime + colncol);
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+                                if (FieldS.Item(i).Name == "AMOUNT" || FieldS.Item(i).Name == "AMOUNTEUR")
+                                {
+                                    MyValues.SetValue("*************", Ntime + colncol);
+                                    MasqueAmount = true;
+                                }
+                                else if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                    }
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                        {
+                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        }
+                                        else
+                                        {
+                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        }
+                                    }
+                                }
+                                colncol = colncol + 1;
+                            }
+
+                        }
+                    }
+                    else
+                    {
+                        colncol = 0;
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+                                if (FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                    }
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (rslt != null)
+                                    {
+                                        if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                        {
+                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        }
+                                        else
+                                        {
+                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        }
+                                    }
+                                }
+                                colncol = colncol + 1;
+                            }
+
+                        }
+                    }
+
+                    RangePlage3.set_Value(System.Type.Missing, MyValues);
+                    Marshal.ReleaseComObject(RangePlage32);
+                    RangePlage32 = null;
+                    Marshal.ReleaseComObject(RangePlage31);
+                    RangePlage31 = null;
+                    Marshal.ReleaseComObject(RangePlage3);
+                    RangePlage3 = null;
+                    Line = Line + 1;
+                    Db.MoveNext();
+                }
+
+                // Advances the master cursor; the inner loop has already left the transaction
+                // cursor at its end.
+                Db.ActivateAlias(GNlorCOU);
+                Db.MoveNext();
+                // Progress is reported as "line;total" and cancellation is checked only when Line
+                // is a multiple of 100. Lines that skip such multiples go without a check.
+                if (Line % 100 == 0)
+                {
+                    if (m_pObj_callBack != null)
+                    {
+                        m_pObj_callBack.Text = Line.ToString() + ";" + DBKLine.ToString();
+                    }
+                    if (m_pCancelProcess == true)
+                    {
+                        break;
+                    }
+                }
+            }
+
+
+            colncol = 0;
+            for (i = 1; i <= FieldS.Count; i++)
+            {
+                if (FieldS.Item(i).Visible)
+                {
+                    Range RangeCol = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
+                    if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
+                    {
+                        RangeCol.NumberFormat = "dd/mm/yyyy";
+                        RangeCol.HorizontalAlignment = XlHAlign.xlHAlignRight;
+                        RangeCol.AutoFit();
+                    }
+                    else
+                    {
+                        RangeCol.NumberFormat = FieldS.Item(i).Format;
+                        RangeCol.WrapText = false;
+                        RangeCol.AutoFit();
+                    }
+
+                    //Mise à droite des champs numériques
+                    if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                    {
+                        RangeCol.HorizontalAlignment = XlHAlign.xlHAlignRight;
+
+                    }
+                    colncol = colncol + 1;
+
+                    Marshal.ReleaseComObject(RangeCol);
+                    RangeCol = null;
+                }
+
+
+            }
+            //'Sorting with a param
+            if (SortOrder > 0)
+            {
+                if (m_Options.WithTitle)
+                {
+                    DbKNum = DbKNum + 1;
+                }
+
+                Range activeCell4;
+                Range activeCell5;
+                Range activeCell6;
+
+                activeCell4 = (Range)WkSheet.Cells[DbKNum, Ntime];
+                activeCell5 = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                activeCell6 = WkSheet.Range[activeCell4, activeCell5];
+                activeCell6.Sort(activeCell6.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
+                    System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo,
+                    System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal,
+                    XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
+
+                Marshal.ReleaseComObject(activeCell6);
+                activeCell6 = null;
+                Marshal.ReleaseComObject(activeCell4);
+                activeCell6 = null;
+                Marshal.ReleaseComObject(activeCell5);
+                activeCell6 = null;
+            }
+
+            colncol = 1;
+            //Total
+
+            if (this.nCalcSum == true)
+            {
+                for (i = 1; i <= this.FieldS.Count; i++)
+                {
+                    if (FieldS.Item(i).Visible)
+                    {
+                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, colncol];
+                        if (Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N")
+                        {
+                            if (!MasqueAmount)
+                            {
+                                // R1C1 reference from the first data row to the last written line
+                                // in the same column. Example: rows 2 to 40, column 3 gives
+                                // =SUM(R2C3:R40C3).
+                                RangeCol.FormulaArray = "=SUM(R" + DbKNum.ToString() + "C" + colncol.ToString() + ":R" + Line.ToString() + "C" + colncol.ToString() + ")";
+                                RangeCol.Interior.ColorIndex = 15;
+                            }
+                        }
+
+                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (MasqueAmount == true))
+                        {
+                            RangeCol.FormulaArray = "***************";
+                            RangeCol.Interior.ColorIndex = 15;
+                        }
+
+
+                        colncol = colncol + 1;
+
+                        Marshal.ReleaseComObject(RangeCol);
+                        RangeCol = null;
+                    }
+                }
+
+
+            }
+
+            Cursor.Current = Cursors.Default;
+            ExcelApp.ScreenUpdating = true;
+            ExcelApp.Calculation = XlCalculation.xlCalculationAutomatic;
+
+
+            Marshal.ReleaseComObject(activeCell);
+            activeCell = null;
+            Marshal.ReleaseComObject(WkSheet);
+            WkSheet = null;
+            Marshal.ReleaseComObject(Ssheet);
+            Ssheet = null;
+            Marshal.ReleaseComObject(Wkb);
+            Wkb = null;
+            Marshal.ReleaseComObject(Wkbs);
+            Wkbs = null;
+
+        }
+
+        /// <summary>
+        /// Starts ExportXL2Thread and pumps Windows messages while the thread reports Running, so
+        /// the caller stays responsive but does not return until the export is finished. Start
+        /// failures are only written to the console.
+        /// </summary>
+        public void ExportXL2(string docname)
+        {
+            // Starts the worker thread
+            m_docname = docname;
+            m_Thread = new System.Threading.Thread(ExportXL2Thread);
+
+            try
+            {
+                m_Thread.Start();
+                // The loop leaves the first time the state differs from exactly Running, for
+                // example WaitSleepJoin or Unstarted.
+                while (m_Thread.ThreadState == System.Threading.ThreadState.Running)
+                    System.Windows.Forms.Application.DoEvents();
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex.Message);
+            }
+        }
+
+        public bool IsThreadRunning()
+        {
+            if (m_Thread == null) return false;
+            return (m_Thread.ThreadState == System.Threading.ThreadState.Running);
+        }
+
+
+
+        /// <summary>
+        /// Worker-thread body of ExportXL2. It writes every row of the "LIST" query, one per row,
+        /// optionally keeping only the accounts whose category matches CategoryFilter. It relies on
+        /// Range having built "LIST" beforehand.
+        /// </summary>
+        private void ExportXL2Thread()
+        {
+            Int32 Line, DbKNum, DbKLine, Ntime, i;
+            bool AccountCatFlag = false;
+            Int32 colncol = 0;
+            bool MasqueAmount = false;
+
+            if (ExcelApp == null)
+            {
+                ObdalinObject64.Log.Error = "No excel object";
+                return;
+            }
+
+            if (m_Options == null)
+            {
+                ObdalinObject64.Log.Error = "No option object";
+                return;
+            }
+
+            ExcelApp.ScreenUpdating = false;
+            ExcelApp.Calculation = XlCalculation.xlCalculationManual;
+
+            // Open the excel file in the desktop
+            Workbooks Wkbs = ExcelApp.Workbooks;
+
+            if (Wkbs.Count == 0)
+            {
+                ExcelApp.SheetsInNewWorkbook = 3;
+                Wkbs.Add(System.Type.Missing);
+            }
+
+            Workbook Wkb = ExcelApp.ActiveWorkbook;
+            // Add a new worksheet
+
+            Sheets Ssheet = Wkb.Sheets;
+
+            if (this.Options.NewSheet == true)
+            {
+                Ssheet.Add(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            }
+            else if (this.Options.ClearSheet == true)
+            {
+                ResetSheet();
+            }
+
+
+
+            // The current worksheet
+
+            Worksheet WkSheet;
+
+            // In the case of all yea, we want the second period of the first bookyear
+            if (this.SocParam.SigIndiceOfYear(0).ToString() == "2" & pRange[0] == "00")
+            {
+                switch (Type)
+                {
+                    case 0:
+                        Db.AddQuery("ACF", "BROGEN", "GLNUMBER2", "", 0, "3", "3", "");
+                        Db.ActivateQuery("BROGEN");
+                        Db.MoveTop();
+                        break;
+                    case 1:
+                        Db.AddQuery("CSF", "BROGEN", "NUMBER", "", 0, "1", "1", "");
+                        Db.ActivateQuery("BROGEN");
+                        Db.MoveTop();
+                        break;
+                    case 2:
+                        Db.AddQuery("CSF", "BROGEN", "NUMBER", "", 0, "2", "2", "");
+                        Db.ActivateQuery("BROGEN");
+                        Db.MoveTop();
+                        break;
+                }
+            }
+
+            if (Ssheet.Count < 2)
+            {
+                Ssheet.Add(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            }
+
+            WkSheet = (Worksheet)ExcelApp.ActiveSheet;
+
+            // The range
+            Range RgActive = ExcelApp.ActiveCell;
+            Range ActiveCell = (Range)(RgActive);
+            Line = ActiveCell.Row;
+            DbKNum = Line;
+            Ntime = ActiveCell.Column;
+            Cursor.Current = Cursors.WaitCursor;
+
+            //'Add the title row
+            colncol = 0;
+            if (this.Options.WithTitle == true)
+            {
+                for (i = 1; i <= this.FieldS.Count; i++)
+                {
+
+                    if (this.FieldS.Item(i).Visible == true)
+                    {
+                        Range Cell = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                        Cell.FormulaArray = FieldS.Item(i).Name;
+                        try
+                        {
+                            Cell.AddComment();
+                        }
+                        catch
+                        {
+                        }
+
+                        Range ActiveCell2 = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
+                        ActiveCell2.NumberFormat = m_FieldS.Item(i).Format;
+
+                        Cell.Comment.Text(Cell.Comment.Text() + m_FieldS.Item(i).Caption, System.Type.Missing, System.Type.Missing);
+
+                        Cell.Interior.ColorIndex = 15;
+                        colncol = colncol + 1;
+                        Marshal.ReleaseComObject(Cell);
+                        Cell = null;
+                    }
+                }
+                Line += 1;
+            }
+
+
+            Db.ActivateQuery("LIST");
+            Db.MoveTop();
+            //'Export champ
+            DbKLine = Db.SelectionRecCount;
+
+            String Exchange = "";
+            Range activeCell = WkSheet.Cells;
+            while (Db.SelectionEof() == false)
+            {
+                if (CategoryFilter != null && CategoryFilter != "")
+                {
+                    // The category is looked up only when the account changes from the previous
+                    // row. Rows are grouped by account, so one lookup serves the whole group.
+                    if (Exchange.Trim() != Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP").Trim())
+                    {
+                        if (GetAccountCategory(Type, Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP")) == CategoryFilter.Trim())
+                        {
+                            AccountCatFlag = true;
+                        }
+                        else
+                        {
+                            AccountCatFlag = false;
+                        }
+                    }
+                }
+                else
+                {
+                    AccountCatFlag = true;
+                }
+
+                if (AccountCatFlag == true)
+                {
+                    colncol = -1;
+                    Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
+
+                    Range RangePlage2;
+                    Range RangePlage21;
+                    Range RangePlage22;
+
+                    RangePlage21 = (Range)WkSheet.Cells[Line, 1];
+                    RangePlage22 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+                    RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
+
+
+                    if (IsAccessToAllAccounts == true)
+                    {
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            MyValues.SetValue("", Ntime + colncol);
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+                                if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                    {
+                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                    }
+                                    else
+                                    {
+                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                    }
+
+                                }
+
+                                colncol = colncol + 1;
+                            }
+                        }
+                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                    }
+                    else if (IsAccountIsConfidential(Db.sx_GetString("ACCOUNTGL")))
+                    {
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            MyValues.SetValue("", Ntime + colncol);
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+                                if (FieldS.Item(i).Name == "AMOUNT" || FieldS.Item(i).Name == "AMOUNTEUR")
+                                {
+                                    MyValues.SetValue("*************", Ntime + colncol);
+                                    MasqueAmount = true;
+                                }
+                                else if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                    {
+                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                    }
+                                    else
+                                    {
+                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                    }
+                                }
+
+                                colncol = colncol + 1;
+                            }
+                        }
+                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                    }
+                    else
+                    {
+                        for (i = 1; i <= FieldS.Count; i++)
+                        {
+                            MyValues.SetValue("", Ntime + colncol);
+                            if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
+                            {
+                                if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
+                                {
+                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                }
+                                else
+                                {
+                                    object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                                    {
+                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                    }
+                                    else if (rslt.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
+                                    {
+                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                    }
+                                    else
+                                    {
+                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                    }
+                                }
+
+                                colncol = colncol + 1;
+                            }
+                        }
+                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                    }
+
+                    Marshal.ReleaseComObject(RangePlage2);
+                    RangePlage2 = null;
+
+                    Marshal.ReleaseComObject(RangePlage22);
+                    RangePlage22 = null;
+
+                    Marshal.ReleaseComObject(RangePlage21);
+                    RangePlage21 = null;
+                }
+
+                // Recorded before MoveNext, so the next row can tell whether it starts a new
+                // account.
+                Exchange = Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP");
+                Db.MoveNext();
+                if (Line % 100 == 0)
+                {
+                    try
+                    {
+                        if (m_pObj_callBack != null)
+                        {
+                            m_pObj_callBack.Text = (Line).ToString() + ";" + DbKLine.ToString();
+                        }
+                    }
+                    catch { }
+                    if (m_pCancelProcess == true)
+                    {
+                        break;
+                    }
+                }
+
+                // Line advances only for rows that were written, so filtered-out rows leave no
+                // gaps.
+                if (AccountCatFlag == true)
+                {
+                    Line = Line + 1;
+                }
+            }
+            //When the data is show fit the column
+
+
+
+            colncol = 0;
+            for (i = 1; i <= FieldS.Count; i++)
+            {
+                if (FieldS.Item(i).Visible)
+                {
+                    Range ActiveCell2 = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
+                    if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
+                    {
+                        ActiveCell2.NumberFormat = "dd/mm/yyyy";
+                        ActiveCell2.HorizontalAlignment = XlHAlign.xlHAlignLeft;
+                        ActiveCell2.AutoFit();
+                    }
+                    else
+                    {
+                        ActiveCell2.WrapText = false;
+                        ActiveCell2.AutoFit();
+                    }
+
+                    // Mise à droite des champs numériques
+                    if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
+                    {
+                        ActiveCell2.HorizontalAlignment = XlHAlign.xlHAlignRight;
+
+                    }
+
+                    colncol = colncol + 1;
+                    Marshal.ReleaseComObject(ActiveCell2);
+                    ActiveCell2 = null;
+                }
+            }
+
+
+
+            //'Sorting with a param
+            if (SortOrder > 0)
+            {
+                if (this.Options.WithTitle == true)
+                {
+                    DbKNum = DbKNum + 1;
+                }
+
+                Range activeCell4;
+                Range activeCell5;
+                Range activeCell6;
+
+                activeCell4 = (Range)WkSheet.Cells[DbKNum, Ntime];
+                activeCell5 = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                activeCell6 = WkSheet.Range[activeCell4, activeCell5];
+                activeCell6.Sort(activeCell6.Columns[Ntime + SortOrder - 1, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
+                    System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo,
+                    System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal,
+                    XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
+
+                Marshal.ReleaseComObject(activeCell6);
+                activeCell6 = null;
+                Marshal.ReleaseComObject(activeCell4);
+                activeCell6 = null;
+                Marshal.ReleaseComObject(activeCell5);
+                activeCell6 = null;
+            }
+
+            colncol = 1;
+            //'To put the sum in last line
+
+            if (this.nCalcSum == true)
+            {
+                for (i = 1; i <= this.FieldS.Count; i++)
+                {
+                    if (this.FieldS.Item(i).Visible == true)
+                    {
+
+                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, colncol];
+                        if (Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N")
+                        {
+                            if (MasqueAmount == false)
+                            {
+                                RangeCol.FormulaR1C1 = "=SUM(R" + DbKNum.ToString() + "C" + colncol.ToString() + ":R" + Line.ToString() + "C" + colncol.ToString() + ")";
+                                RangeCol.Interior.ColorIndex = 15;
+                            }
+                        }
+
+                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (MasqueAmount == true))
+                        {
+                            RangeCol.FormulaArray = "***************";
+                            RangeCol.Interior.ColorIndex = 15;
+                        }
+
+
+                        colncol = colncol + 1;
+                        Marshal.ReleaseComObject(RangeCol);
+                        RangeCol = null;
+                    }
+                }
+            }
+
+
+            Cursor.Current = Cursors.Default;
+            ExcelApp.ScreenUpdating = true;
+            ExcelApp.Calculation = XlCalculation.xlCalculationAutomatic;
+
+            // Runs a garbage collection so that released COM wrappers are finalised and Excel can
+            // drop its references.
+            GC.Collect();
+            Marshal.ReleaseComObject(activeCell);
+            activeCell = null;
+            Marshal.ReleaseComObject(Ssheet);
+            Ssheet = null;
+            Marshal.ReleaseComObject(Wkb);
+            Wkb = null;
+            Marshal.ReleaseComObject(Wkbs);
+            Wkbs = null;
+
+
+        }
+
+        /// <summary>
+        /// Returns true when the account number equals the static CurrentValueOfAcf, with no
+        /// lookup. Otherwise it seeks "3" plus the number in the "LIST" query and returns true only
+        /// when the SECRET field reads as null, caching that account number. It always ends with
+        /// the "ACT" alias active. Because the cache is static, it is shared by every instance in
+        /// the process.
+        /// </summary>
+        private bool IsAccountIsConfidential(string StrNew)
+        {
+            // Si le compte (GL ou CR ou DB) est confidential renvoie true sinon false
+
+            if (CurrentValueOfAcf == StrNew.Trim())
+            {
+                return true;
+            }
+
+            Db.AddQuery("ACF", "LIST", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + StrNew, "3" + StrNew, "");
+            Db.ActivateQuery("LIST");
+
+            bool _accSecret = false;
+            if (Db.SeekKey("3" + StrNew) == true)
+            {
+                object _value = Db.GetFieldValue("ACF->SECRET");
+                if (_value == null)
+                {
+                    _accSecret = true;
+                    CurrentValueOfAcf = Db.sx_GetString("ACF->NUMBER").Trim();
+                }
+            }
+
+            Db.ActivateAlias("ACT");
+
+
+            return _accSecret;
+        }
+        #endregion
+
+        /// <summary>
+        /// Static cache of the last account number that IsAccountIsConfidential found, compared
+        /// after Trim. It survives between exports and across instances, and is only overwritten,
+        /// never cleared.
+        /// </summary>
+        public static String CurrentValueOfAcf = "";
+        /// <summary>
+        /// Get the category from the account number
+        /// </summary>
+        private string GetAccountCategory(int pTypeAccount, string pAccountNumber)
+        {
+
+            string tempAlias = Db.GetCurrentAlias();
+            //Store the result
+            string tempCat = "";
+
+            switch (Type)
+            {
+                case 1:
+                    Db.AddQuery("CSF", "SEEKCATEGORYCLIENT", "NUMBER", "", 0, "1", "1", "");
+
+                    Db.ActivateQuery("SEEKCATEGORYCLIENT");
+                    //Activate the new temporary alias
+                    Db.MoveTop();
+                    //RAZ it
+
+                    if (Db.SeekKey("1" + pAccountNumber))
+                    {
+                        //Look for the category in the account of that customer
+                        tempCat = Db.GetFieldValue("CATEGORY").ToString().Trim();
+                    }
+                    break;
+                case 2:
+                    Db.AddQuery("CSF", "SEEKCATEGORYSUPP", "NUMBER", "", 0, "2", "2", "");
+
+                    Db.ActivateQuery("SEEKCATEGORYSUPP");
+                    //Activate the new temporary alias
+                    Db.MoveTop();
+                    //RAZ it
+
+                    if (Db.SeekKey("2" + pAccountNumber))
+                    {
+                        //Look for the category in the account of that supplier
+                        tempCat = Db.GetFieldValue("CATEGORY").ToString().Trim();
+                    }
+                    break;
+                case 0:
+                    Db.AddQuery("ACF", "SEEKCATEGORYACCOUNT", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3", "3", "");
+
+                    Db.ActivateQuery("SEEKCATEGORYACCOUNT");
+                    //Activate the new temporary alias
+                    Db.MoveTop();
+                    //RAZ it
+
+                    if (Db.SeekKey("3" + pAccountNumber))
+                    {
+                        //Look for the category in the account
+                        tempCat = Db.GetFieldValue("CATEGORY").ToString().Trim();
+                    }
+                    break;
+
+            }
+
+            Db.ActivateAlias(tempAlias);
+            //Active the initial alias
+
+            return tempCat;
+            //Return the result
+        }
+
+        #region Balance
+
+        /// <summary>
+        /// Sums the transaction amounts of each account in pScope for the book year and the pRange
+        /// periods. Total "D" keeps only positive amounts and "C" only negative ones. With year
+        /// index 2 and first period "00", the carried balance from CalcReport is added as well.
+        /// Returns a decimal, "" when SocParam or Db is missing, or "**********" when a GL account
+        /// in scope is confidential and the user lacks full access.
+        /// </summary>
+        public object Balance(String Total = "")
+        {
+            decimal retour;
+            retour = 0;
+
+            string AmountField = "";
+            string temAccount = "";
+            string anTemp = "";
+            string Alias = "";
+            string Nature = "";
+            string returnValue = "";
+            bool _accSecret = false;
+            decimal Amount;
+
+            //Parametres
+            if (this.SocParam == null)
+            {
+                ObdalinObject64.Log.Error = "No Socparam initialized";
+                return "";
+            }
+
+            if (Db == null)
+            {
+                ObdalinObject64.Log.Error = "No Db initialized";
+                return "";
+            }
+
+
+            // Retrieve the socparam
+            this.SocParam.CurrentbookYearNum1 = this.SocParam.CurrentBookYearNum;
+
+            // EUR and any unknown currency read AMOUNTEUR; only BEF reads AMOUNT.
+            switch (this.SocParam.SocCurrency(""))
+            {
+                case CODEEURO:
+                    AmountField = "AMOUNTEUR";
+                    break;
+                case "BEF":
+                    AmountField = "AMOUNT";
+                    break;
+                default:
+                    AmountField = "AMOUNTEUR";
+                    break;
+            }
+
+            switch (Type)
+            {
+                case 0:
+                    Db.AddQuery("ACF", "BROWSEING", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
+                    Nature = "NUMBER";
+                    Alias = "ACF";
+                    break;
+
+                case 1:
+                    // Customer and supplier numbers are padded to 10 characters to match the key
+                    // width. The GL branch uses the raw scope instead.
+                    Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 1].ToUpper(), 10), "NO COMMENT");
+                    Alias = "CSF";
+                    Nature = "ACCOUNTRP1";
+                    break;
+
+                case 2:
+                    Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "2" + Tools.Tools.UnTrim(pScope[Type, 1], 10), "NO COMMENT");
+                    Alias = "CSF";
+                    Nature = "ACCOUNTRP2";
+                    break;
+
+            }
+
+            // Ouvrir la requette
+            if (!(IsAccessToAllAccounts == true) && Type == 0)
+            {
+                Db.ActivateQuery("BROWSEING");
+                Db.MoveTop();
+                if (this.IsAccountConfidential())
+                {
+                    _accSecret = true;
+                }
+            }
+
+            if (_accSecret == false)
+            {
+                anTemp = Tools.Tools.ValYear(TheBookyearNum);
+                Db.ActivateQuery("BROWSEING");
+                Db.MoveTop();
+                SocYear1BefYear2Eur = this.SocParam.IsYear1BEFYear2EUR;
+                SocIsFullReport = this.SocParam.IsFullBookYearReport;
+                while (!Db.SelectionEof())
+                {
+                    switch (Nature)
+                    {
+                        case "NUMBER":
+                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 8);
+                            // Transaction key = account padded to 8, then the book year value,
+                            // then the period. Example: "604000  " + year + "01" to "604000  " +
+                            // year + "12".
+                            Db.AddQuery("ACT", "BROWSET", "GL", "", 0, temAccount + anTemp + pRange[0], temAccount + anTemp + pRange[1], "NO COMMENT");
+                            break;
+                        case "ACCOUNTRP1":
+                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + temAccount + anTemp + pRange[0], "1" + temAccount + anTemp + pRange[1], "NO COMMENT");
+                            break;
+                        case "ACCOUNTRP2":
+                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + temAccount + anTemp + pRange[0], "2" + temAccount + anTemp + pRange[1], "NO COMMENT");
+                            break;
+                        default:
+                            break;
+                    }
+
+                    Db.ActivateQuery("BROWSET");
+                    Db.MoveTop();
+
+                    while (!Db.SelectionEof())
+                    {
+                        Amount = Db.sx_GetDouble(AmountField);
+                        switch (Total)
+                        {
+                            case "D":
+                                if (Amount < 0)
+                                {
+                                    Amount = 0;
+                                }
+                                break;
+                            case "C":
+                                if (Amount > 0)
+                                {
+                                    Amount = 0;
+                                }
+                                break;
+                            default:
+                                break;
+                        }
+                        retour = retour + Amount;
+                        Db.MoveNext();
+                    }
+
+                    // The master alias must be active again before CalcReport and MoveNext act on
+                    // the account record.
+                    Db.ActivateAlias(Alias);
+                    if (this.SocParam.SigIndiceOfYear(0) == 2 && pRange[0] == "00")
+                    {
+                        retour = retour + CalcReport(Alias, "BROWSEING", Total);
+                    }
+                    Db.MoveNext();
+                }
+                return retour;
+            }
+            else
+            {
+                returnValue = "**********";
+                return returnValue;
+            }
+        }
+
+        #endregion
+        #region FastBalance
+
+        /// <summary>
+        /// Sums the ACTTOT rows whose PERIOD falls within pRange, numerically inclusive, for the GL
+        /// accounts in pScope. With year index 2 and first period "00", each account's carried
+        /// balance is added. Empty bounds or an empty PERIOD skip the row. Rows whose values do not
+        /// parse as integers are silently ignored.
+        /// </summary>
+        public object FastBalance(String Total = "")
+        {
+            // Only for classe 6 and 7 in 1 bookyear
+
+            // Warning: Do not work for 2 bookyears
+            decimal Result = 0;
+            String TategACC = "";
+            bool ActualisAccUsr = false;
+            String acc1;
+            decimal Amount;
+            Amount = 0;
+            string balForeach = "";
+
+            if (Db == null)
+            {
+                ObdalinObject64.Log.Error = "No Db object initialized";
+                return balForeach;
+            }
+
+            if (this.SocParam == null)
+            {
+                ObdalinObject64.Log.Error = "No socparam initialized";
+                return balForeach;
+            }
+
+            // With a currency other than EUR or BEF, the field name stays "" and sx_GetDouble is
+            // asked for an empty field name.
+            switch (this.SocParam.SocCurrency(""))
+            {
+                case CODEEURO:
+                    TategACC = "AMOUNTEUR";
+                    break;
+                case "BEF":
+                    TategACC = "AMOUNT";
+                    break;
+            }
+
+
+
+            Db.AddQuery("ACF", "BROWSEACF", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
+            Db.AddQuery("ACTTOT", "BROWSEING", "GL", "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
+
+            acc1 = "ACF";
+
+            // We need to verify que l'utilisateur as le droit de voir le compte
+            if (!(IsAccessToAllAccounts == true))
+            {
+                // Open the query
+                Db.ActivateQuery("BROWSEACF");
+                Db.MoveTop();
+
+                if (IsAccountConfidential())
+                {
+                    ActualisAccUsr = true;
+                }
+            }
+
+            if (!(ActualisAccUsr))
+            {
+
+                // Open the query
+                Db.ActivateQuery("BROWSEING");
+                Db.MoveTop();
+
+                while (!(Db.SelectionEof()))
+                {
+                    balForeach = Db.sx_GetString("ACTTOT->PERIOD");
+                    if (pRange[0] != "" && balForeach != "" && pRange[1] != "")
+                    {
+                        try
+                        {
+                            if (Convert.ToInt32(pRange[0]) <= Convert.ToInt32(balForeach) && Convert.ToInt32(pRange[1]) >= Convert.ToInt32(balForeach))
+                            {
+                                Amount = Db.sx_GetDouble(TategACC);
+                                switch (Total)
+                                {
+                                    case "D":
+                                        if (Amount < 0)
+                                        {
+                                            Amount = 0;
+                                        }
+                                        break;
+                                    case "C":
+                                        if (Amount > 0)
+                                        {
+                                            Amount = 0;
+                                        }
+                                        break;
+                                    default:
+                                        break;
+                                }
+
+
+                                Result = Result + Amount;
+                            }
+                        }
+                        catch
+                        { }
+                    }
+
+                    Db.MoveNext();
+                }
+
+                Db.ActivateQuery("BROWSEACF");
+                Db.MoveTop();
+                if (this.SocParam.SigIndiceOfYear(0).ToString() == "2" && pRange[0] == "00")
+                {
+                    this.SocYear1BefYear2Eur = this.SocParam.IsYear1BEFYear2EUR;
+                    this.SocIsFullReport = this.SocParam.IsFullBookYearReport;
+                    while (!(Db.SelectionEof()))
+                    {
+                        Result = Result + CalcReport(acc1, "BROWSEACF", Total);
+                        Db.MoveNext();
+                    }
+                }
+                return Result;
+            }
+            else
+            {
+                balForeach = "**********";
+                return balForeach;
+            }
+        }
+
+        #endregion
+        #region DetermineCompte
+
+        /// <summary>
+        /// Gets or sets the account to to determine balance value
+        /// </summary>
+        public string DetermineCompte
+        {
+            // Positions "LIST" on one account. Customer and supplier numbers are padded to the
+            // width of CSF->NUMBER. A beep signals that the account was not found, and no error is
+            // logged.
+            set
+            {
+                if (Db == null)
+                {
+                    ObdalinObject64.Log.Error = "No db object initialized";
+                    return;
+                }
+
+                switch (Type)
+                {
+                    case 1:
+                        if (value.Trim() != "") { value = Tools.Tools.UnTrim(value, Db.FieldLength("CSF->NUMBER")); }
+                        Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "1" + value, "1" + value, "");
+                        Db.ActivateQuery("LIST");
+                        if (Db.SeekKey("1" + value.Trim()) == false)
+                        {
+                            System.Media.SystemSounds.Beep.Play();
+                        }
+                        break;
+
+                    case 2:
+                        if (value.Trim() != "") { value = Tools.Tools.UnTrim(value, Db.FieldLength("CSF->NUMBER")); }
+                        Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "2" + value, "2" + value, "");
+                        Db.ActivateQuery("LIST");
+                        if (Db.SeekKey("2" + value.Trim()) == false)
+                        {
+                            System.Media.SystemSounds.Beep.Play();
+                        }
+                        break;
+
+                    case 0:
+                        Db.AddQuery("ACF", "LIST", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + value, "3" + value, "");
+                        Db.ActivateQuery("LIST");
+                        if (Db.SeekKey("3" + value.Trim()) == false)
+                        {
+                            System.Media.SystemSounds.Beep.Play();
+                        }
+                        break;
+                }
+            }
+        }
+
+        #endregion
+        #region BalanceCur
+        /// <summary>
+        /// Sums the current-year debit/credit totals of every record in "LIST" (totdeb/totcre with
+        /// the year index as suffix). In year 2 it also adds the year-1 balance of the accounts
+        /// that carry over; the REP67 account instead takes the class 6/7 total. "D" sums debits;
+        /// "C" subtracts credits, so it is negative.
+        /// </summary>
+        public object BalanceCur(String Total = "")
+        {
+            // It depends on the following varibales
+            // Scope
+            // CurrentBookYearNum
+            // Type
+            decimal Result = 0;
+            decimal Lesolde;
+            String CurrentAcYear, QueryName;
+            bool ActualisAccUsr = false;
+            decimal debit1, credit1;
+
+
+
+            if (this.SocParam == null)
+            {
+                ObdalinObject64.Log.Error = "No socparam initialized";
+                return "";
+            }
+
+            if (Db == null)
+            {
+                ObdalinObject64.Log.Error = "No Db initialized";
+                return "";
+            }
+            // Read the bookyear
+
+            CurrentAcYear = this.SocParam.SigIndiceOfYear(0).ToString();
+            TotClasse67 = 0;
+
+            if (!(IsAccessToAllAccounts == true) && Type == 0)
+            {
+                Db.ActivateQuery("LIST");
+                Db.MoveTop();
+
+                ActualisAccUsr = IsAccountConfidential();
+            }
+
+            if (!(ActualisAccUsr))
+            {
+                // Recalculate the amAount 67
+                if (CurrentAcYear == "2" && !(this.SocParam.IsFullBookYearReport))
+                {
+                    // TotClasse67 must be filled before the loop, because the REP67 record uses
+                    // it.
+                    Solde67();
+                }
+                // Open the query
+                this.SocParam.CurrentbookYearNum1 = this.SocParam.CurrentBookYearNum;
+
+                Db.ActivateQuery("LIST");
+                Db.MoveTop();
+                while (!(Db.SelectionEof()))
+                {
+                    switch (Total)
+                    {
+                        case "D":
+                            Result = Result + Db.sx_GetDouble("totdeb" + CurrentAcYear);
+                            break;
+                        case "C":
+                            Result = Result - Db.sx_GetDouble("totcre" + CurrentAcYear);
+                            break;
+                        default:
+                            Result = Result + Db.sx_GetDouble("totdeb" + CurrentAcYear) - Db.sx_GetDouble("totcre" + CurrentAcYear);
+                            break;
+                    }
+
+
+                    if (CurrentAcYear == "2")
+                    {
+                        if (("67").IndexOf(Db.sx_GetString("NUMBER").Substring(0, 1)) == -1 || (this.SocParam.IsFullBookYearReport == true))
+                        {
+                            debit1 = Db.sx_GetDouble("totdeb1");
+                            credit1 = Db.sx_GetDouble("totcre1");
+                            Lesolde = 0;
+                            switch (Total)
+                            {
+                                case "D":
+                                    Lesolde = Db.sx_GetDouble("totdeb1");
+                                    break;
+                                case "C":
+                                    Lesolde = Db.sx_GetDouble("totcre1");
+                                    break;
+                                default:
+                                    Lesolde = debit1 - credit1;
+                                    break;
+                            }
+
+
+                            if (!(this.SocParam.IsYear1BEFYear2EUR))
+                            {
+                                Result = Result + Lesolde;
+                            }
+                            else
+                            {
+                                if (Db.sx_GetString("ACF->CURRENCY") == CODEEURO && ((Db.sx_GetString("ACF->CENTRALID") + " ").Substring(0, 1)) == "F")
+                                {
+                                    Lesolde = Db.sx_GetDouble("totcur1");
+                                    switch (Total)
+                                    {
+                                        case "D":
+                                            if (Lesolde < 0)
+                                            {
+                                                Lesolde = 0;
+                                            }
+                                            break;
+                                        case "C":
+                                            if (Lesolde > 0)
+                                            {
+                                                Lesolde = 0;
+                                            }
+                                            break;
+                                        default:
+                                            break;
+                                    }
+                                    Result = Result + Lesolde;
+                                }
+                                else
+                                {
+                                    Result = Result + Math.Round(Lesolde / COURSEURO, 2);
+                                }
+                            }
+                        }
+
+                        if (Db.sx_GetString("CENTRALID").Trim() == CENTRREP67)
+                        {
+                            if (!(this.SocParam.IsFullBookYearReport))
+                            {
+                                Lesolde = TotClasse67;
+                                switch (Total)
+                                {
+                                    case "D":
+                                        if (Lesolde < 0)
+                                        {
+                                            Lesolde = 0;
+                                        }
+                                        break;
+                                    case "C":
+                                        if (Lesolde > 0)
+                                        {
+                                            Lesolde = 0;
+                                        }
+                                        break;
+                                    default:
+                                        break;
+                                }
+                                if (!(this.SocParam.IsYear1BEFYear2EUR))
+                                {
+                                    // Assignment rather than addition: for REP67 the result is
+                                    // replaced, which discards whatever was summed before this
+                                    // record.
+                                    Result = Lesolde;
+                                }
+                                else
+                                {
+                                    Result = Math.Round(Lesolde / COURSEURO, 2);
+                                }
+                            }
+                            else
+                            {
+                                if (this.SocParam.IsYear1BEFYear2EUR)
+                                {
+                                    Result = 0;
+                                }
+                            }
+
+                        }
+                    }
+
+                    Db.MoveNext();
+                }
+
+                return Result;
+            }
+            else
+            {
+                QueryName = "*********";
+                return QueryName;
+            }
+        }
+        #endregion
+        #region DataQueryXML
+        #region TurnOverAcc
+
+        /// <summary>
+        /// Adds up AMOUNTEUR of the transactions whose ACCOUNTGL starts with the "to" scope value,
+        /// padded to 8 and trimmed. Customers count only journal types 2 and 3, and suppliers only
+        /// 0 and 1. The customer/supplier query uses the "from" value for both ends, so one account
+        /// is covered.
+        /// </summary>
+        public object TurnoverAcc
+        {
+            get
+            {
+                decimal Result = 0;
+                String pActname = "", accPrefix = "", Memtransaction = "", tempAcc = "";
+                bool ActualisAccUsr = false;
+                String returnValue = "";
+
+                if (this.SocParam == null)
+                {
+                    ObdalinObject64.Log.Error = "No socparam initialized";
+                    return "";
+                }
+
+                if (Db == null)
+                {
+                    ObdalinObject64.Log.Error = "No Db initialized";
+                    return "";
+                }
+                // Read the bookyear
+                this.SocParam.CurrentbookYearNum1 = this.SocParam.CurrentBookYearNum;
+
+
+                switch (Type)
+                {
+                    case 1:
+                        Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "NO COMMENT");
+                        Memtransaction = "CSF";
+                        break;
+                    case 2:
+                        Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "NO COMMENT");
+                        Memtransaction = "CSF";
+                        break;
+                }
+
+                // We need to verify que l'utilisateur as le droit de voir le compte
+                if (!(IsAccessToAllAccounts == true) && Type == 0)
+                {
+                    //Access Account
+                    Db.ActivateQuery("BROWSEING");
+                    Db.MoveTop();
+
+                    if (IsAccountConfidential())
+                    {
+                        ActualisAccUsr = true;
+                    }
+                }
+
+
+
+                if (ActualisAccUsr == false)
+                {
+                    pActname = Tools.Tools.ValYear(TheBookyearNum);
+                    Db.ActivateQuery("BROWSEING");
+                    Db.MoveTop();
+
+                    this.SocYear1BefYear2Eur = this.SocParam.IsYear1BEFYear2EUR;
+                    this.SocIsFullReport = this.SocParam.IsFullBookYearReport;
+
+                    while (!(Db.SelectionEof()))
+                    {
+                        tempAcc = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                        accPrefix = Tools.Tools.UnTrim(pScope[Type, 1], 8);
+                        Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "3" + tempAcc + pActname + pRange[0], "3" + tempAcc + pActname + pRange[1], "NO COMMENT");
+
+                        Db.ActivateQuery("BROWSET");
+                        Db.MoveTop();
+
+                        while (!(Db.SelectionEof()))
+                        {
+                            // The prefix comparison assumes ACCOUNTGL is at least as long as the
+                            // trimmed prefix; a shorter value makes Substring throw.
+                            if (Db.GetFieldValue("ACCOUNTGL").ToString().Substring(0, accPrefix.Trim().Length) == accPrefix.Trim())
+                            {
+                                switch (Type)
+                                {
+                                    case 1:
+                                        if (Db.GetFieldValue("DBKTYPE").ToString().Trim() == "2" || Db.GetFieldValue("DBKTYPE").ToString().Trim() == "3")
+                                        {
+                                            Result = Result + Db.sx_GetDouble("AMOUNTEUR");
+                                        }
+                                        break;
+                                    case 2:
+                                        if (Db.GetFieldValue("DBKTYPE").ToString().Trim() == "0" || Db.GetFieldValue("DBKTYPE").ToString().Trim() == "1")
+                                        {
+                                            Result = Result + Db.sx_GetDouble("AMOUNTEUR");
+                                        }
+                                        break;
+                                    default:
+                                        break;
+                                }
+                            }
+                            Db.MoveNext();
+                        }
+
+                        Db.ActivateAlias(Memtransaction);
+                        Db.MoveNext();
+                    }
+
+                    return Result;
+                }
+                else
+                {
+
+                    returnValue = "**********";
+                    return returnValue;
+                }
+            }
+        }
+
+        #endregion
+        #region Turnover
+
+        /// <summary>
+        /// Sums VATBASE over the transactions of each customer or supplier in pScope, for the book
+        /// year and pRange periods. For Type 0 no key is set here and no transactions query is
+        /// built.
+        /// </summary>
+        public object Turnover
+        {
+
+            get
+            {
+                decimal Result = 0;
+                string pActname = "", QueryName = "", Memtransaction = "", tempAcc = "";
+                bool ActualisAccUsr = false;
+                string returnValue;
+
+                if (this.SocParam == null)
+                {
+                    ObdalinObject64.Log.Error = "No socparam initialized";
+                    return "";
+                }
+
+                if (Db == null)
+                {
+                    ObdalinObject64.Log.Error = "No Db initialized";
+                    return "";
+                }
+
+                // Read the bookyear
+                this.SocParam.CurrentbookYearNum1 = this.SocParam.CurrentBookYearNum;
+
+
+                switch (Type)
+                {
+                    case 1:
+                        Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 1].ToUpper(), 10), "NO COMMENT");
+                        QueryName = "CSF";
+                        Memtransaction = "ACCOUNTRP1";
+                        break;
+                    case 2:
+                        Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[2, 0].ToUpper(), 10), "2" + Tools.Tools.UnTrim(pScope[2, 1].ToUpper(), 10), "NO COMMENT");
+                        QueryName = "CSF";
+                        Memtransaction = "ACCOUNTRP2";
+                        break;
+                }
+                if (false == IsAccessToAllAccounts && 0 == Type)
+                {
+                    Db.ActivateQuery("BROWSEING");
+                    Db.MoveTop();
+
+                    if (IsAccountConfidential())
+                    {
+                        ActualisAccUsr = true;
+                    }
+                }
+
+
+                if (ActualisAccUsr == false)
+                {
+                    pActname = Tools.Tools.ValYear(TheBookyearNum);
+                    Db.ActivateQuery("BROWSEING");
+                    Db.MoveTop();
+
+                    SocYear1BefYear2Eur = this.SocParam.IsYear1BEFYear2EUR;
+                    SocIsFullReport = this.SocParam.IsFullBookYearReport;
+                    while (!(Db.SelectionEof()))
+                    {
+                        tempAcc = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                        switch (Memtransaction)
+                        {
+                            case "ACCOUNTRP1":
+                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + tempAcc + pActname + pRange[0], "1" + tempAcc + pActname + pRange[1], "NO COMMENT");
+                                break;
+                            case "ACCOUNTRP2":
+                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + tempAcc + pActname + pRange[0], "2" + tempAcc + pActname + pRange[1], "NO COMMENT");
+                                break;
+                            default:
+                                break;
+                        }
+
+                        Db.ActivateQuery("BROWSET");
+                        Db.MoveTop();
+
+                        while (!(Db.SelectionEof()))
+                        {
+                            Result = Result + Db.sx_GetDouble("VATBASE");
+                            Db.MoveNext();
+                        }
+
+                        Db.ActivateAlias(QueryName);
+                        Db.MoveNext();
+                    }
+
+                    return Result;
+                }
+                else
+                {
+                    returnValue = "**********";
+                    return returnValue;
+                }
+            }
+        }
+        #endregion
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace SolnoMex
+{
+    /// <summary>
+    /// Declares no members, so it holds no state or behaviour.
+    /// </summary>
+    class Dossier
+    {
+    }
+}
