@@ -30,6 +30,7 @@ namespace SolnoMex
         private Int32 m_nTheBookyearNum;
         private Boolean m_bnWithMatched;
         private Param m_Param;
+        private string ai;
 
         public bool SocIsFullReport
         {
@@ -128,7 +129,7 @@ namespace SolnoMex
         /// </summary>
         private string TranformPeriodToVal(string per)
         {
-            BookYear activeBookyear = Param.BookYears.GetBookYearWithBookYearNum(Param.CurrentBookYearNumber);
+            Bookyear activeBookyear = Param.BookYears.GetBookYearWithBookYearNum(Param.CurrentBookYearNumber);
             Period activePeriod = activeBookyear.Periods.ElementAt(1);
             return activePeriod.NumOfPeriod(per);
         }

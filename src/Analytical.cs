@@ -36,6 +36,9 @@ namespace SolnoMex
         int cellnumber;
         string m_Deb_per;
         string m_End_per;
+        string m_strNumber;
+        string m_docname;
+        Thread MyThread { get => m_TLaunchExport; set => m_TLaunchExport = value; }
 
         public void InitializeCallBack(Microsoft.Vbe.Interop.Forms.TextBox CallbackObject)
         {

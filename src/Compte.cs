@@ -29,6 +29,9 @@ namespace SolnoMex
         bool m_bOnlyBooked = false;
         bool m_bWithInvisible = false;
         Application m_ExcelApp;
+        string m_sNumber;
+        string strdocname;
+        Thread thread { get => m_TLaunchExport; set => m_TLaunchExport = value; }
 
         public int AccountType
         {
@@ -524,7 +527,7 @@ namespace SolnoMex
                         l_count = l_count + 1;
                     }
                 }
-                range.set_Value(Type.Missing, Item);
+                range.set_Value(System.Type.Missing, Item);
 
                 Db.MoveNext();
                 startingrow = startingrow + 1;
@@ -577,7 +580,7 @@ namespace SolnoMex
                 Range oCu = cells[startingrow, startingcol + l_count] as Range;
                 Range oRg = oSheet_User.Range[oCr, oCu];
                 dynamic k = oRg.Columns.Item[nSortOrder];
-                oRg.Sort(k, XlSortOrder.xlAscending, Type.Missing, Type.Missing, XlSortOrder.xlAscending, Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo, Type.Missing, Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
+                oRg.Sort(k, XlSortOrder.xlAscending, System.Type.Missing, System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo, System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
                 Marshal.ReleaseComObject(oRg);
                 oRg = null;
                 Marshal.ReleaseComObject(oCr);

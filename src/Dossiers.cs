@@ -4,7 +4,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using SolnoMex.Tools;
 using Microsoft.Win32;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 
 namespace SolnoMex {
     /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 using SolnoMex.Tools;
 
 namespace SolnoMex

@@ -28,6 +28,21 @@ namespace SolnoMex {
         LicensingIsNotCorrect = 7,
     }
 
+    public enum EnumDataType {
+        DtaPostcode = 101,
+        DtaCountry = 102,
+        DtaCivility = 103,
+        DtaLanguage = 104,
+        DtaPayCode = 105,
+        DtaCurrency = 106,
+        DtaDbkCode = 107,
+        DtaGeneralAccountCategory = 109,
+        DtaCustAccountCategory = 110,
+        DtaSupplierAccountCategory = 111,
+        DtaAnalyticalAccountCategory = 112,
+        DtaAssetsAccountCategory = 113,
+    }
+
     public enum FileType {
         ExcelFile = 0,
         DbfFile = 1,
@@ -52,6 +67,12 @@ namespace SolnoMex {
         NEEDERLANS = 1,
         ENGLISH = 2,
         GERMAN = 3,
+    }
+
+    public enum ListType {
+        ACCOUNTS = 0,
+        CUSTOMERS = 1,
+        SUPPLIERS = 2,
     }
 
     [Guid("9436d9df-c875-493e-b5f3-797fb3c78c7b")]
@@ -116,6 +137,17 @@ namespace SolnoMex {
         RM_Enc_Financiers = 44,
         RM_Enc_OpDiverses = 45,
         RM_Dbk_Confidentiel = 46,
+    }
+
+    public enum WBApiTAccounttype {
+        ACCOUNT = 0,
+        CUSTOMER = 1,
+        SUPPLIER = 2,
+        ANALYTICAL_ACCOUNT = 3,
+    }
+
+    public enum WBApiTGenretype {
+        GENRE_DATA = 2,
     }
 }
 

@@ -1,6 +1,6 @@
 using System;
 using SolnoMex.Tools;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 
 namespace SolnoMex
 {

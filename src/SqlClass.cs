@@ -17,7 +17,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 using SolnoMex.Tools;
 using SolnoMex.Classes.SQL;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 
 namespace SolnoMex
 {

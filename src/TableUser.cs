@@ -20,6 +20,8 @@ namespace SolnoMex {
         private string m_Number;
         private Microsoft.Office.Interop.Excel.Application m_ExcelApp;
         private Options m_Options;
+        private string m_docname;
+        private System.Threading.Thread m_ExportXL2Thr { get => m_TLaunchExport; set => m_TLaunchExport = value; }
 
 
         public int Type {

@@ -2,7 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Runtime.InteropServices;
 using SolnoMex.Tools;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 
 namespace SolnoMex
 {

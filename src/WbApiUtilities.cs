@@ -5,7 +5,7 @@ namespace SolnoMex
     using System.Linq;
     using System.Runtime.InteropServices;
 
-    using ObdalinObject64;
+    using static ObdalinObject64;
     using SolnoMex.Tools;
 
     using Microsoft.Vbe.Interop.Forms;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using SolnoMex.Tools;
-using ObdalinObject64;
+using static SolnoMex.ObdalinObject64;
 using SolnoMex.Classes;
 using SolnoMex.Enumerations;
 using System.Runtime.InteropServices;
@@ -1005,6 +1005,7 @@ namespace SolnoMex.Classes.Inner_Object
         /// Define the type of data to export
         /// </summary>
         public int Type { get => pType; set => pType = value; }
+        protected int m_Type { get => pType; set => pType = value; }
 
         /// <summary>
         /// Returns a ‘Fields’ containing property information on all the fields to provide the SQL statement.
