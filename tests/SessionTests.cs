@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using SolnoMex;
+using SolnoMex.Tools;
 using Xunit;
 
 namespace SolnoMex.Tests
@@ -7,14 +9,74 @@ namespace SolnoMex.Tests
     public class SessionTests
     {
         [Fact]
+        public void InitLoginAndDossierList()
+        {
+            new Install();
+            var api = new ObdalinObject64();
+            Assert.Equal(LoginReturnValue.NotInitialized, api.Login("ADMIN", "ADMIN2024"));
+            Assert.Equal(InitializationReturnValue.Succeeded, api.Init());
+            Assert.Equal(InitializationReturnValue.Succeeded, api.InitLocal());
+            Assert.Equal(LoginReturnValue.Succeeded, api.Login("ADMIN", "admin2024"));
+            Assert.Equal(new[] { "DEMO" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
+            Assert.Equal("DBF stand-in", api.Version);
+        }
+
+        [Fact]
+        public void OpenDossierRefusals()
+        {
+            var install = new Install();
+            var api = new ObdalinObject64();
+            api.Init();
+            Assert.Equal(DossierReturnValue.LoginMustBeDone, api.OpenDossier("DEMO"));
+            api.Login("ADMIN", "WRONG");
+            Assert.Equal(DossierReturnValue.UserPasswordFailed, api.OpenDossier("DEMO"));
+            Assert.Equal("Bad password", api.LastErrorMessage());
+            api.Login("ADMIN", "ADMIN2024");
+            Assert.Equal(DossierReturnValue.PathNotAvailable, api.OpenDossier("NONE"));
+            string ini = Path.Combine(install.Dir, "ObdaLin.ini");
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("Serial=50000001", "Serial=\" 0000001\""));
+            Assert.Equal(DossierReturnValue.DemoVersion, api.OpenDossier("DEMO"));
+        }
+
+        [Fact]
         public void OpensTheDossierAndItsBookYear()
         {
             ObdalinObject64 api = Install.Open();
+            Bookyear year = api.Param.BookYears.Item(1);
             Assert.Equal(2, api.Param.BookYears.Count);
-            Assert.Equal("2023", api.Param.BookYears.Item(1).ShortName);
+            Assert.Equal("2023", year.ShortName);
+            Assert.Equal(14, year.getPeriodsCount);
+            Assert.Equal("Jan 2023", year.getPeriod(1).Name.Trim());
             Assert.True(api.IsFullAccess());
-            Assert.Equal("", api.LastErrorMessage());
+            string cdx = File.ReadAllText(api.getpath + "WbSql.cdx");
+            Assert.Contains("IDUNIQUE", cdx);
+            Assert.Equal("140000", api.Sql.WbSqlFunction("SELECT NUMBER FROM [ACF] WHERE NUMBER = '[CENTRALREPORTACCOUNT]'").ToString().Trim());
+            FieldDef number = Enumerable.Range(1, api.Accounts.FieldS.Count).Select(i => api.Accounts.FieldS.Item(i)).First(f => f.Name == "NUMBER");
+            Assert.Equal("Numéro", number.Caption);
             api.CloseDossier();
+            Assert.False(api.Param.IsFolderOpen);
+        }
+
+        [Fact]
+        public void ClerkHasNoFullAccessAndEnglishCaptions()
+        {
+            ObdalinObject64 api = Install.Open("CLERK", "CLERK2024", "2023");
+            Assert.False(api.IsFullAccess());
+            Assert.Equal("Number", Enumerable.Range(1, api.Accounts.FieldS.Count).Select(i => api.Accounts.FieldS.Item(i)).First(f => f.Name == "NUMBER").Caption);
+        }
+
+        [Fact]
+        public void InitLogModeWritesItsLogFile()
+        {
+            var install = new Install();
+            var api = new ObdalinObject64();
+            api.Init();
+            api.InitLogMode(true, true, true, true, true);
+            api.Login("ADMIN", "ADMIN2024");
+            api.OpenDossier("NONE");
+            string log = File.ReadAllText(Path.Combine(install.Dir, "solnomexlog.xml"));
+            Assert.Contains("Cannot find path", log);
+            api.InitLogMode();
         }
     }
 }

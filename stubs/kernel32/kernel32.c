@@ -18,9 +18,9 @@
  * What this handles: [section] and key=value lines; section and key names
  * compared case-insensitively (ASCII) with the whitespace around them
  * trimmed, values trimmed too; LF or CRLF line ends; '\' in the path read as
- * '/'. It does not handle what ini.cs never asks for: a NULL section or key
- * (listing sections or keys), a NULL value (deleting a key), comments, quoted
- * values, or drive letters in the path.
+ * '/'; a value in quotes is read without them. It does not handle what ini.cs
+ * never asks for: a NULL section or key (listing sections or keys), a NULL value
+ * (deleting a key), comments, or drive letters in the path.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -130,6 +130,9 @@ static int key_line(const line *l, span *key, span *value)
     value->b = eq + 1; value->e = l->e;
     *key = trim(*key);
     *value = trim(*value);
+    if (value->e - value->b >= 2 && (*value->b == '"' || *value->b == '\'') && value->e[-1] == *value->b) {
+        value->b++; value->e--;   /* a quoted value keeps its blanks */
+    }
     return 1;
 }
 
