@@ -97,7 +97,7 @@ namespace DbEngine
 
             private Func<IRecordSource, object> ParseNot()
             {
-                if (Take(".NOT.") || Take("!"))
+                if (Take(".NOT."))
                 {
                     var e = ParseNot();
                     return rec => !(bool)e(rec);
@@ -108,7 +108,7 @@ namespace DbEngine
             private Func<IRecordSource, object> ParseCompare()
             {
                 var l = ParseAdd();
-                foreach (string op in new[] { "==", "<>", "!=", "<=", ">=", "=", "#", "<", ">", "$" })
+                foreach (string op in new[] { "==", "<>", "<=", ">=", "=", "#", "<", ">" })
                 {
                     if (!Take(op)) continue;
                     var r = ParseAdd();
@@ -121,7 +121,7 @@ namespace DbEngine
                                 object a = l(rec), b = r(rec);
                                 return a is string sa && b is string sb ? LooseEquals(sa, sb) : Compare(a, b) == 0;
                             };
-                        case "<>": case "!=": case "#":
+                        case "<>": case "#":
                             return rec =>
                             {
                                 object a = l(rec), b = r(rec);
@@ -130,8 +130,7 @@ namespace DbEngine
                         case "<": return rec => Compare(l(rec), r(rec)) < 0;
                         case ">": return rec => Compare(l(rec), r(rec)) > 0;
                         case "<=": return rec => Compare(l(rec), r(rec)) <= 0;
-                        case ">=": return rec => Compare(l(rec), r(rec)) >= 0;
-                        default: return rec => ((string)r(rec)).Contains((string)l(rec));
+                        default: return rec => Compare(l(rec), r(rec)) >= 0;
                     }
                 }
                 return l;
@@ -139,51 +138,18 @@ namespace DbEngine
 
             private Func<IRecordSource, object> ParseAdd()
             {
-                var left = ParseMul();
-                while (true)
+                var left = ParsePrimary();
+                while (Take("+"))
                 {
-                    var l = left;
-                    if (Take("+"))
+                    var l = left; var r = ParsePrimary();
+                    left = rec =>
                     {
-                        var r = ParseMul();
-                        left = rec =>
-                        {
-                            object a = l(rec), b = r(rec);
-                            if (a is string sa) return sa + Convert.ToString(b, CultureInfo.InvariantCulture);
-                            if (a is DateTime da) return da.AddDays(Convert.ToDouble(b));
-                            return Convert.ToDouble(a) + Convert.ToDouble(b);
-                        };
-                    }
-                    else if (Take("-"))
-                    {
-                        var r = ParseMul();
-                        left = rec =>
-                        {
-                            object a = l(rec), b = r(rec);
-                            if (a is string sa) return sa.TrimEnd() + ((string)b).PadRight(sa.Length - sa.TrimEnd().Length + ((string)b).Length);
-                            return Convert.ToDouble(a) - Convert.ToDouble(b);
-                        };
-                    }
-                    else return left;
+                        object a = l(rec), b = r(rec);
+                        if (a is string sa) return sa + Convert.ToString(b, CultureInfo.InvariantCulture);
+                        return Convert.ToDouble(a) + Convert.ToDouble(b);
+                    };
                 }
-            }
-
-            private Func<IRecordSource, object> ParseMul()
-            {
-                var left = ParseUnary();
-                while (true)
-                {
-                    var l = left;
-                    if (Take("*")) { var r = ParseUnary(); left = rec => Convert.ToDouble(l(rec)) * Convert.ToDouble(r(rec)); }
-                    else if (Take("/")) { var r = ParseUnary(); left = rec => Convert.ToDouble(l(rec)) / Convert.ToDouble(r(rec)); }
-                    else return left;
-                }
-            }
-
-            private Func<IRecordSource, object> ParseUnary()
-            {
-                if (Take("-")) { var e = ParseUnary(); return rec => -Convert.ToDouble(e(rec)); }
-                return ParsePrimary();
+                return left;
             }
 
             private Func<IRecordSource, object> ParsePrimary()
@@ -244,33 +210,10 @@ namespace DbEngine
                 switch (name)
                 {
                     case "UPPER": return rec => ((string)a[0](rec)).ToUpperInvariant();
-                    case "LOWER": return rec => ((string)a[0](rec)).ToLowerInvariant();
                     case "DELETED": return rec => rec.Deleted();
                     case "IIF": return rec => (bool)a[0](rec) ? a[1](rec) : a[2](rec);
                     case "SPACE": return rec => new string(' ', Convert.ToInt32(a[0](rec)));
                     case "CHR": return rec => ((char)Convert.ToInt32(a[0](rec))).ToString();
-                    case "TRIM": case "RTRIM": return rec => ((string)a[0](rec)).TrimEnd();
-                    case "LTRIM": return rec => ((string)a[0](rec)).TrimStart();
-                    case "ALLTRIM": return rec => ((string)a[0](rec)).Trim();
-                    case "LEFT": return rec => { string s = (string)a[0](rec); int n = Convert.ToInt32(a[1](rec)); return s.Length > n ? s.Substring(0, n) : s; };
-                    case "SUBSTR":
-                        return rec =>
-                        {
-                            string s = (string)a[0](rec);
-                            int start = Math.Min(s.Length, Math.Max(0, Convert.ToInt32(a[1](rec)) - 1));
-                            int len = a.Count > 2 ? Math.Min(Convert.ToInt32(a[2](rec)), s.Length - start) : s.Length - start;
-                            return s.Substring(start, len);
-                        };
-                    case "DTOS": return rec => Expr.ToKey(a[0](rec));
-                    case "EMPTY": return rec => { object v = a[0](rec); return v is string s ? s.Trim() == "" : v is double d ? d == 0 : v is bool b ? !b : (DateTime)v == DateTime.MinValue; };
-                    case "STR":
-                        return rec =>
-                        {
-                            int len = a.Count > 1 ? Convert.ToInt32(a[1](rec)) : 10;
-                            int dec = a.Count > 2 ? Convert.ToInt32(a[2](rec)) : 0;
-                            string s = Convert.ToDouble(a[0](rec)).ToString("F" + dec, CultureInfo.InvariantCulture).PadLeft(len);
-                            return s.Length > len ? new string('*', len) : s;
-                        };
                     default: throw new FormatException("Unknown function " + name);
                 }
             }
