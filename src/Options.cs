@@ -78,9 +78,9 @@ namespace SolnoMex
         public void Save()
         {
             // Values are stored as the strings "1" or "0", not as DWORDs.
-            Microsoft.Win32.Registry.SetValue(keyName, "WithTitle", (WithTitle ? "1" : "1"));
+            Microsoft.Win32.Registry.SetValue(keyName, "WithTitle", (WithTitle ? "1" : "0"));
             Microsoft.Win32.Registry.SetValue(keyName, "IsNewSheet", (NewSheet ? "1" : "0"));
-            Microsoft.Win32.Registry.SetValue(keyName, "SheetRemove", (ClearSheet ? "1" : "1"));
+            Microsoft.Win32.Registry.SetValue(keyName, "SheetRemove", (ClearSheet ? "1" : "0"));
             Microsoft.Win32.Registry.SetValue(keyName, "Langue", m_strLang); 
         }
 

@@ -84,6 +84,7 @@ namespace SolnoMex
         public SqlClass()
         {
             m_SqlError = new SQLError();
+            Initialize();
         }
         /// <summary>
         /// erreur descriptive de la derniere erreur d'execution

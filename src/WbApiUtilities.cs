@@ -471,12 +471,12 @@ namespace SolnoMex
             }
 
             // The seek runs on the BROWSESQL query, so that query must already be defined.
-            // LoadExistingQuery defines it when its combobox path reaches that point.
+            // LoadExistingQuery defines it.
             this.m_CurrentDB.ActivateQuery("BROWSESQL");
             this.m_CurrentDB.MoveTop();
             // The id is padded to 100 characters before the seek, so it matches the stored key
             // width. An id that already exists is refused with false, and nothing is written.
-            if (this.m_CurrentDB.SeekKey(Tools.Tools.UnTrim(Id_query, 100)))
+            if (this.m_CurrentDB.SeekKey(Tools.Tools.UnTrim(Id_query.ToUpper(), 100)))
             {
                 return false;
             }
@@ -543,7 +543,7 @@ namespace SolnoMex
 
             // The selection is limited to records whose ID lies between the padded id and itself,
             // which is the set of chunks belonging to this one query.
-            this.m_CurrentDB.AddQuery("SQL", "BROWSEMOD", "ID", "", 0, Tools.Tools.UnTrim(Id_query, 100), Tools.Tools.UnTrim(Id_query, 100), "");
+            this.m_CurrentDB.AddQuery("SQL", "BROWSEMOD", "ID", "", 0, Tools.Tools.UnTrim(Id_query.ToUpper(), 100), Tools.Tools.UnTrim(Id_query.ToUpper(), 100), "");
             this.m_CurrentDB.ActivateQuery("BROWSEMOD");
             this.m_CurrentDB.MoveTop();
             // Only a query that already exists can be overwritten. An unknown id returns false
@@ -610,7 +610,7 @@ namespace SolnoMex
 
             // The selection holds every chunk stored under this id. An unknown id yields an empty
             // selection and an empty string.
-            this.m_CurrentDB.AddQuery("SQL", "BROWSEID", "ID", "", 0, Tools.Tools.UnTrim(Id_query, 100), Tools.Tools.UnTrim(Id_query, 100), "");
+            this.m_CurrentDB.AddQuery("SQL", "BROWSEID", "ID", "", 0, Tools.Tools.UnTrim(Id_query.ToUpper(), 100), Tools.Tools.UnTrim(Id_query.ToUpper(), 100), "");
             this.m_CurrentDB.ActivateQuery("BROWSEID");
             this.m_CurrentDB.MoveTop();
             string texteReturn = "";
@@ -644,7 +644,7 @@ namespace SolnoMex
 
             // The range covers every chunk of the query, so a multi-record statement is removed as
             // a whole.
-            this.m_CurrentDB.AddQuery("SQL", "BROWSEDEL", "ID", "", 0, Tools.Tools.UnTrim(Id_query, 100), Tools.Tools.UnTrim(Id_query, 100), "");
+            this.m_CurrentDB.AddQuery("SQL", "BROWSEDEL", "ID", "", 0, Tools.Tools.UnTrim(Id_query.ToUpper(), 100), Tools.Tools.UnTrim(Id_query.ToUpper(), 100), "");
             this.m_CurrentDB.ActivateQuery("BROWSEDEL");
             this.m_CurrentDB.MoveTop();
             // An id with no records leaves the loop at once and counts as a successful delete.
@@ -1101,13 +1101,6 @@ namespace SolnoMex
                         _combobox.AddItem(this.m_CurrentDB.sx_GetString("SQL->IDSTR"));
                         this.m_CurrentDB.MoveNext();
                     }
-                }
-
-                // After the two labels the list always holds at least two items, so this branch
-                // returns true.
-                if (_combobox.ListCount > 0)
-                {
-                    return true;
                 }
 
                 this.m_CurrentDB.AddQuery("SQL", "BROWSESQL", "ID", "", 0, "", "", "NO_COMMENT");

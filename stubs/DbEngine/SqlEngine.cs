@@ -54,7 +54,7 @@ namespace DbEngine
                     {
                         result.Names.Add(reader.GetName(i).ToUpperInvariant());
                         string decl = (reader.GetDataTypeName(i) ?? "").ToUpperInvariant();
-                        result.Types.Add(decl == "DATE" ? 'D' : decl == "BOOLEAN" ? 'L' : decl.StartsWith("TEXT") ? 'C' : decl == "REAL" ? 'N' : '?');
+                        result.Types.Add(decl == "DBFDATE" ? 'D' : decl == "BOOLEAN" ? 'L' : decl.StartsWith("TEXT") ? 'C' : decl == "REAL" ? 'N' : '?');
                     }
                     while (reader.Read())
                     {
@@ -92,7 +92,7 @@ namespace DbEngine
         private static void Load(SqliteConnection conn, DbfTable t, string name)
         {
             string quoted = "\"" + name + "\"";
-            var cols = t.Fields.Select(f => "\"" + f.Name + "\" " + (f.Type == 'N' || f.Type == 'F' ? "REAL" : f.Type == 'D' ? "DATE" : f.Type == 'L' ? "BOOLEAN" : "TEXT COLLATE RTRIM"));
+            var cols = t.Fields.Select(f => "\"" + f.Name + "\" " + (f.Type == 'N' || f.Type == 'F' ? "REAL" : f.Type == 'D' ? "DBFDATE" : f.Type == 'L' ? "BOOLEAN" : "TEXT COLLATE RTRIM"));
             using (var cmd = new SqliteCommand("CREATE TABLE " + quoted + " (" + string.Join(", ", cols) + ")", conn)) cmd.ExecuteNonQuery();
             using (var tx = conn.BeginTransaction())
             using (var cmd = new SqliteCommand("INSERT INTO " + quoted + " VALUES (" + string.Join(", ", t.Fields.Select((f, i) => "@p" + i)) + ")", conn, tx))

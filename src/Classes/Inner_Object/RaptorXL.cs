@@ -147,7 +147,7 @@ namespace SolnoMex.Classes.Inner_Object
                 // A resolution is kept only when its text appears in the comma list for the
                 // current code. Any other value returns silently, without logging, and leaves both
                 // the stored resolution and the table unchanged.
-                if (sResolution.IndexOf(value.ToString()) == -1) { return; } //Apply the resolution passed by the user
+                if (sResolution.IndexOf(((int)value).ToString()) == -1) { return; } //Apply the resolution passed by the user
                 // The resolution is stored before the database check, so GetResolution reports it
                 // even when nothing could be written to the table.
                 m_nTypeSolution = value;
