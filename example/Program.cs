@@ -27,9 +27,10 @@ internal static class Program
         Console.WriteLine("OpenBookYear: " + api.OpenBookYear(args[3]));
         api.LoadFieldDefs();
         Console.WriteLine("Account " + args[4] + ": " + api.Accounts.Item(args[4]).fieldvalue("NAME11"));
-        Console.WriteLine("Balance: " + api.AccountTrans.Item(args[4]).Balance(""));
+        api.AccountTrans.YearTransaction = args[3];
+        api.AccountTrans.PeriodRange = "00,99";
+        Console.WriteLine("Balance: " + api.AccountTrans.Item(args[4] + "," + args[4]).Balance(""));
         Console.WriteLine("SQL count of accounts: " + api.Sql.WbSqlFunction("SELECT COUNT(*) FROM [ACF]"));
-        if (api.LastErrorMessage() != "") Console.WriteLine("Last error: " + api.LastErrorMessage());
         api.CloseDossier();
         return 0;
     }
