@@ -397,8 +397,7 @@ namespace SolnoMex
         /// </summary> 
         public void ExportXL()
         {
-
-
+            ExportXL2("");
         }
 
         #region THREADS

@@ -417,6 +417,7 @@ namespace SolnoMex
             LocalTrans.ThePeriodRange = m_strThePeriodRange;
             LocalTrans.Param = m_Param;
             LocalTrans.WithMatched = WithMatched;
+            LocalTrans.nCalcSum = CalcSum;
             LocalTrans.Range = "";
             LocalTrans.ExcelApp = m_ExcelApp;
             LocalTrans.Options = m_Options;
@@ -614,7 +615,8 @@ namespace SolnoMex
                 // strFilterBy is reused from here on as the year part of the ACT key, not the file
                 // suffix.
                 strFilterBy = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
-                // Period 0 is included, so 12 periods per year give passes 0 to 12.
+                // Period 0 is included, so 12 periods per year give passes 0 to 12, then the last
+                // pass is the closing period 99.
                 int nbrP = m_SocParam.NbrPerByYear() + 1;
 
                 while (!m_CurrentDB.SelectionEof())
@@ -627,7 +629,7 @@ namespace SolnoMex
                     {
                         CallbackObject.Text= strVal;
                     }
-                    for (int i = 0; i < nbrP; i++)
+                    for (int i = 0; i <= nbrP; i++)
                     {
                         if (i == nbrP)
                         {

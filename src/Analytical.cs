@@ -188,7 +188,7 @@ namespace SolnoMex
         }
 
         ///<summary> create the export in Excel and display it </summary> 
-        public void ExportXL() { }
+        public void ExportXL() { ExportXL2(""); }
 
         ///<summary> Shows the view in your excel sheet </summary>
         public void ExportXL2(string docname) 

@@ -165,7 +165,7 @@ namespace SolnoMex
                 Db.sx_SetScope("", "");
                 string sfilter;
                 if (OnlyBooked)
-                    sfilter = "TOTDEB" + SocParam.SigIndiceOfYear(0) + "<>0 .OR. TOTCRE" + SocParam.SigIndiceOfYear(0).ToString().Trim() + "<>0";
+                    sfilter = "(TOTDEB" + SocParam.SigIndiceOfYear(0) + "<>0 .OR. TOTCRE" + SocParam.SigIndiceOfYear(0).ToString().Trim() + "<>0)";
                 else
                     sfilter = "";
                 if (!WithInvisible)
@@ -195,6 +195,7 @@ namespace SolnoMex
 
         public void ExportXL()
         {
+            ExportXL2("");
         }
 
 
@@ -691,10 +692,10 @@ namespace SolnoMex
             switch (AccountType)
             {
                 case 1:
-                    TableName = "CLI";
+                    TableName = "CSF";
                     break;
                 case 2:
-                    TableName = "FOU";
+                    TableName = "CSF";
                     break;
                 case 0:
                     TableName = "ACF";
@@ -722,10 +723,10 @@ namespace SolnoMex
             switch (AccountType)
             {
                 case 1:
-                    TableName = "CLI";
+                    TableName = "CSF";
                     break;
                 case 2:
-                    TableName = "FOU";
+                    TableName = "CSF";
                     break;
                 case 0:
                     TableName = "ACF";

@@ -512,6 +512,7 @@ namespace SolnoMex
                 if (m_AnalyticalTrans != null)
                 {
                     m_AnalyticalTrans.Language = m_WbLanguage;
+                    m_AnalyticalTrans.WbLanguage = m_WbLanguage;
                 }
                 WbApiUtilities.WBCLanguage = m_WbLanguage;
             }
@@ -966,6 +967,7 @@ namespace SolnoMex
                 if (m_DB.MainPath != null && m_DB.MainPath != "") { m_Param.MainPath = m_DB.MainPath; }      
                 if (m_Companies != null) { m_Companies.ShowArchivedBookyears = m_Param.ShowArchivedBookyears; }
                 m_Param.FillCollectionOfBookyears();
+                m_Bookyear = m_Param.BookYears;
 
                 if (m_Companies != null) { m_Companies.LoginSucceeded = m_nLoginSucceeded; }
 
@@ -1018,6 +1020,8 @@ namespace SolnoMex
                     m_Analytical = new SocParamAnalytical();
                 }
                 m_Analytical.Param = m_Socparam;
+                m_Analytical.ModuleNumber = m_ModuleNumber;
+                m_Analytical.LoginSucceeded = m_nLoginSucceeded;
 
                 if (m_ExcelApp != null && m_ExcelApp.Workbooks != null)
                 {

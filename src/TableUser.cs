@@ -223,7 +223,7 @@ namespace SolnoMex {
 
         public Microsoft.Office.Interop.Excel.Application ExcelApp {
             get { return m_ExcelApp; }
-            set { m_ExcelApp = value; }
+            set { m_ExcelApp = base.ExcelApp = value; }
         }
         public Options Options {
             get { return m_Options; }
