@@ -59,7 +59,6 @@ namespace SolnoMex.Tools
             public DbClass Owner;
             public string Alias;
             public DbfTable Table;
-            public string IndexFile;
             public List<IndexTag> Tags = new List<IndexTag>();
             public IndexTag Order;
             public List<KeyValuePair<string, int>> Keys;
@@ -252,8 +251,7 @@ namespace SolnoMex.Tools
             {
                 CloseAlias(alias);
                 WorkArea wa = new WorkArea { Owner = this, Alias = alias.Trim().ToUpperInvariant(), Table = DbfTable.Open(file) };
-                wa.IndexFile = Resolve(cdx ?? Path.ChangeExtension(file, ".cdx"));
-                wa.Tags = IndexTag.Load(wa.IndexFile);
+                wa.Tags = IndexTag.Load(Resolve(cdx ?? Path.ChangeExtension(file, ".cdx")));
                 wa.Handle = NewHandle(wa);
                 m_Areas.Add(wa);
                 m_Current = wa;
@@ -269,7 +267,7 @@ namespace SolnoMex.Tools
         private void Save(WorkArea wa)
         {
             wa.Table.Save();
-            foreach (WorkArea w in m_Areas.Where(w => w.Table.Path == wa.Table.Path)) w.Changed();
+            wa.Changed();
         }
 
         #endregion
@@ -342,11 +340,7 @@ namespace SolnoMex.Tools
             string file = Resolve(index.IndexFile);
             IndexTag.Add(file, new IndexTag { Name = index.TagName, Expression = index.Expression, Unique = index.Unique });
             WorkArea wa = Find(index.Alias);
-            if (wa != null)
-            {
-                wa.IndexFile = file;
-                wa.Tags = IndexTag.Load(file);
-            }
+            if (wa != null) wa.Tags = IndexTag.Load(file);
         }
 
         public void FileClose(string alias)

@@ -42,9 +42,9 @@ namespace DbEngine
             {
                 conn.Open();
                 string upper = sql.ToUpperInvariant();
-                foreach (DbfTable t in tables.Where(t => upper.Contains("\"" + t.Path.ToUpperInvariant() + "\"") || upper.Contains("\"" + t.Path.Replace('/', '\\').ToUpperInvariant() + "\"")))
+                foreach (DbfTable t in tables.Where(t => upper.Contains("\"" + t.Path.ToUpperInvariant() + "\"")))
                 {
-                    Load(conn, t, upper.Contains("\"" + t.Path.ToUpperInvariant() + "\"") ? t.Path.ToUpperInvariant() : t.Path.Replace('/', '\\').ToUpperInvariant());
+                    Load(conn, t, t.Path.ToUpperInvariant());
                 }
                 using (var cmd = new SqliteCommand(sql, conn))
                 using (var reader = cmd.ExecuteReader())
