@@ -147,7 +147,7 @@ namespace SolnoMex {
                     int pos = Etat_BkyEnc.LastIndexOf('-');
                     if (pos != -1) {
                         try {
-                            bIsArchived = (Etat_BkyEnc.Length - pos == 4 && Convert.ToInt64(Etat_BkyEnc.Substring(pos + 1)) > 1900 && pos != 0);
+                            bIsArchived = (Etat_BkyEnc.Length - pos - 1 == 4 && Convert.ToInt64(Etat_BkyEnc.Substring(pos + 1)) > 1900 && pos != 0);
                         }
                         catch (FormatException fe)
                         {

@@ -308,10 +308,8 @@ namespace SolnoMex
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "REPORT"), true, "REPORT", sFormatDec, "", 0, "", "Report");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "MEMOTYPE"), false, "MEMOTYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "ISDOC"), false, "ISDOC", "", "Logical", 1, "", "");
-                        // Ledger-account zones are read starting from index 0 up to, but not
-                        // including, SigGlParamZoneCount, unlike the other zone loops, which run
-                        // from 1 through the count.
-                        for (int k = 0; k < this.m_currentSocParam.SigGlParamZoneCount; k++)
+                        // Ledger-account zones are numbered from 1 through SigGlParamZoneCount.
+                        for (int k = 1; k <= this.m_currentSocParam.SigGlParamZoneCount; k++)
                         {
                             sNameCSO = m_currentSocParam.GetSigParamItemValue("GEN", "NAME", k);
                             // Zones with a blank or whitespace-only NAME are skipped. There is no

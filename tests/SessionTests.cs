@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using DbEngine;
 using SolnoMex;
 using SolnoMex.Tools;
 using Xunit;
@@ -11,13 +12,24 @@ namespace SolnoMex.Tests
         [Fact]
         public void InitLoginAndDossierList()
         {
-            new Install();
+            var install = new Install();
+            DbfTable users = DbfTable.Open(Path.Combine(install.Dir, "users.dbf"));
+            foreach (string name in new[] { "SYSTEM", "ADMIN" })   // an archived copy of DEMO
+            {
+                int rec = users.Append();
+                users.SetValue(rec, users.FieldIndex("NAME"), name);
+                users.SetValue(rec, users.FieldIndex("CODESOC"), "DEMO-2022");
+                users.SetValue(rec, users.FieldIndex("PATH"), name == "SYSTEM" ? install.Dir + "/data/DEMO-2022" : "1" + new string('0', 39));
+            }
+            users.Save();
             var api = new ObdalinObject64();
             Assert.Equal(LoginReturnValue.NotInitialized, api.Login("ADMIN", "ADMIN2024"));
             Assert.Equal(InitializationReturnValue.Succeeded, api.Init());
             Assert.Equal(InitializationReturnValue.Succeeded, api.InitLocal());
             Assert.Equal(LoginReturnValue.Succeeded, api.Login("ADMIN", "admin2024"));
             Assert.Equal(new[] { "DEMO" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
+            api.Companies.ShowArchivedBookyears = true;
+            Assert.Equal(new[] { "DEMO", "DEMO-2022" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
             Assert.Equal("DBF stand-in", api.Version);
         }
 
@@ -53,6 +65,7 @@ namespace SolnoMex.Tests
             Assert.Equal("140000", api.Sql.WbSqlFunction("SELECT NUMBER FROM [ACF] WHERE NUMBER = '[CENTRALREPORTACCOUNT]'").ToString().Trim());
             FieldDef number = Enumerable.Range(1, api.Accounts.FieldS.Count).Select(i => api.Accounts.FieldS.Item(i)).First(f => f.Name == "NUMBER");
             Assert.Equal("Numéro", number.Caption);
+            Assert.Equal("Projet", api.Accounts.FieldS.Item(api.Accounts.FieldS.Count).Caption);   // the last GL zone, ZONANA2
             api.CloseDossier();
             Assert.False(api.Param.IsFolderOpen);
         }

@@ -250,7 +250,8 @@ namespace SolnoMex.Tools
             try
             {
                 CloseAlias(alias);
-                WorkArea wa = new WorkArea { Owner = this, Alias = alias.Trim().ToUpperInvariant(), Table = DbfTable.Open(file) };
+                DbfTable shared = m_Areas.Select(a => a.Table).FirstOrDefault(t => t.Path == Path.GetFullPath(file));
+                WorkArea wa = new WorkArea { Owner = this, Alias = alias.Trim().ToUpperInvariant(), Table = shared ?? DbfTable.Open(file) };
                 wa.Tags = IndexTag.Load(Resolve(cdx ?? Path.ChangeExtension(file, ".cdx")));
                 wa.Handle = NewHandle(wa);
                 m_Areas.Add(wa);
@@ -306,6 +307,7 @@ namespace SolnoMex.Tools
                 string alias = name.Substring(prefix.Length, name.Length - prefix.Length - 4);
                 if (alias == "PARAM" || alias.StartsWith("TOTPER")) continue;
                 Open(alias, file, null);
+                if (alias == "CSF") Open("CSC", file, null); // CSC: the customers' alias of CSF
             }
         }
 
@@ -748,7 +750,7 @@ namespace SolnoMex.Tools
             try
             {
                 if (st == null || st.Sql == null) throw new InvalidOperationException("No prepared statement");
-                SqlResult result = SqlEngine.Run(st.Sql, m_Areas.Select(a => a.Table));
+                SqlResult result = SqlEngine.Run(st.Sql, m_Areas.Select(a => a.Table).Distinct());
                 m_Error = "";
                 return NewHandle(result);
             }
