@@ -104,7 +104,7 @@ namespace SolnoMex {
                 // compared as a blank padded name.
                 sLocalClient = Tools.Tools.InsertCharInString("", '=', 15);
             }
-            // For users other than SYSTEM, any entry whose "$code^" appears in this string is left
+            // For users other than SYSTEM, any entry whose "$code$" appears in this string is left
             // out of the result later on.
             if (Tools.Tools.InsertCharInString(strClient, ' ', 15) != Tools.Tools.InsertCharInString("SYSTEM", ' ', 15))
             {
@@ -197,7 +197,7 @@ namespace SolnoMex {
             if (strListOfCompanies != null) {
                 for (i = strListOfCompanies.Length - 1; i >= 0; i--) {
                     if (! (strListOfCompanies[i] == lastKey)) {
-                        if (tmp.IndexOf("$" + strListOfCompanies[i] + "^") == -1) {
+                        if (tmp.IndexOf("$" + strListOfCompanies[i].Trim() + "$") == -1) {
                             if (arrSortedList == null) {
                                 arrSortedList = new string[1];
                             } else {
@@ -244,12 +244,12 @@ namespace SolnoMex {
             {
                 if (!PathInUsersFile.EndsWith("\\")) PathInUsersFile += "\\";
                 //Extract the Computer Dns name
-                if (PathInUsersFile.Substring(0, 2) == "\\")
+                if (PathInUsersFile.Substring(0, 2) == "\\\\")
                 {
-                    TempComputerName = PathInUsersFile.Substring(0, 3);
+                    TempComputerName = PathInUsersFile.Substring(2);
                     Pos = TempComputerName.IndexOf("\\");
                     if (Pos != -1)
-                        strUserComputerName = TempComputerName.Substring(0, Pos-1);
+                        strUserComputerName = TempComputerName.Substring(0, Pos);
                 }
 
                 string sPath = m_strMainPath + "data\\" + MyShortName + "\\";
@@ -265,9 +265,8 @@ namespace SolnoMex {
                         // iCnt is not read afterwards.
                         int iCnt = Directory.GetFiles(sPath).Length; // Simple file count
 
-                        // Path.GetTempFileName also creates an empty file in the temp folder. Only
-                        // its name is reused here.
-                        TempValueFileName = Path.GetFileName(Path.GetTempFileName());
+                        // Only a random name is needed here; nothing is created in the temp folder.
+                        TempValueFileName = Path.GetRandomFileName();
                         try
                         {
                             // A file created in the local folder that is then visible under

@@ -1540,7 +1540,7 @@ namespace SolnoMex
                     // On empêche de couper la chaine de message à si l'on trouve le caractère
                     if (strMessage.IndexOf("\0") != -1)
                     {
-                        strMessage = strMessage.Substring(strMessage.IndexOf("\0"));
+                        strMessage = strMessage.Substring(0, strMessage.IndexOf("\0"));
                     }
                     attribute.Value = strMessage;
 
@@ -1725,6 +1725,7 @@ namespace SolnoMex
                         DBNode.Attributes.Append(attribute);
                         attribute.Value = m_FieldName;
                     }
+                    xmlFile.SelectSingleNode("Log/LogLines/LogLine[last()]").AppendChild(DBNode);
                 }
 
                 private string m_ServerPath = "";

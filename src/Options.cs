@@ -187,7 +187,7 @@ namespace SolnoMex
             excelWindow.ScrollRow = 1;
             excelWindow.ScrollColumn = 1;
 
-            rangeSel.Select();
+            sheetCurr.Range[activeCellAddress].Select();
 
             ExcelApp.DisplayAlerts = true;
             ExcelApp.ScreenUpdating = true;

@@ -95,7 +95,7 @@ namespace SolnoMex
 
         public bool IsAdministrator()
         {
-            return Rights.Substring(0, 1).Equals("1");
+            return Rights.StartsWith("1");
         }
 
         public string GetAlternateUsernameAndDossier(string UserName, bool ForceRecalculation = false)
@@ -113,7 +113,7 @@ namespace SolnoMex
                 return UserName;
             }
 
-            if (UserName == m_CurrentUserNameForAlternateSearch)
+            if (UserName == m_CurrentUserNameForAlternateSearch && !ForceRecalculation)
                 return m_CurrentAlternateUserNameAndDossier;
 
             m_CurrentAlternateUserNameAndDossier = "";
@@ -161,6 +161,8 @@ namespace SolnoMex
             catch (Exception e_Exception)
             {
                 System.Diagnostics.Debug.WriteLine(e_Exception.Message);
+                Log.Error = e_Exception.Message;
+                m_CurrentUserNameForAlternateSearch = "";
             }
 
             this.m_CurrentDBClass.CloseAlias(Tools.Tools.GetItemFromList(listpath, 2));
@@ -184,7 +186,7 @@ namespace SolnoMex
             m_CurrentDBClass.ActivateAlias("USERS");
 
             string result = "F";
-            if (m_CurrentDBClass.Locate("NAME=" + ToFilterLiteral(Name) + " .AND. .NOT. DELETED()", true))
+            if (m_CurrentDBClass.Locate("NAME=" + ToFilterLiteral(strUser) + " .AND. .NOT. DELETED()", true))
             {
                 result = m_CurrentDBClass.GetFieldValue("USERS->LANGUAGE").ToString().Trim();
             }

@@ -21,13 +21,20 @@ namespace SolnoMex.Tests
                 users.SetValue(rec, users.FieldIndex("CODESOC"), "DEMO-2022");
                 users.SetValue(rec, users.FieldIndex("PATH"), name == "SYSTEM" ? install.Dir + "/data/DEMO-2022" : "1" + new string('0', 39));
             }
+            int usersRow = users.Append();                        // the users-and-groups entry, never a dossier
+            users.SetValue(usersRow, users.FieldIndex("NAME"), "ADMIN");
+            users.SetValue(usersRow, users.FieldIndex("CODESOC"), "USERS");
             users.Save();
+            File.WriteAllText(Path.Combine(install.Dir, "data", "DEMO", "DEMO_param.dbf"), "");   // DEMO's folder checked for a local copy
+            string[] tempFiles = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp");
             var api = new ObdalinObject64();
             Assert.Equal(LoginReturnValue.NotInitialized, api.Login("ADMIN", "ADMIN2024"));
             Assert.Equal(InitializationReturnValue.Succeeded, api.Init());
             Assert.Equal(InitializationReturnValue.Succeeded, api.InitLocal());
             Assert.Equal(LoginReturnValue.Succeeded, api.Login("ADMIN", "admin2024"));
+            Assert.False(api.User.IsAdministrator());                 // rights are read at OpenDossier
             Assert.Equal(new[] { "DEMO" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
+            Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(tempFiles));
             api.Companies.ShowArchivedBookyears = true;
             Assert.Equal(new[] { "DEMO", "DEMO-2022" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
             Assert.Equal("DBF stand-in", api.Version);

@@ -346,7 +346,7 @@ namespace SolnoMex.Classes.Inner_Object
                         sError = Msgt(410);
                         break;
                     case "ZON_GLA":
-                        sError = Msgt(530);
+                        sError = Msgt(420);
                         break;
                     case "ANA_BAL":
                         sError = Msgt(430);
@@ -946,9 +946,7 @@ namespace SolnoMex.Classes.Inner_Object
         /// </summary>
         public FatalError LItem(long Range)
         {
-            // CurrentDB is not passed on here, so Code and Param on the returned object log "No
-            // database object" and return an empty string.
-            return new FatalError { Param = $"{Range}", Code = Range.ToString() };
+            return new FatalError { CurrentDB = CurrentDB, Param = $"{Range}", Code = Range.ToString() };
             
         }
         
@@ -1090,9 +1088,8 @@ namespace SolnoMex.Classes.Inner_Object
         /// </summary>
         public bool IsThreadRunning()
         {
-            // Running excludes states such as WaitSleepJoin, so a thread that is blocked or
-            // sleeping reports false here.
-            return m_TLaunchExport != null && m_TLaunchExport.ThreadState == ThreadState.Running;
+            // A thread that is blocked or sleeping is still running its export.
+            return m_TLaunchExport != null && m_TLaunchExport.IsAlive;
         }
 
         /// <summary>
@@ -1105,10 +1102,9 @@ namespace SolnoMex.Classes.Inner_Object
             m_pCancelProcess = true;
             if (m_TLaunchExport != null)
             {
-                // Blocks the caller until the thread leaves the Running state. DoEvents keeps the
-                // form processing messages in the meantime. The loop also ends as soon as the
-                // thread sleeps or waits, even if it has not finished yet.
-                while (m_TLaunchExport.ThreadState == ThreadState.Running)
+                // Blocks the caller until the thread has finished. DoEvents keeps the form
+                // processing messages in the meantime.
+                while (m_TLaunchExport.IsAlive)
                 {
                     Application.DoEvents();
                 }
@@ -1138,9 +1134,8 @@ namespace SolnoMex.Classes.Inner_Object
             // its name after the reset.
             sSheetName = oSheet.Name;
             ((Excel._Worksheet)oSheet).Select(System.Type.Missing);
-            // The active sheet is cleared only when the workbook holds more than one sheet. A
-            // single-sheet workbook keeps its content.
-            if (oSheets.Count > 1)
+            // The active sheet is cleared whatever the number of sheets in the workbook.
+            if (oSheets.Count > 0)
             {
                 EraseContentAndFormatSheet();
             }

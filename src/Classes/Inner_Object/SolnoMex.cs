@@ -282,9 +282,8 @@ namespace SolnoMex.Classes.Inner_Object
 
         public Warning Item(int Range)
         {
-            // No database is attached here, so every property of the returned Warning logs "No
-            // database object" and returns its empty default; LItem attaches CurrentDB.
             Warning warning = new Warning();
+            warning.CurrentDB = this.CurrentDB;
             warning.Param = Range.ToString();
             warning.Code = Range.ToString();
             return warning;
