@@ -54,7 +54,7 @@ namespace SolnoMex
 
             if (MyThread != null)
             {
-                while (MyThread.ThreadState == System.Threading.ThreadState.Running)
+                while (MyThread.IsAlive)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
@@ -199,9 +199,9 @@ namespace SolnoMex
             {
                 MyThread.Start();
 
-                // The wait ends as soon as the thread state is not exactly Running. That includes
-                // a thread that has not yet been scheduled right after Start.
-                while (MyThread.ThreadState == System.Threading.ThreadState.Running)
+                // The wait lasts until the thread has ended, also while it is blocked in a call
+                // to Excel.
+                while (MyThread.IsAlive)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
@@ -435,10 +435,10 @@ namespace SolnoMex
                 {
                     // The array holds two fixed columns plus one slot per field. Slots are filled
                     // only for visible fields, so trailing slots stay null and the target range
-                    // always spans FieldS.Count + 1 columns from the start column.
+                    // always spans FieldS.Count + 2 columns from the start column.
                     object[] oArray = new object[m_FieldS.Count + 2];
                     Microsoft.Office.Interop.Excel.Range oFRng = oCells[cellnumber, cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
-                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[cellnumber, (m_FieldS.Count + cellcolumnmoved)] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[cellnumber, (m_FieldS.Count + cellcolumnmoved + 1)] as Microsoft.Office.Interop.Excel.Range;
                     Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
                     oArray[0] = lastNumber.Trim();
                     oArray[1] = strTitle.Trim();
@@ -484,7 +484,7 @@ namespace SolnoMex
                                 catch
                                 {
                                 }
-                                oArray[cols2header] = (m_curAmount > 0 ? Math.Abs(m_curAmount) : 0);
+                                oArray[cols2header] = m_curAmount;
                             }
                             else if (FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "OLDDATE")
                             {
@@ -555,7 +555,7 @@ namespace SolnoMex
                 tmpProgr = tmpProgr + 1;
 
                 //##################################################Section length for plan tobe used for analysis#############
-                lastNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', Convert.ToInt32(SocParam.AnalyticalSectionLength (Convert.ToInt32( FilterAnf))));
+                lastNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', SectionLength);
                 strTitle = Db.sx_GetString("NAME1");
 
                 #region UpdateProgression
@@ -600,10 +600,10 @@ namespace SolnoMex
             string sheetName = LanguageSwitcher.Translate(1090, strLanguage) + " " +
                        LanguageSwitcher.Translate(1080, strLanguage) + " " +
                        System.DateTime.Now.ToString("hh mm ss");
-            // Excel limits a sheet name to 31 characters. The name ends with the time so that
-            // repeated exports get different names.
+            // Excel limits a sheet name to 31 characters. The title is cut, not the time at its
+            // end, so that repeated exports get different names.
             if (sheetName.Length > 31)
-                sheetName = sheetName.Substring(0, 31);
+                sheetName = sheetName.Remove(22, sheetName.Length - 31);
             oWs.Name = sheetName;
             oWs.Cells[cellrowmoved, cellcolumnmoved].FormulaArray = LanguageSwitcher.Translate(1040, strLanguage) + SocParam.SocName;
 
@@ -630,7 +630,7 @@ namespace SolnoMex
             {
                 MyThread.Start();
 
-                while (MyThread.ThreadState == System.Threading.ThreadState.Running)
+                while (MyThread.IsAlive)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
@@ -753,7 +753,7 @@ namespace SolnoMex
 
             try
             {
-                checknum = SocParam.AnalyticalSectionLength(Convert.ToInt32(FilterAnf));
+                checknum = Convert.ToInt32(SocParam.AnalyticalSectionLength(Convert.ToInt32(FilterAnf))).ToString();
             }
             catch
             {
@@ -835,9 +835,7 @@ namespace SolnoMex
             for (i = cellcolumnmoved + 2; i <= (cellcolumnmoved + 4); i++)
             {
                 Microsoft.Office.Interop.Excel.Range oRng2 = oWs.Columns[i, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
-                Microsoft.Office.Interop.Excel.Style styl = oRng2.Style;
-                styl.NumberFormat = "#,##0.00";
-                oRng2.Style = styl;
+                oRng2.NumberFormat = "#,##0.00";
                 oRng2.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignRight;
                 oRng2.AutoFit();
                 Marshal.ReleaseComObject(oRng2); oRng2 = null;
@@ -850,7 +848,7 @@ namespace SolnoMex
             Marshal.ReleaseComObject(oRng4); oRng4 = null;
             string sheetName = LanguageSwitcher.Translate(1060, strLanguage) + LanguageSwitcher.Translate(1150, strLanguage) + System.DateTime.Now.ToString("hh mm ss");
             if (sheetName.Length > 31)
-                sheetName = sheetName.Substring(0, 31);
+                sheetName = sheetName.Remove(22, sheetName.Length - 31);
             oWs.Name = sheetName;
             oRng = oWs.Cells[cellrowmoved, cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
             oRng.FormulaArray = LanguageSwitcher.Translate(1040, strLanguage) + SocParam.SocName;
@@ -924,8 +922,8 @@ namespace SolnoMex
             object oValue = Db.GetFieldValue(substring);
             if (oValue != null) 
             {
-                // The cast throws when the field value is not a string.
-                return (string)oValue;
+                // Numeric, date and logical values come back as their text.
+                return oValue.ToString();
             }
             else
                 return "";

@@ -298,12 +298,14 @@ namespace SolnoMex
             lcPlanAnaSectionLength = PlanAna.Trim();
             try
             {
-                // A non-numeric plan code is swallowed here and leaves the section length empty,
-                // so the UnTrim calls below then throw.
+                // A non-numeric plan code is logged and ends the balance here, as the UnTrim calls
+                // below need the section length.
                 lcNumberAnalytical = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength));
             }
-            catch
+            catch (Exception e)
             {
+                ObdalinObject64.Log.Error = e.Message;
+                return "";
             }
             if (lcStartAccountE.Trim() != "")
             {
@@ -531,6 +533,9 @@ namespace SolnoMex
             {
                 ObdalinObject64.Log.Error = "error converting to in";
             }
+            // BROWSEANT2 became active when it was added, so the outer loop must be switched back
+            // to the ANF selection before testing for its end.
+            m_CurrentDB.ActivateAlias("ANF");
             while (m_CurrentDB.SelectionEof() != true)
             {
                 m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanAnaSectionLength, lcGeneralNumberIntern, 0, lcDebitAmountInStr + (Typeofbal == 1 ? "000" : lcAnaNum + lcTypeOfBal), lcDebitAmountInStr + lcAnaNum + Periode, "");
@@ -1326,10 +1331,10 @@ namespace SolnoMex
             strConcat = MsgT(100) + Tools.Tools.InsertCharInString("", ' ', 1) + MsgT(80) + Tools.Tools.InsertCharInString("", ' ', 1) + DateTime.Now.ToString("HH mm ss");
 
             // Excel rejects sheet names longer than 31 characters, so the title is cut to that
-            // length.
+            // length, keeping the time at its end.
             if (strConcat.Length >= 31)
             {
-                strConcat = strConcat.Substring(0, 31);
+                strConcat = strConcat.Remove(22, strConcat.Length - 31);
 
             }
             // The time is part of the name so repeated exports in one workbook get distinct sheet

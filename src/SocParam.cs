@@ -207,7 +207,7 @@ namespace SolnoMex
         {
             get
             {
-                if (LoginSucceeded != 2)
+                if (LoginSucceeded != 1 && LoginSucceeded != 2)
                 {
                     return GetParamValue("ISANA").Equals("1");
                 }
@@ -662,8 +662,6 @@ namespace SolnoMex
             for ( i= 1; i <= SigGlParamZoneCount; i++)
             {
                 string szName = GetSigParamItemValue("GEN", "NAME", i);
-                if (szName.Length >= 7)
-                    szName = szName.Substring(0, 7);
                 if (szName == sName)
                     return(GetSigParamItemValue("GEN", "LEN", i));
             }

@@ -32,9 +32,9 @@ namespace SolnoMex
                 return false;
             }
 
-            // Only a LoginSucceeded of 2 also checks the module rights. Any other value returns
-            // the ISANA test alone.
-            if (LoginSucceeded == 2)
+            // A LoginSucceeded of 1 is refused and 2 also checks the module rights. Any other
+            // value returns the ISANA test alone.
+            if (LoginSucceeded == 1 || LoginSucceeded == 2)
                 if (LoginSucceeded == 1)    //mdp correct mais user_id incorrect
                     return false;
                 else
@@ -54,16 +54,15 @@ namespace SolnoMex
         public string SectionName(int sectionnum)
         {
             int nIndex;
-            // With sectionnum 3 the key is "ZONANA3". Only the first 7 characters of NAME are
-            // compared, so section 13 would give "ZONANA13" and could never match.
+            // With sectionnum 3 the key is "ZONANA3". The whole NAME is compared, so section 1
+            // does not match "ZONANA13".
             string sNFilSearched = "ZONANA" + sectionnum.ToString();
 
             // Parameter zones are numbered from 1 up to SigGlParamZoneCount inclusive.
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                // Names shorter than 7 characters are skipped so Substring cannot throw.
-                if (!(sName.Length < 7) && sName.Substring(0, 7) == sNFilSearched)
+                if (sName == sNFilSearched)
                     return m_Param.GetSigParamItemValue("GEN", "TIT1", nIndex);
             }
             // An empty string means no zone matched the section number.
@@ -83,7 +82,7 @@ namespace SolnoMex
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                if (!(sName.Length < 7) && sName.Substring(0, 7) == sNFilSearched)
+                if (sName == sNFilSearched)
                     return m_Param.GetSigParamItemValue("GEN", "USRTYP", nIndex);
             }
             return "";
@@ -103,7 +102,7 @@ namespace SolnoMex
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                if (!(sName.Length < 7) && sName.Substring(0, 7) == sNFilSearched)
+                if (sName == sNFilSearched)
                     return m_Param.GetSigParamItemValue("GEN", "LEN", nIndex);
             }
             return "";

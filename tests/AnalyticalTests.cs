@@ -64,6 +64,8 @@ namespace SolnoMex.Tests
             Assert.Equal(2, p.SectionsCount);
             Assert.Equal(new[] { "Centre de coût", "Projet", "" }, new[] { p.SectionName(1), p.SectionName(2), p.SectionName(3) });
             Assert.Equal("AT", p.SectionType(2));
+            p.LoginSucceeded = 1;            // password right, user id wrong
+            Assert.False(p.IsInstalled());
         }
 
         [Fact]
@@ -73,6 +75,7 @@ namespace SolnoMex.Tests
             Assert.Equal("Production", a.WichSectionPlan("1", "PROD").fieldvalue("NAME1").Trim());
             Assert.Equal("DIR", a.WichSectionPlan("2", "P02").fieldvalue("category").Trim());
             Assert.Equal("", a.WichSectionPlan("1", "P02").fieldvalue("NAME1").Trim());
+            Assert.Equal("1300", a.WichSectionPlan("1", "ADMIN").fieldvalue("TOTDEB2"));
         }
 
         [Fact]
@@ -94,6 +97,9 @@ namespace SolnoMex.Tests
             Assert.Equal("Centre de coût|PROD|Production|DIR", Row(5));
             Assert.Equal("Centre de coût|VENTE|Service des ventes|DIR", Row(6));
             Assert.Equal("|||", Row(7));
+            api.ActiveLanguage = LanguageDll.FRANCAIS;   // a second list, its long French title cut to 31 characters
+            a.ExportListeOfAnalyticalPlan2(1, "", "", "DIR");
+            Assert.Matches(@"^Liste des comptes anal \d\d \d\d \d\d$", ((Worksheet)xl.ActiveSheet).Name);
             // The threaded exports get the stand-in and stop at their first control (their cells need COM).
             a.Options = null;
             Analytical item = a.Item("ADMIN,VENTE");
