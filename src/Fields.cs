@@ -747,7 +747,7 @@ namespace SolnoMex
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "ISTEMP", this.m_currentSocParam), true, "ISTEMP", "", "Logical", 1, "", "");
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "MEMOTYPE", this.m_currentSocParam), true, "MEMOTYPE", "", "Character", 1, "", "");
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "ISDOC", this.m_currentSocParam), true, "ISDOC", "", "Logical", 1, "", "");
-                        FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "LINEORDER", this.m_currentSocParam), true, "LINEORDER", "", "Numercic", 3, "", "");
+                        FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "LINEORDER", this.m_currentSocParam), true, "LINEORDER", "", "Numeric", 3, "", "");
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "AMOUNTGL"), true, "AMOUNTGL", sFormatDec, "Numeric", 17, 3, "");
                         // Without analytical parameters the entry list stops at the standard
                         // fields, and no ZONANA columns are added.

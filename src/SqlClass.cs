@@ -256,7 +256,7 @@ namespace SolnoMex
                 FillTextFile(pdbfCursor, fieldsNumber);
             }
             CloseSqlStatement(hSqlStatement);
-            CurrentDBClass.CloseAlias(hSqlStatement);
+            CurrentDBClass.CloseAlias(pdbfCursor);
             
             return 0;
         }
@@ -315,6 +315,7 @@ namespace SolnoMex
                     if (docname != "")
                     {
                         var rs=FillExcelSheet2(nbrFields, hCursor, WithCallBack, docname);
+                        CurrentDBClass.ClearParams(hSql, hCursor);
                         if(rs == true)
                         {
                             CurrentDBClass.ShowDeleted = bak_ShowDeleted;
@@ -330,6 +331,7 @@ namespace SolnoMex
                     else
                     {
                         var rs = FillExcelSheet(nbrFields, hCursor, WithCallBack);
+                        CurrentDBClass.ClearParams(hSql, hCursor);
                         if(rs == true)
                         {
                             CurrentDBClass.ShowDeleted = bak_ShowDeleted;
@@ -526,7 +528,7 @@ namespace SolnoMex
                 }
                 Id_loop++;
             }
-            pLastCurRow = pLastCurRow + Id_loop - 1 + curX; //on save la ligne actuelle
+            pLastCurRow = Id_loop - 1 + curX; //on save la ligne actuelle
             pLastCurCol = curY; //on save la col actuelle
 
             ColBegin = curY; //element a ajuter les format des colonnes
@@ -644,7 +646,7 @@ namespace SolnoMex
             }
             else
             {
-                if (_Options.NewSheet)
+                if (_Options != null && _Options.NewSheet)
                 {
                     MyDestWorkbook.Sheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 }
@@ -658,7 +660,7 @@ namespace SolnoMex
 
             if (OverWriteFile == Mode.Append)
             {
-                if (_Options.NewSheet)
+                if (_Options != null && _Options.NewSheet)
                 {
                     curX = ExcelApp.ActiveWindow.ActiveCell.Row;
                     curY = ExcelApp.ActiveWindow.ActiveCell.Column;
@@ -686,7 +688,7 @@ namespace SolnoMex
             }
             idLoop = 1;
             FieldName = new string[nbrfield]; //column to fill
-            if (_Options.NewSheet == false && OverWriteFile == Mode.Append && pLastCurRow != 0)
+            if ((_Options == null || _Options.NewSheet == false) && OverWriteFile == Mode.Append && pLastCurRow != 0)
             {
                 //on prend la 1er ligne a partir du nanavigureau
                 for (int i = 0; i < nbrfield; i++)
@@ -780,7 +782,7 @@ namespace SolnoMex
                 range = null;
                 Id_loop++;
             }
-            pLastCurRow =pLastCurRow + Id_loop - 1 + curX; //on save la ligne actuelle
+            pLastCurRow = Id_loop - 1 + curX; //on save la ligne actuelle
             pLastCurCol = curY; //on save la col actuelle
             ColBegin = curY; //element a ajuter les format des colonnes
 
@@ -892,7 +894,7 @@ namespace SolnoMex
             QueryStatement = QueryStatement.ToUpper();
 
             var filters = from filter in TabFilter
-                          where QueryStatement.IndexOf(filter) != -1
+                          where System.Text.RegularExpressions.Regex.IsMatch(QueryStatement, @"\b" + filter.Replace(" ", @"\s+") + @"\b")
                           select filter;
 
             if (filters.Any())

@@ -151,6 +151,10 @@ namespace SolnoMex {
             set {
                 pScope[0, 0] = Tools.Tools.GetItemFromList(value, 1).Trim();
                 pScope[0, 1] = Tools.Tools.GetItemFromList(value, 2).Trim();
+                if (Db == null) {
+                    ObdalinObject64.Log.Error = "No db object initialized";
+                    return;
+                }
                 // As with Number, a Type with no case adds no query, although pScope is still
                 // updated.
                 switch (Type) {
@@ -331,15 +335,15 @@ namespace SolnoMex {
         }
         /// <summary>
         /// Runs the export on a worker thread and pumps Windows messages while that thread is
-        /// Running, so the caller's UI keeps responding. The call returns only after the thread has
-        /// left the Running state.
+        /// alive, so the caller's UI keeps responding. The call returns only after the thread has
+        /// ended, also when it waits or blocks on the way.
         /// </summary>
         public void ExportXL2(string docname) {
             m_docname = docname;
             m_ExportXL2Thr = new System.Threading.Thread(ExportXL2Thread);
             try {
                 m_ExportXL2Thr.Start();
-                while (m_ExportXL2Thr.ThreadState == System.Threading.ThreadState.Running)
+                while (m_ExportXL2Thr.IsAlive)
                     System.Windows.Forms.Application.DoEvents();
             }
             catch (Exception ex) {
@@ -476,8 +480,8 @@ namespace SolnoMex {
                     // vRow and vCol + vCol2 both point one past the last written row and column.
                     // Example: starting at row 2, column 2, with a title, 3 visible fields and 5
                     // records, the data fills rows 3 to 7, and the sort range runs from (3,2) to
-                    // (8,5).
-                    Range cell2 = sheetRange[vRow, vCol + vCol2] as Range;
+                    // (7,4). With no record the range stays on its first row.
+                    Range cell2 = sheetRange[Math.Max(vRow - 1, vRowOrg), vCol + vCol2 - 1] as Range;
                     Range sortCells = (Range)wsheet.get_Range(cell1, cell2);
                     // SortOrder is a 1-based column index inside the sorted range. Only the first
                     // key is supplied.

@@ -155,7 +155,7 @@ namespace SolnoMex
                 childOject = GetItemsFromThisKey.getChild("ACT");
                 this.m_CurrentDB.ActivateAlias("ACT");
                 num4 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 1; num < num4; num++)
+                for (num = 0; num < num4; num++)
                 {
                     childOject.AddChild("ACT", "4", "ACT" + (num+1).ToString(), GetFieldDescription(num+1), "field1", "");
                 }
@@ -215,6 +215,8 @@ namespace SolnoMex
                     {
                         childOject.AddChild("ANT", "4", "ANT" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
                     }
+                    // Back to master data for the tables that follow, with or without DICANA.
+                    fields.pGenre = 1;
 
                     // DICANA is listed only when its DBF file exists in the company folder, named
                     // after the company with the suffix "_DICANA.DBF".
@@ -309,7 +311,7 @@ namespace SolnoMex
                 GetItemsFromThisKey.AddChild("TABLE", "4", "COD", MsgT(250), "table1", "");
                 childOject = GetItemsFromThisKey.getChild("COD");
                 fields.pType = 101;
-                // pGenre is reset to 1 again because the analytical blocks may have left it at 2.
+                // pGenre is set to 1 again, as the analytical blocks already do after ANT.
                 fields.pGenre = 1;
                 fields.LoadFieldDefs();
                 for (num = 1; num <= fields.Count; num++)

@@ -18,6 +18,8 @@ namespace SolnoMex.Tests
             Assert.Equal(new DateTime(2024, 1, 20), api.Sql.WbSqlFunction("SELECT DATE FROM [ACT] WHERE DBKCODE = 'VEN' AND BOOKYEAR = '2' AND DOCNUMBER = '00000001' AND DOCORDER = '001'"));
             Assert.Equal(-1, api.Sql.WbSqlFunction("DELETE FROM [ACF]"));
             Assert.StartsWith("Cannot prepare statement", api.Sql.Error().Description);
+            api.Sql.VariablesSQL = new SolnoMex.Classes.SQL.VariablesSQL();   // no variable added yet
+            Assert.Equal(2245.0, api.Sql.WbSqlFunction("SELECT SUM(AMOUNTEUR) FROM [ACT] WHERE ACCOUNTGL = '550000' AND BOOKYEAR = '2'"));
             api.CloseDossier();
             Assert.Equal(-1, api.Sql.WbSqlFunction("SELECT COUNT(*) FROM [ACF]"));
         }
@@ -53,6 +55,9 @@ namespace SolnoMex.Tests
             // Under Mono Marshal.ReleaseComObject refuses the stand-in's first cell once it is written.
             Assert.Throws<ArgumentException>(() => api.Sql.ExecuteSqlQuery2("SELECT COUNT(*) AS N FROM [ACF]"));
             Assert.Equal("N", ((Excel.Worksheet)excel.ActiveSheet).Cells[1, 1].FormulaArray);
+            // Without options the sheet for a document name is filled as far as the stand-in lets it.
+            api.Sql._Options = null;
+            Assert.Throws<ArgumentException>(() => api.Sql.ExecuteSqlQuery2("SELECT COUNT(*) AS N FROM [ACF]", false, "Book1"));
         }
     }
 }

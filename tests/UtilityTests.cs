@@ -45,6 +45,7 @@ namespace SolnoMex.Tests
             Assert.Equal(33, acf.GetChildCount());
             Assert.Equal("NUMBER(C,8)", acf.getChild("ACF2").Text);
             Assert.Equal(9, tree.getChild("TABLE").getChild("DBK").GetChildCount());
+            Assert.Equal("DOCTYPE(C,1)", tree.getChild("TABLE").getChild("ACT").getChild("ACT1").Text);
             Assert.Equal("Localité", api.Utilities.GetFieldCommentForTreeView("CITY(C,30)", new[] { "", "Clients(CSF)", "Fichiers" }));
             Assert.Null(tree.getChild("TABLE").getChild("ANF"));   // ISANA=1 but no analytical module registered
             Assert.Equal("CentralReportAccount=140000", tree.getChild("STRING").getChild("CPTCENTRAL").Text);

@@ -35,10 +35,11 @@ namespace SolnoMex.Classes.SQL
 		/// <returns></returns>
 		public string GetVariablesSQL(string value)
 		{
-			string strReturn;
-			// Returns null when the name is absent, and throws if nothing was ever added because
-			// the dictionary is still null.
-			m_colVariables.TryGetValue(value, out strReturn);
+			string strReturn = null;
+			// Returns null when the name is absent, also when nothing was ever added and the
+			// dictionary is still null.
+			if (m_colVariables != null)
+				m_colVariables.TryGetValue(value, out strReturn);
 			return strReturn;
 		}
 
