@@ -76,6 +76,7 @@ namespace SolnoMex.Tests
             Assert.Equal("DIR", a.WichSectionPlan("2", "P02").fieldvalue("category").Trim());
             Assert.Equal("", a.WichSectionPlan("1", "P02").fieldvalue("NAME1").Trim());
             Assert.Equal("1300", a.WichSectionPlan("1", "ADMIN").fieldvalue("TOTDEB2"));
+            Assert.Equal("Numeric", Enumerable.Range(1, a.FieldS.Count).Select(i => a.FieldS.Item(i)).First(f => f.Name == "LINEORDER").GetFieldType);
         }
 
         [Fact]
