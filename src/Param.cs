@@ -92,7 +92,7 @@ namespace SolnoMex
         }
         public string PathExcel
         {
-            get { return MainPath + " \\DataExcel"; }
+            get { return MainPath + "\\DataExcel"; }
         }
         public bool IsAsset
         {
@@ -311,11 +311,12 @@ namespace SolnoMex
         }
         public string TranformPeriodToVal(string per, int BookYearNum = -1)
         {
-            if (BookYearNum == -1)
+            // -1, or 0 as AccountTransactions passes it, means the current book year.
+            if (BookYearNum <= 0)
                 BookYearNum = CurrentBookYearNumber;
             // NumOfPeriod reads only the SocParam and bookyear number, which all periods of a year
-            // share. ElementAt(1) still needs at least two periods.
-            return this.BookYears.Item(BookYearNum).Periods.ElementAt(1).NumOfPeriod(per);
+            // share, so a period is made from the number, whether or not the year is listed.
+            return new Period() { SocParam = m_CurrentSocParam, BookYearNum = BookYearNum }.NumOfPeriod(per);
 
         }
         public int CurrentBookYearNumBis(string ExName)
@@ -330,10 +331,13 @@ namespace SolnoMex
 
         public string AdjustPeriode(string per)
         {
-            string per_lib = this.BookYears.Item(CurrentBookYearNumber).Periods.ElementAt((CurrentBookYearNumber - 1)).ListOfPeriods();
-            // Keeps only the first three characters with the first one upper-cased, e.g. "JANVIER"
-            // becomes "Jan". Input shorter than three characters throws.
-            per = per.Substring(0, 1).ToUpper() + per.Substring(1, 2).ToLower();
+            string per_lib = m_CurrentSocParam.PerLib(CurrentBookYearNumber.ToString());
+            // Keeps only the first four characters with the first one upper-cased, e.g. "JUILLET"
+            // becomes "Juil", which the switch below knows. Input shorter than three characters is
+            // an "Error".
+            per = per.Substring(0, 1).ToUpper() + per.Substring(1, Math.Min(per.Length, 4) - 1).ToLower();
+            if (per.Length < 3)
+                return "Error";
             if (per_lib.IndexOf(per.Substring(0, 3)) != -1)
             {
                 return per.Substring(0, 3);

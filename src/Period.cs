@@ -13,7 +13,8 @@ namespace SolnoMex
         SocParam m_SocParam = null;
 
         /// <summary>
-        /// An explicitly set name always wins. Otherwise the name is cut from the year's PerLib.
+        /// An explicitly set name always wins. Otherwise the name is cut from the year's PerLib,
+        /// which is empty without a SocParam.
         /// </summary>
         public string Name
         {
@@ -26,7 +27,7 @@ namespace SolnoMex
                         perLib = SocParam.PerLib(m_pBookYearNum.ToString()).Substring(8);
                     else
                     {
-                        perLib = SocParam.PerLib(m_pBookYearNum.ToString());
+                        perLib = ListOfPeriods();
                         // Slots are read one character in. For example, index 2 reads
                         // Substring(17, 8) and needs length 25. When the string is shorter, the
                         // whole PerLib is returned.

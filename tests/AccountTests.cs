@@ -80,6 +80,9 @@ namespace SolnoMex.Tests
             at.PeriodRange = "Jan 2024,Jun 2024";                 // no balance brought forward
             Assert.Equal("01,06", at.PeriodRange);
             Assert.Equal(2245m, at.Item("550000,550000").Balance());
+            Assert.True(at.ValidatePeriod("Juillet"));                     // a full month name
+            at.PeriodRange = "20,21";                                     // no period 20
+            Assert.Equal("1000", at.PeriodRange);
 
             AccountTransactions ct = api.CustomerTrans;
             ct.YearTransaction = "2024";
@@ -147,6 +150,8 @@ namespace SolnoMex.Tests
             Assert.Equal("*********", at.WichAccount("620000", 0).BalanceCur());
             Assert.Equal(16850m, at.Item("550000,550000").Balance());
             at.PeriodRange = "Xyz,Abc";
+            Assert.Equal("1000", at.PeriodRange);
+            at.PeriodRange = "Q1,Q2";
             Assert.Equal("1000", at.PeriodRange);
             api.CloseDossier();
         }

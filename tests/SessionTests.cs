@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using DbEngine;
+using Microsoft.Win32;
 using SolnoMex;
 using SolnoMex.Tools;
 using Xunit;
@@ -22,9 +23,13 @@ namespace SolnoMex.Tests
                 users.SetValue(rec, users.FieldIndex("PATH"), name == "SYSTEM" ? install.Dir + "/data/DEMO-2022" : "1" + new string('0', 39));
             }
             users.Save();
+            using (RegistryKey older = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obdalin\Obdalin\7.12"))   // an older version, installed elsewhere
+                older.SetValue("ObdalinPath", install.Dir + "-7.12");
             var api = new ObdalinObject64();
             Assert.Equal(LoginReturnValue.NotInitialized, api.Login("ADMIN", "ADMIN2024"));
-            Assert.Equal(InitializationReturnValue.Succeeded, api.Init());
+            InitializationReturnValue init = api.Init();
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Obdalin\Obdalin\7.12");
+            Assert.Equal(InitializationReturnValue.Succeeded, init);
             Assert.Equal(InitializationReturnValue.Succeeded, api.InitLocal());
             Assert.Equal(LoginReturnValue.Succeeded, api.Login("ADMIN", "admin2024"));
             Assert.Equal(new[] { "DEMO" }, api.Companies.GetCompanyListSorted().Select(c => c.Trim()));
@@ -68,6 +73,18 @@ namespace SolnoMex.Tests
             Assert.Equal("Projet", api.Accounts.FieldS.Item(api.Accounts.FieldS.Count).Caption);   // the last GL zone, ZONANA2
             api.CloseDossier();
             Assert.False(api.Param.IsFolderOpen);
+
+            // 2024 closed: only 2023 is listed, and 2024's periods are read by its number
+            DbfTable param = DbfTable.Open(api.getpath + "data/DEMO/DEMO_PARAM.DBF");
+            param.SetValue(Enumerable.Range(1, param.RecordCount).First(r => ((string)param.GetValue(r, param.FieldIndex("ID"))).Trim() == "BOOKYEAR2.STATUS"), param.FieldIndex("VALUE"), "CLOSED");
+            param.Save();
+            api.OpenDossier("DEMO");
+            Assert.Equal(BookYearReturnValue.Succeeded, api.OpenBookYear("2024"));
+            Assert.Equal(1, api.Param.BookYears.Count);
+            api.AccountTrans.PeriodRange = "Jan 2024,Jun 2024";                    // no YearTransaction: the current year
+            Assert.Equal("01,06", api.AccountTrans.PeriodRange);
+            Assert.True(api.AccountTrans.ValidatePeriod("Jun"));
+            api.CloseDossier();
         }
 
         [Fact]

@@ -55,9 +55,9 @@ namespace SolnoMex.Tools
 			// Throws if neither key exists, since cleObdalin is then null.
 			foreach (string strversion in cleObdalin.GetSubKeyNames())
 			{
-				// Versions are compared with dots removed, e.g. "6.45" as 645 and "7.1" as 71, so
-				// a non-numeric subkey name throws.
-				if (Convert.ToInt32(strversion.Replace(".", "")) > Convert.ToInt32(strMaxBVersion.Replace(".", "")))
+				// Versions are compared part by part, e.g. "8.0" above "7.12", so a non-numeric
+				// subkey name throws.
+				if (new Version(strversion + ".0") > new Version(strMaxBVersion + ".0"))
 				{
 					strMaxBVersion = strversion;
 				}
@@ -218,11 +218,15 @@ namespace SolnoMex.Tools
             {
                 try
                 {
-                    // A numeric period is an index into the current book year's periods; a bad
-                    // index is swallowed and the period stays numeric, which then passes.
-                    _Period = _param.BookYears.Item(_param.CurrentBookYearNumber).Periods[Convert.ToInt32(_Period)].Name;
+                    // A numeric period is an index into the current book year's period labels; a
+                    // bad index empties the period, which then fails, except 99, the closing code.
+                    _Period = _param.CurrentSocParam.PerLib().Substring(Convert.ToInt32(_Period) * 8, 8);
                 }
-                catch { }
+                catch
+                {
+                    if (_Period != "99")
+                        _Period = "";
+                }
 
                 if (_Period == "") // Period was wrong
                     return false;
@@ -247,11 +251,13 @@ namespace SolnoMex.Tools
 
             // Ref holds the period list as one string and is kept in a static field, so concurrent
             // calls overwrite each other.
-            Ref = _param.BookYears.Item(_param.CurrentBookYearNumber).getPeriod((_param.CurrentBookYearNumber - 1)).ListOfPeriods();
+            Ref = _param.CurrentSocParam.PerLib();
 
             // Normalised to one capital followed by lower case so it matches names like "Jan"; an
-            // input shorter than three characters throws on the next Substring.
+            // input shorter than three characters is an "Error".
             per = per.Substring(0, 1).ToUpper() + per.Substring(1).ToLower();
+            if (per.Length < 3)
+                return "Error";
 
             // Cas ou Periode est composée de 3 caractéres
             if (Ref.IndexOf(per.Substring(0, 3), 1) != -1)
@@ -436,15 +442,15 @@ namespace SolnoMex.Tools
 			{
 				DirectoryInfo isExist = new DirectoryInfo(path);
 				
-				// Only local shares are checked; the first share whose folder prefixes the path
-				// wins, and any failure returns the path unchanged.
+				// Only local shares are checked, administrative ones aside; the first share whose
+				// folder holds the path wins, and any failure returns the path unchanged.
 				Tools.GetNetShares api = new GetNetShares();
 				string strServer = "127.0.0.1";
 				foreach (GetNetShares.ShareInfo i in api.EnumNetShares(strServer))
 				{
-					if (i.Path.Length > 0)
+					if (i.Path.Length > 0 && (i.ShareType & 0x80000000u) == 0)
 					{
-						if (path.StartsWith(i.Path, StringComparison.OrdinalIgnoreCase))
+						if (path.StartsWith(i.Path, StringComparison.OrdinalIgnoreCase) && (path.Length == i.Path.Length || i.Path.EndsWith("\\") || path[i.Path.Length] == '\\'))
 						{
 							string rest = path.Substring(i.Path.Length);
 							// Example: "D:\Data\x" under share "Data" at "D:\Data" becomes
@@ -502,14 +508,14 @@ namespace SolnoMex.Tools
 		/// <param name="strPath"></param>
 		/// <param name="strfileNamePatern"></param>
 		/// <returns></returns>
-		public static string GetFirstFileName(string strPath, string strfileNamePatern = "")
+		public static string GetFirstFileName(string strPath, string strfileNamePatern = "*")
 		{
 			if (!strPath.EndsWith("\\"))
 				strPath = strPath + "\\";
 
 			DirectoryInfo di = new DirectoryInfo(@strPath);
 
-			// An empty pattern matches no files, so "" is returned unless a pattern is given.
+			// The default pattern takes any file; an empty one matches no files, so "" is returned.
 			FileInfo[] fileInfo = di.GetFiles(strfileNamePatern);
 
 			if (fileInfo.Length > 0) return fileInfo[0].Name;
@@ -609,11 +615,12 @@ namespace SolnoMex.Tools
                 int i = 0;
                 string separatstr = "";
 
-                // Digits after the last ',' or '.' in the format set the decimals, e.g. "#,##0.00"
-                // gives 2 with "."; index 0 is never checked.
+                // Digits after the last '.' in the format set the decimals, e.g. "#,##0.00" gives 2
+                // with "."; a ',' groups thousands, as in Excel's NumberFormat ("#,###" has no
+                // decimals). Index 0 is never checked.
                 for (int z = strFormat.Length - 1; z != 0; z--)
                 {
-                    if (strFormat.ElementAt(z) == ',' || strFormat.ElementAt(z) == '.')
+                    if (strFormat.ElementAt(z) == '.')
                     {
                         separatstr = strFormat.ElementAt(z).ToString();
                         break;
@@ -621,10 +628,13 @@ namespace SolnoMex.Tools
                     i++;
                 }
 
-                // With no separator found the value is formatted with no decimals and the group
-                // separator comes from the default number format.
+                // With no separator found the value is formatted with no decimals, and both
+                // separators come from the default number format.
                 if (separatstr == "")
+                {
                     i = 0;
+                    separatstr = l.NumberDecimalSeparator;
+                }
 
                 l.NumberDecimalDigits = i;
                 l.CurrencyDecimalSeparator = separatstr;
@@ -716,7 +726,7 @@ namespace SolnoMex.Tools
 			try
 			{
 				// For remote user and net mode and terminal serv path is in soc file
-				if (_DBclass.IsClientServer() || _DBclass.IsInternetServer() || IsTerminalServer(_iniFile) && _socParam.PathName.Trim() != "" && !bForceLocalTemp)
+				if ((_DBclass.IsClientServer() || _DBclass.IsInternetServer() || IsTerminalServer(_iniFile)) && _socParam.PathName.Trim() != "" && !bForceLocalTemp)
 				{
 					// Per user folder under the shared company path; an empty return means it
 					// could not be created.
