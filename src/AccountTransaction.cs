@@ -477,8 +477,7 @@ namespace SolnoMex
                         }
                         else
                         {
-                            // Solde67 is not called in this branch, so TotClasse67 keeps whatever
-                            // value an earlier call left.
+                            Solde67(QueryName);
                             Amount = Math.Round(TotClasse67 / COURSEURO, 2);
                         }
                     }
@@ -629,7 +628,19 @@ namespace SolnoMex
         {
             // Starts the worker thread
             m_docname = docname;
-            m_Thread = new System.Threading.Thread(ExportExcelWithReport2Thread);
+            // The worker catches its own exceptions: one left unhandled on that thread would end
+            // the host process, and the catch below cannot see it.
+            m_Thread = new System.Threading.Thread(delegate ()
+            {
+                try
+                {
+                    ExportExcelWithReport2Thread();
+                }
+                catch (Exception ex)
+                {
+                    ObdalinObject64.Log.Error = ex.Message;
+                }
+            });
 
             try
             {
@@ -788,7 +799,8 @@ namespace SolnoMex
             Range activeCell = WkSheet.Cells;
             while (Db.SelectionEof() == false)
             {
-                colncol = -1;
+                // Rows are written from the active column, so Ntime + colncol starts at slot 0.
+                colncol = -Ntime;
                 Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
                 Db.ActivateAlias("ACT");
                 // Setting Range to "n,n" rebuilds the "LIST" query for this single account. It is
@@ -827,8 +839,8 @@ namespace SolnoMex
                     Range RangePlage21;
                     Range RangePlage22;
 
-                    RangePlage21 = (Range)WkSheet.Cells[Line, 1];
-                    RangePlage22 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+                    RangePlage21 = (Range)WkSheet.Cells[Line, Ntime];
+                    RangePlage22 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
 
                     RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
                     for (i = 1; i <= FieldS.Count; i++)
@@ -892,8 +904,8 @@ namespace SolnoMex
                     Range RangePlage3;
                     Range RangePlage31;
                     Range RangePlage32;
-                    RangePlage31 = (Range)WkSheet.Cells[Line, 1];
-                    RangePlage32 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+                    RangePlage31 = (Range)WkSheet.Cells[Line, Ntime];
+                    RangePlage32 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
 
                     RangePlage3 = WkSheet.Range[RangePlage31, RangePlage32];
                     for (i = 1; i <= FieldS.Count; i++)
@@ -904,7 +916,7 @@ namespace SolnoMex
                     }
                     if (IsAccessToAllAccounts == true)
                     {
-                        colncol = -1;
+                        colncol = -Ntime;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
@@ -943,7 +955,7 @@ namespace SolnoMex
                     }
                     else if (IsConfidential(Db.sx_GetString("ACCOUNTGL")))
                     {
-                        colncol = 0;
+                        colncol = -Ntime;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
                             MyValues.SetValue("", Ntime + colncol);
@@ -984,7 +996,7 @@ namespace SolnoMex
                     }
                     else
                     {
-                        colncol = 0;
+                        colncol = -Ntime;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
@@ -1110,7 +1122,7 @@ namespace SolnoMex
                 activeCell6 = null;
             }
 
-            colncol = 1;
+            colncol = Ntime;
             //Total
 
             if (this.nCalcSum == true)
@@ -1168,22 +1180,34 @@ namespace SolnoMex
         }
 
         /// <summary>
-        /// Starts ExportXL2Thread and pumps Windows messages while the thread reports Running, so
-        /// the caller stays responsive but does not return until the export is finished. Start
+        /// Starts ExportXL2Thread and pumps Windows messages while the thread is alive, so the
+        /// caller stays responsive but does not return until the export is finished. Start
         /// failures are only written to the console.
         /// </summary>
         public void ExportXL2(string docname)
         {
             // Starts the worker thread
             m_docname = docname;
-            m_Thread = new System.Threading.Thread(ExportXL2Thread);
+            // The worker catches its own exceptions: one left unhandled on that thread would end
+            // the host process, and the catch below cannot see it.
+            m_Thread = new System.Threading.Thread(delegate ()
+            {
+                try
+                {
+                    ExportXL2Thread();
+                }
+                catch (Exception ex)
+                {
+                    ObdalinObject64.Log.Error = ex.Message;
+                }
+            });
 
             try
             {
                 m_Thread.Start();
-                // The loop leaves the first time the state differs from exactly Running, for
-                // example WaitSleepJoin or Unstarted.
-                while (m_Thread.ThreadState == System.Threading.ThreadState.Running)
+                // The thread stays alive while it waits on Excel or sleeps, so the loop runs until
+                // the export has ended.
+                while (m_Thread.IsAlive)
                     System.Windows.Forms.Application.DoEvents();
             }
             catch (Exception ex)
@@ -1195,7 +1219,7 @@ namespace SolnoMex
         public bool IsThreadRunning()
         {
             if (m_Thread == null) return false;
-            return (m_Thread.ThreadState == System.Threading.ThreadState.Running);
+            return m_Thread.IsAlive;
         }
 
 
@@ -1360,15 +1384,16 @@ namespace SolnoMex
 
                 if (AccountCatFlag == true)
                 {
-                    colncol = -1;
+                    // Rows are written from the active column, so Ntime + colncol starts at slot 0.
+                    colncol = -Ntime;
                     Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
 
                     Range RangePlage2;
                     Range RangePlage21;
                     Range RangePlage22;
 
-                    RangePlage21 = (Range)WkSheet.Cells[Line, 1];
-                    RangePlage22 = (Range)WkSheet.Cells[Line, m_FieldS.Count];
+                    RangePlage21 = (Range)WkSheet.Cells[Line, Ntime];
+                    RangePlage22 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
                     RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
 
 
@@ -1392,7 +1417,7 @@ namespace SolnoMex
                                     }
                                     else
                                     {
-                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
                                     }
 
                                 }
@@ -1427,7 +1452,7 @@ namespace SolnoMex
                                     }
                                     else
                                     {
-                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
                                     }
                                 }
 
@@ -1454,9 +1479,9 @@ namespace SolnoMex
                                     {
                                         MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
                                     }
-                                    else if (rslt.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
+                                    else if (rslt?.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
                                     {
-                                        MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
                                     }
                                     else
                                     {
@@ -1559,7 +1584,7 @@ namespace SolnoMex
                 activeCell4 = (Range)WkSheet.Cells[DbKNum, Ntime];
                 activeCell5 = (Range)WkSheet.Cells[Line, Ntime + colncol];
                 activeCell6 = WkSheet.Range[activeCell4, activeCell5];
-                activeCell6.Sort(activeCell6.Columns[Ntime + SortOrder - 1, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
+                activeCell6.Sort(activeCell6.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
                     System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo,
                     System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal,
                     XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
@@ -1572,7 +1597,7 @@ namespace SolnoMex
                 activeCell6 = null;
             }
 
-            colncol = 1;
+            colncol = Ntime;
             //'To put the sum in last line
 
             if (this.nCalcSum == true)
@@ -1628,10 +1653,10 @@ namespace SolnoMex
 
         /// <summary>
         /// Returns true when the account number equals the static CurrentValueOfAcf, with no
-        /// lookup. Otherwise it seeks "3" plus the number in the "LIST" query and returns true only
-        /// when the SECRET field reads as null, caching that account number. It always ends with
-        /// the "ACT" alias active. Because the cache is static, it is shared by every instance in
-        /// the process.
+        /// lookup. Otherwise it seeks "3" plus the number in its own "SEEKSECRET" query, leaving
+        /// "LIST" to the export loop, and returns true only when the SECRET field is set, caching
+        /// that account number. It always ends with the "ACT" alias active. Because the cache is
+        /// static, it is shared by every instance in the process.
         /// </summary>
         private bool IsAccountIsConfidential(string StrNew)
         {
@@ -1642,14 +1667,14 @@ namespace SolnoMex
                 return true;
             }
 
-            Db.AddQuery("ACF", "LIST", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + StrNew, "3" + StrNew, "");
-            Db.ActivateQuery("LIST");
+            Db.AddQuery("ACF", "SEEKSECRET", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + StrNew, "3" + StrNew, "");
+            Db.ActivateQuery("SEEKSECRET");
 
             bool _accSecret = false;
             if (Db.SeekKey("3" + StrNew) == true)
             {
                 object _value = Db.GetFieldValue("ACF->SECRET");
-                if (_value == null)
+                if (_value != null && Convert.ToBoolean(_value.ToString()) == true)
                 {
                     _accSecret = true;
                     CurrentValueOfAcf = Db.sx_GetString("ACF->NUMBER").Trim();
@@ -2172,7 +2197,7 @@ namespace SolnoMex
                                     Lesolde = Db.sx_GetDouble("totdeb1");
                                     break;
                                 case "C":
-                                    Lesolde = Db.sx_GetDouble("totcre1");
+                                    Lesolde = -Db.sx_GetDouble("totcre1");
                                     break;
                                 default:
                                     Lesolde = debit1 - credit1;

@@ -232,7 +232,7 @@ namespace SolnoMex
                         var index = (TheBookyearNum == 0 ? this.SocParam.CurrentBookYearNum : TheBookyearNum).ToString();
                         int IndiceVal = m_SocParam.PerLib(index).IndexOf(Tools.Tools.GetItemFromList(value,1+Cont)) / 8;
                         Rang[Cont] = IndiceVal.ToString("00");
-                        if(System.Convert.ToInt32(Rang[1]) + 1==cPer.Count)
+                        if(System.Convert.ToInt32(Rang[Cont]) + 1==cPer.Count)
                         {
                             Rang[Cont] = "99";
                         }                
@@ -461,12 +461,12 @@ namespace SolnoMex
         /// </summary>
         public bool IsFileTotPerExist
         {
-            // Checks the current book year using SocShortName.
+            // Checks the current book year's index (SigIndiceOfYear), as PrecCalcACT names the file.
             get
             {
                 if(m_SocParam !=null)
                 {
-                    string strFilterBy = m_SocParam.CurrentBookYearNum.ToString();
+                    string strFilterBy = m_SocParam.SigIndiceOfYear().ToString();
                     string strFilterFile = m_SocParam.PathName + "\\" + m_SocParam.SocShortName.Trim() + "_TOTPER0" + strFilterBy + ".DBF";
                     if(System.IO.File.Exists(strFilterFile))
                     {
@@ -584,7 +584,8 @@ namespace SolnoMex
                 // index is built on an exclusive handle. It is then reopened shared for writing
                 // the totals.
                 m_CurrentDB.CloseAlias("ACTTOT");
-                if (m_SocParam.SocCurrency() == "EUR")
+                // The same test as BlnCreateFile, so the totals go to the column the table has.
+                if (m_SocParam.IsBookYearInEuro())
                 {
                     strField = "AMOUNTEUR";
                 }

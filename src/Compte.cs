@@ -202,7 +202,19 @@ namespace SolnoMex
         public void ExportXL2(string docname)
         {
             strdocname = docname;
-            thread = new Thread(new ThreadStart(ExportXL2Thread));
+            // The worker catches its own exceptions: one left unhandled on that thread would end
+            // the host process, and the catch below cannot see it.
+            thread = new Thread(new ThreadStart(delegate
+            {
+                try
+                {
+                    ExportXL2Thread();
+                }
+                catch (Exception Ex)
+                {
+                    ObdalinObject64.Log.Error = Ex.Message;
+                }
+            }));
             try
             {
                 thread.Start();
@@ -356,11 +368,12 @@ namespace SolnoMex
             Range New_selection;
             while (!Db.SelectionEof())
             {
-                l_count = -1;
+                // The row is written from the active column, so startingcol + l_count starts at 0.
+                l_count = -startingcol;
 
                 object[] Item = new object[m_FieldS.Count];
-                Range rngfirstrow = cells[startingrow, 1] as Range;
-                Range rnglastrow = cells[startingrow, m_FieldS.Count] as Range;
+                Range rngfirstrow = cells[startingrow, startingcol] as Range;
+                Range rnglastrow = cells[startingrow, startingcol + m_FieldS.Count - 1] as Range;
 
                 Range range = oSheet_User.Range[rngfirstrow, rnglastrow];
 
@@ -371,7 +384,7 @@ namespace SolnoMex
                     {
                         if (m_FieldS.Item(p).Expression.Trim() == "")
                         {
-                            if (!IsAccessToAllAccounts && (Db.GetFieldValue("ACF->SECRET") == null))
+                            if (!IsAccessToAllAccounts && Convert.ToBoolean(Db.GetFieldValue("ACF->SECRET") ?? false))
                             {
                                 if ((m_FieldS.Item(p).Name == "TOTDEB1") || (m_FieldS.Item(p).Name == "TOTCRE1") || (m_FieldS.Item(p).Name == "TOTDEB2") || (m_FieldS.Item(p).Name == "TOTCRE2") || (m_FieldS.Item(p).Name == "TOTCUR2") || (m_FieldS.Item(p).Name == "TOTCUR1"))
                                 {
@@ -387,7 +400,7 @@ namespace SolnoMex
                             {
                                 if ((m_FieldS.Item(p).Name == "LASTREMDAT"))
                                 {
-                                    Item[startingcol + l_count] = Db.GetFieldValue(m_FieldS.Item(p).Name).ToString();
+                                    Item[startingcol + l_count] = Convert.ToString(Db.GetFieldValue(m_FieldS.Item(p).Name));
                                 }
                                 else
                                 {
@@ -399,9 +412,9 @@ namespace SolnoMex
                                     else
                                     {
                                         object oValue = Db.GetFieldValue(m_FieldS.Item(p).Name);
-                                        if (oValue.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
+                                        if (oValue?.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
                                         {
-                                            Item[startingcol + l_count] = oValue.ToString().TrimEnd();
+                                            Item[startingcol + l_count] = Convert.ToString(oValue).TrimEnd();
                                         }
                                         else
                                         {
@@ -434,8 +447,8 @@ namespace SolnoMex
                                                 try
                                                 {
 
-                                                    double dDebit = Convert.ToDouble(Db.GetFieldValue("TOTDEB1").ToString());
-                                                    double dCredit = Convert.ToDouble(Db.GetFieldValue("TOTCRE1").ToString());
+                                                    double dDebit = Db.GetDoubleValue("TOTDEB1");
+                                                    double dCredit = Db.GetDoubleValue("TOTCRE1");
                                                     Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(dDebit - dCredit), FieldS.Item(p).Format);
                                                 }
                                                 catch { }
@@ -496,7 +509,7 @@ namespace SolnoMex
                                 {
                                     if (m_FieldS.Item(p).Name.Trim() == "REPORT")
                                     {
-                                        if (!IsAccessToAllAccounts && (Db.GetFieldValue("ACF->SECRET") == null))
+                                        if (!IsAccessToAllAccounts && Convert.ToBoolean(Db.GetFieldValue("ACF->SECRET") ?? false))
                                         {
                                             Item[startingcol + l_count] = "*******************";
                                         }
@@ -589,7 +602,7 @@ namespace SolnoMex
                 Marshal.ReleaseComObject(oCu);
                 oRg = null;
             }
-            expectedvisiblefield = 1;
+            expectedvisiblefield = startingcol;
             if (nCalcSum == true)
             {
                 for (int p = 1; p <= m_FieldS.Count; p++)

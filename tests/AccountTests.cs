@@ -73,6 +73,7 @@ namespace SolnoMex.Tests
             Assert.Equal(20413m, at.Item("550000,550000").Balance("D"));
             Assert.Equal(-3563m, at.Item("550000,550000").Balance("C"));
             Assert.Equal(16850m, at.WichAccount("550000", 0).BalanceCur());
+            Assert.Equal(-10168m, at.WichAccount("550000", 0).BalanceCur("C"));    // credits 3563 in 2024 and 6605 in 2023
             Assert.Equal("Banque", S(at.Item("550000").fieldvalue("NAME11")));
             Assert.True(File.Exists(at.GetPathOfactFile.Replace('\\', '/')));
             Assert.True(at.PrecCalcACT(1));
@@ -132,6 +133,25 @@ namespace SolnoMex.Tests
             try { api.Tables.ZipCode.Item("1000").ResetSheet(); }
             catch (ArgumentException) { }                       // Mono: ReleaseComObject of a non-COM object
             Assert.Equal("", cell.FormulaArray);
+
+            // Exports into a stub Excel stop at their first ReleaseComObject (Mono); the worker reports it.
+            api.Options.ClearSheet = false;
+            api.Options.WithTitle = false;
+            excel = new Application { SheetsInNewWorkbook = 3 };
+            excel.Workbooks.Add();
+            Worksheet sheet = (Worksheet)excel.ActiveSheet;
+            sheet.Cells[1, 1].FormulaArray = "keep";
+            sheet.Cells[1, 3].Select();                           // export from column C
+            ObdalinObject64.Log.Error = "";
+            api.AccountTrans.ExcelApp = excel;
+            api.AccountTrans.Item("550000,550000").ExportXL2("doc");
+            Assert.NotEqual("", ObdalinObject64.Log.Error);
+            Assert.Equal("keep", sheet.Cells[1, 1].FormulaArray);
+            Assert.Equal("BNK", S(sheet.Cells[1, 3].FormulaArray));
+            ObdalinObject64.Log.Error = "";
+            api.Accounts.ExcelApp = excel;
+            api.Accounts.Item("400000,499999").ExportXL2("doc");
+            Assert.NotEqual("", ObdalinObject64.Log.Error);
             api.CloseDossier();
         }
 
@@ -146,6 +166,22 @@ namespace SolnoMex.Tests
             Assert.Equal("**********", at.Item("620000,620000").FastBalance());
             Assert.Equal("*********", at.WichAccount("620000", 0).BalanceCur());
             Assert.Equal(16850m, at.Item("550000,550000").Balance());
+
+            // Exports into a stub Excel stop after their first row (Mono: ReleaseComObject).
+            api.Options.ClearSheet = false;
+            api.Options.WithTitle = false;
+            var excel = new Application { SheetsInNewWorkbook = 3 };
+            excel.Workbooks.Add();
+            at.ExcelApp = excel;
+            AccountTransaction t = at.Item("620000,620000");
+            t.ExportXL2("doc");
+            Range cells = ((Worksheet)excel.ActiveSheet).Cells;
+            Assert.Equal("*************", cells[1, 10].FormulaArray);              // AMOUNTEUR
+            Assert.Equal("Salaires premier trimestre", S(t.fieldvalue("COMMENT"))); // LIST still holds the entries
+            ObdalinObject64.Log.Error = "";
+            at.Item("604000,604000").ExportExcelWithReport2("doc");
+            for (int i = 0; i < 100 && ObdalinObject64.Log.Error == ""; i++) Thread.Sleep(50);
+            Assert.Equal("ACH", S(cells[1, 1].FormulaArray));                       // from the active column A
             at.PeriodRange = "Xyz,Abc";
             Assert.Equal("1000", at.PeriodRange);
             api.CloseDossier();
