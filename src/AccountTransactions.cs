@@ -246,8 +246,8 @@ namespace SolnoMex
             }
         }
         /// <summary>
-        /// Only the part before the first comma is checked. A number must index a period with a
-        /// non-empty name in the selected book year. Anything else goes through AdjustPeriode,
+        /// Only the part before the first comma is checked. A number must index a period label of
+        /// the selected book year. Anything else goes through AdjustPeriode,
         /// except "0" and "00", which are always accepted.
         /// </summary>
         public bool ValidatePeriod( string strPeriod)
@@ -264,7 +264,8 @@ namespace SolnoMex
             try
             {
                 int i = System.Convert.ToInt32(strPeriod);
-                strPeriod = this.Param.BookYears.Item(TheBookyearNum).Periods.ElementAt(i).Name;
+                // The year's period labels are read by its number (0: the current year), listed or not.
+                strPeriod = m_SocParam.PerLib((TheBookyearNum == 0 ? m_SocParam.CurrentBookYearNum : TheBookyearNum).ToString()).Substring(i * 8, 8);
                 if (strPeriod == "")
                 {
                     return false;

@@ -681,7 +681,7 @@ namespace SolnoMex
             Sheets oSheets = m_ExcelApp.ActiveWorkbook.Sheets;
             sh = oSheet.Name;
             oSheet.Select();
-            if (oSheets.Count > 1)
+            if (oSheets.Count > 0)
             {
                 m_Options.EraseContentAndFormatSheet(m_ExcelApp);
             }

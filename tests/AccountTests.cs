@@ -136,6 +136,17 @@ namespace SolnoMex.Tests
             try { api.Tables.ZipCode.Item("1000").ResetSheet(); }
             catch (ArgumentException) { }                       // Mono: ReleaseComObject of a non-COM object
             Assert.Equal("", cell.FormulaArray);
+            foreach (System.Action reset in new System.Action[] { () => api.Tables.ZipCode.Item("1000").ResetSheet(), () => api.Accounts.Item("550000").ResetSheet() })
+            {
+                excel = new Application { SheetsInNewWorkbook = 1 };    // a workbook of one sheet is cleared too
+                excel.Workbooks.Add();
+                cell = ((Worksheet)excel.ActiveSheet).Cells[2, 2];
+                cell.FormulaArray = "old";
+                api.Tables.ZipCode.ExcelApp = api.Accounts.ExcelApp = excel;
+                try { reset(); }
+                catch (ArgumentException) { }
+                Assert.Equal("", cell.FormulaArray);
+            }
 
             // Exports into a stub Excel stop at their first ReleaseComObject (Mono); the worker reports it.
             api.Options.ClearSheet = false;

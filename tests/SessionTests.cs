@@ -91,6 +91,7 @@ namespace SolnoMex.Tests
             api.AccountTrans.PeriodRange = "Jan 2024,Jun 2024";                    // no YearTransaction: the current year
             Assert.Equal("01,06", api.AccountTrans.PeriodRange);
             Assert.True(api.AccountTrans.ValidatePeriod("Jun"));
+            Assert.True(api.AccountTrans.ValidatePeriod("06"));
             api.CloseDossier();
         }
 
