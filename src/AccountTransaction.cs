@@ -628,19 +628,7 @@ namespace SolnoMex
         {
             // Starts the worker thread
             m_docname = docname;
-            // The worker catches its own exceptions: one left unhandled on that thread would end
-            // the host process, and the catch below cannot see it.
-            m_Thread = new System.Threading.Thread(delegate ()
-            {
-                try
-                {
-                    ExportExcelWithReport2Thread();
-                }
-                catch (Exception ex)
-                {
-                    ObdalinObject64.Log.Error = ex.Message;
-                }
-            });
+            m_Thread = LoggedThread(ExportExcelWithReport2Thread);
 
             try
             {
@@ -1188,19 +1176,7 @@ namespace SolnoMex
         {
             // Starts the worker thread
             m_docname = docname;
-            // The worker catches its own exceptions: one left unhandled on that thread would end
-            // the host process, and the catch below cannot see it.
-            m_Thread = new System.Threading.Thread(delegate ()
-            {
-                try
-                {
-                    ExportXL2Thread();
-                }
-                catch (Exception ex)
-                {
-                    ObdalinObject64.Log.Error = ex.Message;
-                }
-            });
+            m_Thread = LoggedThread(ExportXL2Thread);
 
             try
             {

@@ -202,19 +202,7 @@ namespace SolnoMex
         public void ExportXL2(string docname)
         {
             strdocname = docname;
-            // The worker catches its own exceptions: one left unhandled on that thread would end
-            // the host process, and the catch below cannot see it.
-            thread = new Thread(new ThreadStart(delegate
-            {
-                try
-                {
-                    ExportXL2Thread();
-                }
-                catch (Exception Ex)
-                {
-                    ObdalinObject64.Log.Error = Ex.Message;
-                }
-            }));
+            thread = LoggedThread(ExportXL2Thread);
             try
             {
                 thread.Start();

@@ -998,6 +998,25 @@ namespace SolnoMex.Classes.Inner_Object
         protected bool m_pCancelProcess;
         private Excel.Application m_ExcelApp;
 
+        /// <summary>
+        /// A worker thread for an export that writes its exception to the log: one left unhandled
+        /// on that thread would end the host process, and the caller's catch cannot see it.
+        /// </summary>
+        protected static Thread LoggedThread(ThreadStart export)
+        {
+            return new Thread(delegate ()
+            {
+                try
+                {
+                    export();
+                }
+                catch (Exception ex)
+                {
+                    Log.Error = ex.Message;
+                }
+            });
+        }
+
 
         /// <summary>
         /// Define the type of data to export
