@@ -102,67 +102,67 @@ namespace SolnoMex
                 // cached tree that GetFieldCommentForTreeView searches.
                 _listTreeViewObject = new TreeViewOject();
                 Fields fields = new Fields();
-                int num = 0, num3 = 0;
-                long num4 = 0;
+                int fieldPos = 0, paramFieldCount = 0;
+                long aliasFieldCount = 0;
 
                 // The root keys TABLE, STRING and FUNCTIONS are looked up again by getChild
                 // further down. They must stay identical to the keys used there.
                 _listTreeViewObject.AddChild("", "", "TABLE", MsgT(80), "book1", "");
                 _listTreeViewObject.AddChild("", "", "STRING", MsgT(90), "book1", "");
 
-                TreeViewOject GetItemsFromThisKey;
+                TreeViewOject branchNode;
 
                 _listTreeViewObject.AddChild("", "", "FUNCTIONS", MsgT(100),"book1", "");
-                GetItemsFromThisKey = _listTreeViewObject.getChild("TABLE");
+                branchNode = _listTreeViewObject.getChild("TABLE");
 
                 //ACF
-                GetItemsFromThisKey.AddChild("TABLE", "4", "ACF", MsgT(110), "table1", "");
-                TreeViewOject childOject = GetItemsFromThisKey.getChild("ACF");
+                branchNode.AddChild("TABLE", "4", "ACF", MsgT(110), "table1", "");
+                TreeViewOject groupNode = branchNode.getChild("ACF");
                 // GetFieldsCount and GetFieldDescription work on the current alias, so the alias
                 // must be activated before counting.
                 this.m_CurrentDB.ActivateAlias("ACF");
-                num4 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 1; num <= num4; num++)
+                aliasFieldCount = this.m_CurrentDB.GetFieldsCount();
+                for (fieldPos = 1; fieldPos <= aliasFieldCount; fieldPos++)
                 {
                     // Child keys are the table key followed by the field position, as in "ACF1".
                     // GetFieldCommentForTreeView relies on this trailing number to recover the
                     // table key.
-                    childOject.AddChild("ACF", "4", "ACF" + num.ToString(), GetFieldDescription(num), "field1","");
+                    groupNode.AddChild("ACF", "4", "ACF" + fieldPos.ToString(), GetFieldDescription(fieldPos), "field1","");
                 }
                 
                 //CSC
-                GetItemsFromThisKey.AddChild("TABLE", "4", "CSC", MsgT(120), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("CSC");
+                branchNode.AddChild("TABLE", "4", "CSC", MsgT(120), "table1", "");
+                groupNode = branchNode.getChild("CSC");
                 this.m_CurrentDB.ActivateAlias("CSC");
-                num4 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 0; num < num4; num++)
+                aliasFieldCount = this.m_CurrentDB.GetFieldsCount();
+                for (fieldPos = 0; fieldPos < aliasFieldCount; fieldPos++)
                 {
-                    childOject.AddChild("CSC", "4", "CSC" + (num+1).ToString(), GetFieldDescription(num+1), "field1", "");
+                    groupNode.AddChild("CSC", "4", "CSC" + (fieldPos+1).ToString(), GetFieldDescription(fieldPos+1), "field1", "");
                 }
                 
                 //CSF
-                GetItemsFromThisKey.AddChild("TABLE", "4", "CSF", MsgT(130), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("CSF");
+                branchNode.AddChild("TABLE", "4", "CSF", MsgT(130), "table1", "");
+                groupNode = branchNode.getChild("CSF");
                 this.m_CurrentDB.ActivateAlias("CSF");
-                num4 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 0; num < num4; num++)
+                aliasFieldCount = this.m_CurrentDB.GetFieldsCount();
+                for (fieldPos = 0; fieldPos < aliasFieldCount; fieldPos++)
                 {
-                    childOject.AddChild("CSF", "4", "CSF" + (num+1).ToString(), GetFieldDescription(num + 1), "field1", "");
+                    groupNode.AddChild("CSF", "4", "CSF" + (fieldPos+1).ToString(), GetFieldDescription(fieldPos + 1), "field1", "");
                 }
 
                 //ACT
-                GetItemsFromThisKey.AddChild("TABLE", "4", "ACT", MsgT(140), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("ACT");
+                branchNode.AddChild("TABLE", "4", "ACT", MsgT(140), "table1", "");
+                groupNode = branchNode.getChild("ACT");
                 this.m_CurrentDB.ActivateAlias("ACT");
-                num4 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 0; num < num4; num++)
+                aliasFieldCount = this.m_CurrentDB.GetFieldsCount();
+                for (fieldPos = 0; fieldPos < aliasFieldCount; fieldPos++)
                 {
-                    childOject.AddChild("ACT", "4", "ACT" + (num+1).ToString(), GetFieldDescription(num+1), "field1", "");
+                    groupNode.AddChild("ACT", "4", "ACT" + (fieldPos+1).ToString(), GetFieldDescription(fieldPos+1), "field1", "");
                 }
                 
                 //DBK
-                GetItemsFromThisKey.AddChild("TABLE", "4", "DBK", MsgT(150), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("DBK");
+                branchNode.AddChild("TABLE", "4", "DBK", MsgT(150), "table1", "");
+                groupNode = branchNode.getChild("DBK");
                 // A single Fields object is reused for every table. pType and pGenre keep their
                 // last values until they are changed, so each block sets whatever differs from the
                 // one before.
@@ -172,48 +172,48 @@ namespace SolnoMex
                 fields.pGenre = 1;
                 fields.LoadFieldDefs();
 
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
                     // The text is the field name, then the first letter of its type, then the
                     // width. The decimals are added only when they are not "0", giving for example
                     // "CODE(C,6)" or "RATE(N,10,4)".
-                    childOject.AddChild("DBK", "4", "DBK" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("DBK", "4", "DBK" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
                 
                 //TAB
-                GetItemsFromThisKey.AddChild("TABLE", "4", "TAB", MsgT(160), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("TAB");
+                branchNode.AddChild("TABLE", "4", "TAB", MsgT(160), "table1", "");
+                groupNode = branchNode.getChild("TAB");
                 fields.pType = 105;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("TAB", "4", "TAB" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("TAB", "4", "TAB" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
                 // The analytical tables appear only when the company has that module.
                 if (this.m_currentSocParam.IsAnalytical)
                 {
                     //ANF
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "ANF", MsgT(170), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("ANF");
+                    branchNode.AddChild("TABLE", "4", "ANF", MsgT(170), "table1", "");
+                    groupNode = branchNode.getChild("ANF");
                     fields.pType = 99;
                     fields.LoadFieldDefs();
 
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("ANF", "4", "ANF" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("ANF", "4", "ANF" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
 
                     //ANT
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "ANT", MsgT(180), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("ANT");
+                    branchNode.AddChild("TABLE", "4", "ANT", MsgT(180), "table1", "");
+                    groupNode = branchNode.getChild("ANT");
                     fields.pType = 3;
                     // pGenre switches to 2 here and stays 2 until it is set back.
                     fields.pGenre = 2;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("ANT", "4", "ANT" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("ANT", "4", "ANT" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
                     // Back to master data for the tables that follow, with or without DICANA.
                     fields.pGenre = 1;
@@ -223,16 +223,15 @@ namespace SolnoMex
                     if (File.Exists(this.m_currentSocParam.PathName + "\\" + this.m_currentSocParam.Name + "_DICANA.DBF"))
                     {
                         //DICANA
-                        GetItemsFromThisKey.AddChild("TABLE", "4", "DICANA", MsgT(500), "table1", "");
-                        childOject = GetItemsFromThisKey.getChild("DICANA");
+                        branchNode.AddChild("TABLE", "4", "DICANA", MsgT(500), "table1", "");
+                        groupNode = branchNode.getChild("DICANA");
                         fields.pType = 98;
-                        // pGenre is reset to 1 here, but this block runs only when the DICANA file
-                        // exists.
+                        // pGenre is already 1 after ANT; it is set again here.
                         fields.pGenre = 1;
                         fields.LoadFieldDefs();
-                        for (num = 1; num <= fields.Count; num++)
+                        for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                         {
-                            childOject.AddChild("DICANA", "4", "DICANA" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                            groupNode.AddChild("DICANA", "4", "DICANA" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                         }
                     }
 
@@ -242,33 +241,33 @@ namespace SolnoMex
                 if (this.m_currentSocParam.IsInvoice)
                 {
                     //ART
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "ART", MsgT(190), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("ART");
+                    branchNode.AddChild("TABLE", "4", "ART", MsgT(190), "table1", "");
+                    groupNode = branchNode.getChild("ART");
                     fields.pType = 201;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("ART", "4", "ART" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("ART", "4", "ART" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
 
                     //HDC
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "IHD", MsgT(200), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("IHD");
+                    branchNode.AddChild("TABLE", "4", "IHD", MsgT(200), "table1", "");
+                    groupNode = branchNode.getChild("IHD");
                     fields.pType = 204;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("IHD", "4", "IHD" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("IHD", "4", "IHD" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
 
                     //LDC
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "ILD", MsgT(210), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("ILD");
+                    branchNode.AddChild("TABLE", "4", "ILD", MsgT(210), "table1", "");
+                    groupNode = branchNode.getChild("ILD");
                     fields.pType = 205;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("ILD", "4", "ILD" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("ILD", "4", "ILD" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
                 }
 
@@ -276,97 +275,97 @@ namespace SolnoMex
                 if (this.m_currentSocParam.IsAsset)
                 {
                     //ASF
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "ASF", MsgT(220), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("ASF");
+                    branchNode.AddChild("TABLE", "4", "ASF", MsgT(220), "table1", "");
+                    groupNode = branchNode.getChild("ASF");
                     fields.pType = 199;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("ASF", "4", "ASF" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("ASF", "4", "ASF" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
 
                     //AST
-                    GetItemsFromThisKey.AddChild("TABLE", "4", "AST", MsgT(230), "table1", "");
-                    childOject = GetItemsFromThisKey.getChild("AST");
+                    branchNode.AddChild("TABLE", "4", "AST", MsgT(230), "table1", "");
+                    groupNode = branchNode.getChild("AST");
                     fields.pType = 200;
                     fields.LoadFieldDefs();
-                    for (num = 1; num <= fields.Count; num++)
+                    for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                     {
-                        childOject.AddChild("AST", "4", "AST" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                        groupNode.AddChild("AST", "4", "AST" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                     }
                 }
                 //PAR
-                GetItemsFromThisKey.AddChild("TABLE", "4", "PAR", MsgT(240), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("PAR");
+                branchNode.AddChild("TABLE", "4", "PAR", MsgT(240), "table1", "");
+                groupNode = branchNode.getChild("PAR");
                 // PARAM is read through the alias, like ACF, so the alias must be active before
                 // counting.
                 this.m_CurrentDB.ActivateAlias("PARAM");
-                num3 = this.m_CurrentDB.GetFieldsCount();
-                for (num = 1; num <= num3; num++)
+                paramFieldCount = this.m_CurrentDB.GetFieldsCount();
+                for (fieldPos = 1; fieldPos <= paramFieldCount; fieldPos++)
                 {
-                    childOject.AddChild("PAR", "4", "PAR" + num.ToString(), GetFieldDescription(num), "field1", "");
+                    groupNode.AddChild("PAR", "4", "PAR" + fieldPos.ToString(), GetFieldDescription(fieldPos), "field1", "");
                 }
                 
                 //COD
-                GetItemsFromThisKey.AddChild("TABLE", "4", "COD", MsgT(250), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("COD");
+                branchNode.AddChild("TABLE", "4", "COD", MsgT(250), "table1", "");
+                groupNode = branchNode.getChild("COD");
                 fields.pType = 101;
                 // pGenre is set to 1 again, as the analytical blocks already do after ANT.
                 fields.pGenre = 1;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("COD", "4", "COD" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("COD", "4", "COD" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
                 //VAT
-                GetItemsFromThisKey.AddChild("TABLE", "4", "VAT", MsgT(260), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("VAT");
+                branchNode.AddChild("TABLE", "4", "VAT", MsgT(260), "table1", "");
+                groupNode = branchNode.getChild("VAT");
                 fields.pType = 202;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("VAT", "4", "VAT" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("VAT", "4", "VAT" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
                 //CUR
-                GetItemsFromThisKey.AddChild("TABLE", "4", "CUR", MsgT(270), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("CUR");
+                branchNode.AddChild("TABLE", "4", "CUR", MsgT(270), "table1", "");
+                groupNode = branchNode.getChild("CUR");
                 fields.pType = 106;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("CUR", "4", "CUR" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("CUR", "4", "CUR" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
                 //COU
-                GetItemsFromThisKey.AddChild("TABLE", "4", "COU", MsgT(280), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("COU");
+                branchNode.AddChild("TABLE", "4", "COU", MsgT(280), "table1", "");
+                groupNode = branchNode.getChild("COU");
                 fields.pType = 102;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("COU", "4", "COU" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("COU", "4", "COU" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
-                GetItemsFromThisKey.AddChild("TABLE", "4", "LBOOK", MsgT(490), "table1", "");
-                childOject = GetItemsFromThisKey.getChild("LBOOK");
+                branchNode.AddChild("TABLE", "4", "LBOOK", MsgT(490), "table1", "");
+                groupNode = branchNode.getChild("LBOOK");
                 fields.pType = 108;
                 fields.LoadFieldDefs();
-                for (num = 1; num <= fields.Count; num++)
+                for (fieldPos = 1; fieldPos <= fields.Count; fieldPos++)
                 {
-                    childOject.AddChild("LBOOK", "4", "LBOOK" + num.ToString(), fields.Item(num).Name + "(" + fields.Item(num).GetFieldType.Substring(0, 1) + "," + fields.Item(num).Width + (fields.Item(num).Decimals == "0" ? ")" : "," + fields.Item(num).Decimals + ")"), "field1", "");
+                    groupNode.AddChild("LBOOK", "4", "LBOOK" + fieldPos.ToString(), fields.Item(fieldPos).Name + "(" + fields.Item(fieldPos).GetFieldType.Substring(0, 1) + "," + fields.Item(fieldPos).Width + (fields.Item(fieldPos).Decimals == "0" ? ")" : "," + fields.Item(fieldPos).Decimals + ")"), "field1", "");
                 }
 
                 // The current alias is saved here so it can be restored once the query browse
                 // below has moved the selection.
-                string ln = "", Acc = "", cur = "", chComptCentralize = "", indice = "", intYear = "";
+                string savedAlias = "", fullBookYearFlag = "", cur = "", chComptCentralize = "", indice = "", intYear = "";
 
-                ln = this.m_CurrentDB.GetCurrentAlias();
+                savedAlias = this.m_CurrentDB.GetCurrentAlias();
                 intYear = this.m_currentSocParam.CurrentBookYearNum.ToString();
                 indice = this.m_currentSocParam.SigIndiceOfYear(0).ToString();
                 cur = this.m_currentSocParam.SocCurrency((this.m_currentSocParam.CurrentBookYearNum).ToString());
-                Acc = this.m_currentSocParam.IsFullBookYearReport ? "1" : "0";
+                fullBookYearFlag = this.m_currentSocParam.IsFullBookYearReport ? "1" : "0";
                 // The query browses ACF on the GLCENTRAL index for the current year's indice, for
                 // example "GLCENTRAL" followed by "0".
                 this.m_CurrentDB.AddQuery("ACF", "BROWSEACF", "GLCENTRAL" + indice, "", 0, "", "", "NO_COMMENT");
@@ -380,71 +379,71 @@ namespace SolnoMex
                 }
                 // The alias that was active before the query is restored, so later calls see the
                 // same selection.
-                this.m_CurrentDB.ActivateAlias(ln);
+                this.m_CurrentDB.ActivateAlias(savedAlias);
 
                 //STRING AND FUNCTIONS
-                GetItemsFromThisKey = _listTreeViewObject.getChild("STRING");
+                branchNode = _listTreeViewObject.getChild("STRING");
 
                 // Each variable's key must match a case in GetFieldCommentForTreeView for its
                 // description to show.
-                GetItemsFromThisKey.AddChild("STRING", "4", "CPTCENTRAL", "CentralReportAccount=" + chComptCentralize , "field1", "");
-                GetItemsFromThisKey.AddChild("STRING", "4", "BOOKNUM", "CurrentBookyearNumber=" + intYear, "field1", "");
-                GetItemsFromThisKey.AddChild("STRING", "4", "BOOKINDICE", "CurrentBookyearIndice=" + indice, "field1", "");
-                GetItemsFromThisKey.AddChild("STRING", "4", "ISFULLBOOK", "IsFullBookyearReport=" + Acc, "field1", "");
+                branchNode.AddChild("STRING", "4", "CPTCENTRAL", "CentralReportAccount=" + chComptCentralize , "field1", "");
+                branchNode.AddChild("STRING", "4", "BOOKNUM", "CurrentBookyearNumber=" + intYear, "field1", "");
+                branchNode.AddChild("STRING", "4", "BOOKINDICE", "CurrentBookyearIndice=" + indice, "field1", "");
+                branchNode.AddChild("STRING", "4", "ISFULLBOOK", "IsFullBookyearReport=" + fullBookYearFlag, "field1", "");
                 // The previous year's rate is 40.3399 when that year's currency is BEF, and 1
                 // otherwise.
-                GetItemsFromThisKey.AddChild("STRING", "4", "PREVIOUSCURRENCYRATE", "PreviousBookyearCurrencyRate=" + (m_currentSocParam.SocCurrency((m_currentSocParam.CurrentBookYearNum - 1).ToString()) == "BEF" ? "40.3399" : "1"), "field1", "");
-                GetItemsFromThisKey.AddChild("STRING", "4", "CURRENTBOOKYEARCURRENCY", "CurrentBookyearCurrency=" + cur, "field1", "");
-                GetItemsFromThisKey.AddChild("STRING", "4", "CELLVALUEEXCEL", "CellValue(...)", "field1", "");
+                branchNode.AddChild("STRING", "4", "PREVIOUSCURRENCYRATE", "PreviousBookyearCurrencyRate=" + (m_currentSocParam.SocCurrency((m_currentSocParam.CurrentBookYearNum - 1).ToString()) == "BEF" ? "40.3399" : "1"), "field1", "");
+                branchNode.AddChild("STRING", "4", "CURRENTBOOKYEARCURRENCY", "CurrentBookyearCurrency=" + cur, "field1", "");
+                branchNode.AddChild("STRING", "4", "CELLVALUEEXCEL", "CellValue(...)", "field1", "");
 
-                GetItemsFromThisKey = _listTreeViewObject.getChild("FUNCTIONS");
-                GetItemsFromThisKey.AddChild("FUNCTIONS", "4", "STRINGS", MsgT(290), "funct1", "");
-                childOject = GetItemsFromThisKey.getChild("STRINGS");
-                childOject.AddChild("STRINGS", "4", "ASCII", "ASCII(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "CHAR", "CHAR(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "CHAR_LENGTH", "CHAR_LENGTH(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "LCASE", "LCASE(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "LEFT", "LEFT(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "LOCATE", "LOCATE(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "LTRIM", "LTRIM(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "RIGHT", "RIGHT(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "RTRIM", "RTRIM(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "UCASE", "UCASE(str)", "field1", "");
-                childOject.AddChild("STRINGS", "4", "SUBSTRING", "SUBSTRING(str,pos,len)", "field1", "");
+                branchNode = _listTreeViewObject.getChild("FUNCTIONS");
+                branchNode.AddChild("FUNCTIONS", "4", "STRINGS", MsgT(290), "funct1", "");
+                groupNode = branchNode.getChild("STRINGS");
+                groupNode.AddChild("STRINGS", "4", "ASCII", "ASCII(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "CHAR", "CHAR(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "CHAR_LENGTH", "CHAR_LENGTH(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "LCASE", "LCASE(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "LEFT", "LEFT(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "LOCATE", "LOCATE(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "LTRIM", "LTRIM(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "RIGHT", "RIGHT(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "RTRIM", "RTRIM(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "UCASE", "UCASE(str)", "field1", "");
+                groupNode.AddChild("STRINGS", "4", "SUBSTRING", "SUBSTRING(str,pos,len)", "field1", "");
 
-                GetItemsFromThisKey.AddChild("FUNCTIONS", "4", "MATH", MsgT(300), "funct1", "");
-                childOject = GetItemsFromThisKey.getChild("MATH");
-                childOject.AddChild("MATH", "4", "ABS", "ABS(num)", "field1", "");
-                childOject.AddChild("MATH", "4", "COS", "COS(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "SIN", "SIN(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "MOD", "MOD(int1,int2)", "field1", "");
-                childOject.AddChild("MATH", "4", "FLOOR", "FLOOR(num)", "field1", "");
-                childOject.AddChild("MATH", "4", "LOG", "LOG(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "LOG10", "LOG10(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "POWER", "POWER(num,int)", "field1", "");
-                childOject.AddChild("MATH", "4", "SIGN", "SIGN(num)", "field1", "");
-                childOject.AddChild("MATH", "4", "SQRT", "SQRT(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "EXP", "EXP(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "ROUND", "ROUND(num,int)", "field1", "");
-                childOject.AddChild("MATH", "4", "TAN", "TAN(float)", "field1", "");
-                childOject.AddChild("MATH", "4", "TRUNCATE", "TRUNCATE(num,int)", "field1", "");
+                branchNode.AddChild("FUNCTIONS", "4", "MATH", MsgT(300), "funct1", "");
+                groupNode = branchNode.getChild("MATH");
+                groupNode.AddChild("MATH", "4", "ABS", "ABS(num)", "field1", "");
+                groupNode.AddChild("MATH", "4", "COS", "COS(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "SIN", "SIN(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "MOD", "MOD(int1,int2)", "field1", "");
+                groupNode.AddChild("MATH", "4", "FLOOR", "FLOOR(num)", "field1", "");
+                groupNode.AddChild("MATH", "4", "LOG", "LOG(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "LOG10", "LOG10(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "POWER", "POWER(num,int)", "field1", "");
+                groupNode.AddChild("MATH", "4", "SIGN", "SIGN(num)", "field1", "");
+                groupNode.AddChild("MATH", "4", "SQRT", "SQRT(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "EXP", "EXP(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "ROUND", "ROUND(num,int)", "field1", "");
+                groupNode.AddChild("MATH", "4", "TAN", "TAN(float)", "field1", "");
+                groupNode.AddChild("MATH", "4", "TRUNCATE", "TRUNCATE(num,int)", "field1", "");
 
-                GetItemsFromThisKey.AddChild("FUNCTIONS", "4", "DATE", MsgT(310), "funct1", "");
-                childOject = GetItemsFromThisKey.getChild("DATE");
-                childOject.AddChild("MATH", "4", "CURDATE", "CURDATE()", "field1", "");
-                childOject.AddChild("MATH", "4", "CURTIME", "CURTIME()", "field1", "");
-                childOject.AddChild("MATH", "4", "DAYNAME", "DAYNAME(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "DAYOFMONTH", "DAYOFMONTH(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "DAYOFWEEK", "DAYOFWEEK(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "DAYOFYEAR", "DAYOFYEAR(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "HOUR", "HOUR(time)", "field1", "");
-                childOject.AddChild("MATH", "4", "MINUTE", "MINUTE(time)", "field1", "");
-                childOject.AddChild("MATH", "4", "MONTH", "MONTH(time)", "field1", "");
-                childOject.AddChild("MATH", "4", "MONTHNAME", "MONTHNAME(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "QUARTER", "QUARTER(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "SECOND", "SECOND(time)", "field1", "");
-                childOject.AddChild("MATH", "4", "WEEK", "WEEK(date)", "field1", "");
-                childOject.AddChild("MATH", "4", "YEAR", "YEAR(date)", "field1", "");
+                branchNode.AddChild("FUNCTIONS", "4", "DATE", MsgT(310), "funct1", "");
+                groupNode = branchNode.getChild("DATE");
+                groupNode.AddChild("MATH", "4", "CURDATE", "CURDATE()", "field1", "");
+                groupNode.AddChild("MATH", "4", "CURTIME", "CURTIME()", "field1", "");
+                groupNode.AddChild("MATH", "4", "DAYNAME", "DAYNAME(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "DAYOFMONTH", "DAYOFMONTH(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "DAYOFWEEK", "DAYOFWEEK(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "DAYOFYEAR", "DAYOFYEAR(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "HOUR", "HOUR(time)", "field1", "");
+                groupNode.AddChild("MATH", "4", "MINUTE", "MINUTE(time)", "field1", "");
+                groupNode.AddChild("MATH", "4", "MONTH", "MONTH(time)", "field1", "");
+                groupNode.AddChild("MATH", "4", "MONTHNAME", "MONTHNAME(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "QUARTER", "QUARTER(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "SECOND", "SECOND(time)", "field1", "");
+                groupNode.AddChild("MATH", "4", "WEEK", "WEEK(date)", "field1", "");
+                groupNode.AddChild("MATH", "4", "YEAR", "YEAR(date)", "field1", "");
 
                 // The same object is cached in _listTreeViewObject for later description lookups.
                 return _listTreeViewObject;
@@ -693,39 +692,39 @@ namespace SolnoMex
             // root. Element 0 is never read.
             for (int i = parentName.Length-1; i > 0; i--)
             {
-                String strTest = parentName.ElementAt(i);
+                String parentCaption = parentName.ElementAt(i);
                 
                 // Null entries are skipped without breaking the walk.
-                if (strTest != null)
+                if (parentCaption != null)
                 {
                     // The '+', '-' and tab characters are stripped and the text trimmed before
                     // comparing, so the caption matches the node Text as it was added.
-                    strTest = strTest.Replace("+", "");
-                    strTest = strTest.Replace("-", "");
-                    strTest = strTest.Replace("\t", "");
-                    strTest = strTest.Trim();
+                    parentCaption = parentCaption.Replace("+", "");
+                    parentCaption = parentCaption.Replace("-", "");
+                    parentCaption = parentCaption.Replace("\t", "");
+                    parentCaption = parentCaption.Trim();
 
-                    TreeViewOject tempOject = null;
+                    TreeViewOject matchedNode = null;
 
                     if (treeView == null)
                     {
-                        tempOject = _listTreeViewObject.getChildWithText(strTest);
+                        matchedNode = _listTreeViewObject.getChildWithText(parentCaption);
 
                     }
                     else
                     {
-                        tempOject = treeView.getChildWithText(strTest);
+                        matchedNode = treeView.getChildWithText(parentCaption);
                     }
 
                     // A single unmatched level abandons the whole lookup. The result is then "".
-                    if (tempOject == null)
+                    if (matchedNode == null)
                     {
                         treeView = null;
                         break;
                     }
                     else
                     {
-                        treeView = tempOject;
+                        treeView = matchedNode;
                     }
 
                 }
