@@ -314,9 +314,9 @@ namespace SolnoMex
                 case FileType.ExcelFile:
                     if (docname != "")
                     {
-                        var rs=FillExcelSheet2(nbrFields, hCursor, WithCallBack, docname);
+                        var sheetFilled=FillExcelSheet2(nbrFields, hCursor, WithCallBack, docname);
                         CurrentDBClass.ClearParams(hSql, hCursor);
-                        if(rs == true)
+                        if(sheetFilled == true)
                         {
                             CurrentDBClass.ShowDeleted = bak_ShowDeleted;
                             
@@ -330,9 +330,9 @@ namespace SolnoMex
                     }
                     else
                     {
-                        var rs = FillExcelSheet(nbrFields, hCursor, WithCallBack);
+                        var sheetFilled = FillExcelSheet(nbrFields, hCursor, WithCallBack);
                         CurrentDBClass.ClearParams(hSql, hCursor);
-                        if(rs == true)
+                        if(sheetFilled == true)
                         {
                             CurrentDBClass.ShowDeleted = bak_ShowDeleted;
                             return 0;
@@ -1027,27 +1027,27 @@ namespace SolnoMex
 
             string pProtect = "";
             // list the tables of the folder.dbf file
-            CurrentDBClass.GetAllTables(pointers, &count); // fill de pArray
+            CurrentDBClass.GetAllTables(pointers, &count); // fill the pointers array
                                                               // for each table of the folder.dbf file
             for (int k = 0; k < count; k++)
             {
-                int iLength2 = 11;
-                Tools.Tools.String(iLength2, " ");
-                var NomAlias2 = CurrentDBClass.GetTableAliasFromHandle(pointers[k], &iLength2);
-                if (NomAlias2 != "")
+                int aliasLength = 11;
+                Tools.Tools.String(aliasLength, " ");
+                var tableAlias = CurrentDBClass.GetTableAliasFromHandle(pointers[k], &aliasLength);
+                if (tableAlias != "")
                 {
-                    NomAlias2 = NomAlias2.Substring(0, iLength2).ToUpper();
+                    tableAlias = tableAlias.Substring(0, aliasLength).ToUpper();
                 }
-                if (SqlStatement.ToUpper().IndexOf("[" + NomAlias2.ToUpper() + "]") != -1 )
+                if (SqlStatement.ToUpper().IndexOf("[" + tableAlias.ToUpper() + "]") != -1 )
                 {
                     // to apply where asked in the query then we replace the alias by the absolute path name of the table
                     // replace [] by ""
-                    SqlStatement = SqlStatement.ToUpper().Replace("[" + NomAlias2.ToUpper() + "]", "\"" + Tools.Tools.GetUniversalPath(CurrentDBClass.BaseName(NomAlias2)) + "\"");
+                    SqlStatement = SqlStatement.ToUpper().Replace("[" + tableAlias.ToUpper() + "]", "\"" + Tools.Tools.GetUniversalPath(CurrentDBClass.BaseName(tableAlias)) + "\"");
 
                     // if the account are preotected and thet user is not a manager then put the password to avoid the error
                     // message from dbf engine that request the password                    
 
-                    if (NomAlias2.ToUpper() != "USERS")
+                    if (tableAlias.ToUpper() != "USERS")
                     {
                         if (SocParam.ProtectBy.Trim() != "" )
                         {
@@ -1058,7 +1058,7 @@ namespace SolnoMex
                     {
                         // needed for each statement
                         CurrentDBClass.EnableEncryption(hSql, pProtect);
-                        CurrentDBClass.SetTablePassword(hSql, Tools.Tools.GetUniversalPath(CurrentDBClass.BaseName(NomAlias2)), pProtect);
+                        CurrentDBClass.SetTablePassword(hSql, Tools.Tools.GetUniversalPath(CurrentDBClass.BaseName(tableAlias)), pProtect);
                     }
                 }
 
@@ -1115,7 +1115,7 @@ namespace SolnoMex
         }
         private void ReplaceCellValueExcelbyValue2(ref string Query_stat, string docname)
         {
-            int sPos, ePos, end1;
+            int sPos, cellValueStart, cellRefStart;
             Excel.Worksheet currentSheet;
 
             if (Query_stat.Trim() == "")
@@ -1137,27 +1137,27 @@ namespace SolnoMex
             sPos = 1;
             while (true)
             {
-                ePos = Query_stat.IndexOf("CELLVALUE", sPos);
-                if (ePos == -1)
+                cellValueStart = Query_stat.IndexOf("CELLVALUE", sPos);
+                if (cellValueStart == -1)
                 {
                     break;
                 }
 
-                sPos = ePos + "CELLVALUE".Length;
+                sPos = cellValueStart + "CELLVALUE".Length;
                 bool loopbreak = false;
                 while (sPos < Query_stat.Length & !loopbreak)
                 {
                     switch (Query_stat.Substring(sPos, 1))
                     {
                         case "(":
-                            end1 = sPos + 1;
+                            cellRefStart = sPos + 1;
                             sPos++;
                             bool bloopbreak2 = false;
                             while (sPos < Query_stat.Length & !bloopbreak2)
                             {
                                 if (Query_stat.Substring(sPos, 1) == ")")
                                 {
-                                    string cell = Query_stat.Substring(end1, (sPos - end1));
+                                    string cell = Query_stat.Substring(cellRefStart, (sPos - cellRefStart));
                                     var range = ((Excel._Worksheet)currentSheet).Range[cell];
                                     string value = "";
                                     if (range != null)
@@ -1171,7 +1171,7 @@ namespace SolnoMex
                                         Marshal.ReleaseComObject (range);
                                         range = null;
                                     }
-                                    string part1 = Query_stat.Substring(0, ePos) + value;
+                                    string part1 = Query_stat.Substring(0, cellValueStart) + value;
                                     string part2 = Query_stat.Substring(sPos + 1);
                                     Query_stat = part1 + part2;
                                     sPos = part1.Length;
