@@ -105,13 +105,12 @@ namespace SolnoMex.Tools
 		{
 			double retNum;
 
-			// Any number style under the invariant culture, so "1,234.5" and "$5" count as
-			// numeric.
-			bool isNum = Double.TryParse(Convert.ToString(expression),
+			// Any number style under the invariant culture, so "1,234.5" counts as numeric but
+			// "$5" does not, the invariant currency sign being "¤".
+			return Double.TryParse(Convert.ToString(expression),
 									System.Globalization.NumberStyles.Any,
 									System.Globalization.NumberFormatInfo.InvariantInfo,
 									out retNum);
-			return isNum;
 		}
 
 		/// <summary>
@@ -133,10 +132,8 @@ namespace SolnoMex.Tools
 		public static bool IsDate(object expression)
 		{
 			DateTime retDateTime;
-			bool isDate;
 
-			isDate = DateTime.TryParse(Convert.ToString(expression), out retDateTime);
-			return isDate;
+			return DateTime.TryParse(Convert.ToString(expression), out retDateTime);
 		}
 
 		/// <summary>
@@ -243,15 +240,15 @@ namespace SolnoMex.Tools
                 return cPeriod;
         }
 
-	    private static string Ref = "";
+	    private static string PeriodLabels = "";
 
         public static string AdjustPeriode(string per, Param _param)
         {
             string _period = "";
 
-            // Ref holds the period list as one string and is kept in a static field, so concurrent
+            // PeriodLabels holds the period list as one string and is kept in a static field, so concurrent
             // calls overwrite each other.
-            Ref = _param.CurrentSocParam.PerLib();
+            PeriodLabels = _param.CurrentSocParam.PerLib();
 
             // Normalised to one capital followed by lower case so it matches names like "Jan"; an
             // input shorter than three characters is an "Error".
@@ -260,7 +257,7 @@ namespace SolnoMex.Tools
                 return "Error";
 
             // Cas ou Periode est composée de 3 caractéres
-            if (Ref.IndexOf(per.Substring(0, 3), 1) != -1)
+            if (PeriodLabels.IndexOf(per.Substring(0, 3), 1) != -1)
                 return per.Substring(0, 3);
 
             // Cas ou periode est composée de plusieurs caractéres
@@ -297,9 +294,9 @@ namespace SolnoMex.Tools
             // Every result is cut to three characters, e.g. "Répé" becomes "Rép".
             per = per.Substring(0, 3);
 
-            if (Ref.IndexOf(per, 0) != -1)
+            if (PeriodLabels.IndexOf(per, 0) != -1)
             {
-                _period = Ref.Substring(Ref.IndexOf(per, 0), 3);
+                _period = PeriodLabels.Substring(PeriodLabels.IndexOf(per, 0), 3);
             }
 
             if (_period == "")
@@ -381,7 +378,7 @@ namespace SolnoMex.Tools
             itemNum = 1;
             // Counts commas before the match to get the item number, e.g. "a=1,b=2" with "b" gives
             // 2.
-            LenItem = StringList.Substring(0, (int)itempos - 1).Length;
+            LenItem = StringList.Substring(0, itempos - 1).Length;
             for (int i = 0; i <= LenItem; i++)
             {
                 if (StringList.Substring(i, 1) == ",")
@@ -446,16 +443,16 @@ namespace SolnoMex.Tools
 				// folder holds the path wins, and any failure returns the path unchanged.
 				Tools.GetNetShares api = new GetNetShares();
 				string strServer = "127.0.0.1";
-				foreach (GetNetShares.ShareInfo i in api.EnumNetShares(strServer))
+				foreach (GetNetShares.ShareInfo share in api.EnumNetShares(strServer))
 				{
-					if (i.Path.Length > 0 && (i.ShareType & 0x80000000u) == 0)
+					if (share.Path.Length > 0 && (share.ShareType & 0x80000000u) == 0)
 					{
-						if (path.StartsWith(i.Path, StringComparison.OrdinalIgnoreCase) && (path.Length == i.Path.Length || i.Path.EndsWith("\\") || path[i.Path.Length] == '\\'))
+						if (path.StartsWith(share.Path, StringComparison.OrdinalIgnoreCase) && (path.Length == share.Path.Length || share.Path.EndsWith("\\") || path[share.Path.Length] == '\\'))
 						{
-							string rest = path.Substring(i.Path.Length);
+							string rest = path.Substring(share.Path.Length);
 							// Example: "D:\Data\x" under share "Data" at "D:\Data" becomes
 							// "\\HOST\Data\x" with the local machine name.
-							return BuildPath(@"\\" + System.Environment.MachineName, i.ShareName, rest);
+							return BuildPath(@"\\" + System.Environment.MachineName, share.ShareName, rest);
 						}
 					}
 				}
@@ -565,13 +562,10 @@ namespace SolnoMex.Tools
             {
                 try
                 {
-                    System.Globalization.NumberFormatInfo l = new System.Globalization.NumberFormatInfo();
-
                     // Doubles and decimals are returned as decimal; other types, or a failed
                     // conversion, come back unchanged, and null becomes "".
                     if (obj.GetType().ToString().ToUpper() == "SYSTEM.DOUBLE")
                     {
-                        double dblval = (double)obj;
                         return Convert.ToDecimal(obj);
                     }
                     if (obj.GetType().ToString().ToUpper() == "SYSTEM.DECIMAL")
@@ -611,8 +605,8 @@ namespace SolnoMex.Tools
         {
             if (strFormat != "")
             {
-                System.Globalization.NumberFormatInfo l = new System.Globalization.NumberFormatInfo();
-                int i = 0;
+                System.Globalization.NumberFormatInfo numberFormatInfo = new System.Globalization.NumberFormatInfo();
+                int decimalDigits = 0;
                 string separatstr = "";
 
                 // Digits after the last '.' in the format set the decimals, e.g. "#,##0.00" gives 2
@@ -625,21 +619,21 @@ namespace SolnoMex.Tools
                         separatstr = strFormat.ElementAt(z).ToString();
                         break;
                     }
-                    i++;
+                    decimalDigits++;
                 }
 
                 // With no separator found the value is formatted with no decimals, and both
                 // separators come from the default number format.
                 if (separatstr == "")
                 {
-                    i = 0;
-                    separatstr = l.NumberDecimalSeparator;
+                    decimalDigits = 0;
+                    separatstr = numberFormatInfo.NumberDecimalSeparator;
                 }
 
-                l.NumberDecimalDigits = i;
-                l.CurrencyDecimalSeparator = separatstr;
-                l.NumberDecimalSeparator = separatstr;
-                return dec.ToString("N", l);
+                numberFormatInfo.NumberDecimalDigits = decimalDigits;
+                numberFormatInfo.CurrencyDecimalSeparator = separatstr;
+                numberFormatInfo.NumberDecimalSeparator = separatstr;
+                return dec.ToString("N", numberFormatInfo);
             }
             else
             {
@@ -758,7 +752,7 @@ namespace SolnoMex.Tools
 			}
 			catch (Exception e)
 			{
-				ObdalinObject64.Log.Error = e.Message.ToString();
+				ObdalinObject64.Log.Error = e.Message;
 				strReturn = "";
 			}
 			return strReturn;
@@ -862,9 +856,8 @@ namespace SolnoMex.Tools
 				int entriesread = 0;
 				int totalentries = 0;
 				int resume_handle = 0;
-				// Marshal.SizeOf of this struct equals the native level-2 entry only because the
-				// first seven fields match its layout; the extra Password field makes the stride
-				// too large.
+				// Marshal.SizeOf of this struct equals the native level-2 entry, whose eight fields
+				// it repeats in the same order, so the stride between entries is right.
 				int nStructSize = Marshal.SizeOf(typeof(ShareInfo));
 				IntPtr bufPtr = IntPtr.Zero;
 
@@ -877,8 +870,8 @@ namespace SolnoMex.Tools
 					IntPtr currentPtr = bufPtr;
 					for (int i = 0; i < entriesread; i++)
 					{
-						ShareInfo shi1 = (ShareInfo)Marshal.PtrToStructure(currentPtr, typeof(ShareInfo));
-						ShareInfos.Add(shi1);
+						ShareInfo shareEntry = (ShareInfo)Marshal.PtrToStructure(currentPtr, typeof(ShareInfo));
+						ShareInfos.Add(shareEntry);
 						currentPtr += nStructSize;
 					}
 					// The buffer is freed only on success, after all entries were copied into
