@@ -30,7 +30,7 @@ namespace SolnoMex.Tools
 
         private string _iniFileName;
         private string LocalIniFileName;
-        private string LocalUsersFileName;
+        private string LocalUsersFolder;
 
         public string SetFileName { set { _iniFileName = value; } }
 
@@ -53,14 +53,14 @@ namespace SolnoMex.Tools
                 // already reads through FileName.
                 _iniFileName = value;
                 LocalIniFileName = _iniFileName;
-                LocalUsersFileName = _iniFileName;
-                if (!string.IsNullOrEmpty(LocalUsersFileName))
+                LocalUsersFolder = _iniFileName;
+                if (!string.IsNullOrEmpty(LocalUsersFolder))
                 {
                     //  Clean up the asigned path
-                    LocalUsersFileName = Path.GetDirectoryName(LocalUsersFileName);
+                    LocalUsersFolder = Path.GetDirectoryName(LocalUsersFolder);
                     //  Must contain one '\\' at the end
-                    if (!LocalUsersFileName.ToUpper().EndsWith("\\"))
-                        LocalUsersFileName = LocalUsersFileName + "\\";
+                    if (!LocalUsersFolder.ToUpper().EndsWith("\\"))
+                        LocalUsersFolder = LocalUsersFolder + "\\";
                 }
 
                 //  See if there is an UserPath value in all case
@@ -175,7 +175,7 @@ namespace SolnoMex.Tools
                 // settings file.
                 if (UseLocal)
                 {
-                    return this.LocalUsersFileName;
+                    return this.LocalUsersFolder;
                 }
 
                 string strValue;
