@@ -137,7 +137,7 @@ namespace SolnoMex
             m_ZipCode = new TablesUser();
             // The table type number is what Fields uses to pick the definitions, so it must be set
             // before LoadFieldDefs runs.
-            m_ZipCode.TableType = 101;
+            m_ZipCode.TableType = (int)EnumDataType.DtaPostcode;
             m_ZipCode.SocParam = this.SocParam;
             m_ZipCode.CurrentDb = this.CurrentDB;
             m_ZipCode.ExcelApp = this.ExcelApp;
@@ -145,7 +145,7 @@ namespace SolnoMex
             m_ZipCode.LoadFieldDefs();
 
             m_Countries = new TablesUser();
-            m_Countries.TableType = 102;
+            m_Countries.TableType = (int)EnumDataType.DtaCountry;
             m_Countries.SocParam = this.SocParam;
             m_Countries.CurrentDb = this.CurrentDB;
             m_Countries.ExcelApp = this.ExcelApp;
@@ -153,7 +153,7 @@ namespace SolnoMex
             m_Countries.LoadFieldDefs();
 
             this.Civilities = new TablesUser();
-            this.Civilities.TableType = 103;
+            this.Civilities.TableType = (int)EnumDataType.DtaCivility;
             this.Civilities.SocParam = this.SocParam;
             this.Civilities.CurrentDb = this.CurrentDB;
             this.Civilities.ExcelApp = this.ExcelApp;
@@ -161,7 +161,7 @@ namespace SolnoMex
             this.Civilities.LoadFieldDefs();
 
             this.Languages = new TablesUser();
-            this.Languages.TableType = 104;
+            this.Languages.TableType = (int)EnumDataType.DtaLanguage;
             this.Languages.SocParam = this.SocParam;
             this.Languages.CurrentDb = this.CurrentDB;
             this.Languages.ExcelApp = this.ExcelApp;
@@ -169,7 +169,7 @@ namespace SolnoMex
             this.Languages.LoadFieldDefs();
 
             this.PayCodes = new TablesUser();
-            this.PayCodes.TableType = 105;
+            this.PayCodes.TableType = (int)EnumDataType.DtaPayCode;
             this.PayCodes.SocParam = this.SocParam;
             this.PayCodes.CurrentDb = this.CurrentDB;
             this.PayCodes.ExcelApp = this.ExcelApp;
@@ -177,7 +177,7 @@ namespace SolnoMex
             this.PayCodes.LoadFieldDefs();
 
             this.MoneyRates = new TablesUser();
-            this.MoneyRates.TableType = 106;
+            this.MoneyRates.TableType = (int)EnumDataType.DtaCurrency;
             this.MoneyRates.SocParam = this.SocParam;
             this.MoneyRates.CurrentDb = this.CurrentDB;
             this.MoneyRates.ExcelApp = this.ExcelApp;
@@ -185,7 +185,7 @@ namespace SolnoMex
             this.MoneyRates.LoadFieldDefs();
 
             this.Diaries = new TablesUser();
-            this.Diaries.TableType = 107;
+            this.Diaries.TableType = (int)EnumDataType.DtaDbkCode;
             this.Diaries.SocParam = this.SocParam;
             this.Diaries.CurrentDb = this.CurrentDB;
             this.Diaries.ExcelApp = this.ExcelApp;
@@ -194,7 +194,7 @@ namespace SolnoMex
 
             // Numbering skips 108, so the category tables start at 109.
             this.CatAccountGen = new TablesUser();
-            this.CatAccountGen.TableType = 109;
+            this.CatAccountGen.TableType = (int)EnumDataType.DtaGeneralAccountCategory;
             this.CatAccountGen.SocParam = this.SocParam;
             this.CatAccountGen.CurrentDb = this.CurrentDB;
             this.CatAccountGen.ExcelApp = this.ExcelApp;
@@ -202,7 +202,7 @@ namespace SolnoMex
             this.CatAccountGen.LoadFieldDefs();
 
             this.CatCustomer = new TablesUser();
-            this.CatCustomer.TableType = 110;
+            this.CatCustomer.TableType = (int)EnumDataType.DtaCustAccountCategory;
             this.CatCustomer.SocParam = this.SocParam;
             this.CatCustomer.CurrentDb = this.CurrentDB;
             this.CatCustomer.ExcelApp = this.ExcelApp;
@@ -210,7 +210,7 @@ namespace SolnoMex
             this.CatCustomer.LoadFieldDefs();
 
             this.CatSupplier = new TablesUser();
-            this.CatSupplier.TableType = 111;
+            this.CatSupplier.TableType = (int)EnumDataType.DtaSupplierAccountCategory;
             this.CatSupplier.SocParam = this.SocParam;
             this.CatSupplier.CurrentDb = this.CurrentDB;
             this.CatSupplier.ExcelApp = this.ExcelApp;
@@ -218,7 +218,7 @@ namespace SolnoMex
             this.CatSupplier.LoadFieldDefs();
 
             this.CatAnalytique = new TablesUser();
-            this.CatAnalytique.TableType = 112;
+            this.CatAnalytique.TableType = (int)EnumDataType.DtaAnalyticalAccountCategory;
             this.CatAnalytique.SocParam = this.SocParam;
             this.CatAnalytique.CurrentDb = this.CurrentDB;
             this.CatAnalytique.ExcelApp = this.ExcelApp;
@@ -229,7 +229,7 @@ namespace SolnoMex
             // Table types run from 101 to 113 with 108 unused; adding a table means choosing a
             // free number and repeating this same set-then-load sequence.
             this.CatAssets = new TablesUser();
-            this.CatAssets.TableType = 113;
+            this.CatAssets.TableType = (int)EnumDataType.DtaAssetsAccountCategory;
             this.CatAssets.SocParam = this.SocParam;
             this.CatAssets.CurrentDb = this.CurrentDB;
             this.CatAssets.ExcelApp = this.ExcelApp;

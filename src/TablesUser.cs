@@ -115,7 +115,7 @@ namespace SolnoMex
             this.m_FieldS.CurrentSocParam = this.SocParam;
             this.m_FieldS.CurrentDB = this.CurrentDb;
             this.m_FieldS.pType = this.TableType;
-            this.m_FieldS.pGenre = 1; //TableUser
+            this.m_FieldS.pGenre = ConstVariables.GENRE_LIST; //TableUser
             this.m_FieldS.LoadFieldDefs();
         }
     }
