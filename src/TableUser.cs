@@ -482,7 +482,7 @@ namespace SolnoMex {
                     // records, the data fills rows 3 to 7, and the sort range runs from (3,2) to
                     // (7,4). With no record the range stays on its first row.
                     Range cell2 = sheetRange[Math.Max(vRow - 1, vRowOrg), vCol + vCol2 - 1] as Range;
-                    Range sortCells = (Range)wsheet.get_Range(cell1, cell2);
+                    Range sortCells = wsheet.get_Range(cell1, cell2);
                     // SortOrder is a 1-based column index inside the sorted range. Only the first
                     // key is supplied.
                     sortCells.Sort(sortCells.Columns[SortOrder], XlSortOrder.xlAscending,
