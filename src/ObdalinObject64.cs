@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Xml;
 using System.Windows.Forms;
 using Obdalin = SolnoMex;
-using ForLog = SolnoMex.Tools;
 using System.IO;
 using SolnoMex.Tools;
 
@@ -63,7 +62,7 @@ namespace SolnoMex
         private bool m_bIsAccessToAllAccounts = false;
         private long m_nLoginSucceeded = 0;
         // The variable below indicate from where we must take information
-        private ForLog.Ini m_ObdalinIni;
+        private Ini m_ObdalinIni;
         // Main part of the API
         private BookYears m_Bookyear = new BookYears();
         // Module number indicated on the license
@@ -93,7 +92,7 @@ namespace SolnoMex
         }
 
         public User m_User = null;
-        internal ForLog.DbClass m_DB;
+        internal DbClass m_DB;
         private static Dossiers m_Companies = null;
         private WbApiUtilities m_WBApiUtilities;
         private Comptes m_Account;
@@ -1249,9 +1248,9 @@ namespace SolnoMex
                 strIndex = getpath + "WbSql.cdx";
             }
             m_DB.OpenFileExternal("SQL", strFile, "EXCLUSIVE", false, false);
-            ForLog.DbClass.IndexStructure sqlIndex = new ForLog.DbClass.IndexStructure("SQL", "ID", strIndex, "iif(.not. deleted(),upper(IDSTR),space(100))", ForLog.DbClass.IndexStructure.IndexType.idxNone, ForLog.DbClass.IndexStructure.IndexDirection.idxAscend);
+            DbClass.IndexStructure sqlIndex = new DbClass.IndexStructure("SQL", "ID", strIndex, "iif(.not. deleted(),upper(IDSTR),space(100))", DbClass.IndexStructure.IndexType.idxNone, DbClass.IndexStructure.IndexDirection.idxAscend);
             m_DB.CreateNewIndexes(sqlIndex);
-            sqlIndex = new ForLog.DbClass.IndexStructure("SQL", "IDUNIQUE", strIndex, "iif(.not. deleted(),upper(IDSTR),space(100))", ForLog.DbClass.IndexStructure.IndexType.idxUnique, ForLog.DbClass.IndexStructure.IndexDirection.idxAscend);
+            sqlIndex = new DbClass.IndexStructure("SQL", "IDUNIQUE", strIndex, "iif(.not. deleted(),upper(IDSTR),space(100))", DbClass.IndexStructure.IndexType.idxUnique, DbClass.IndexStructure.IndexDirection.idxAscend);
             m_DB.CreateNewIndexes(sqlIndex);
         }
 
