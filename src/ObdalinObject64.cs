@@ -343,13 +343,13 @@ namespace SolnoMex
 
             // Account
             m_Customers = new Comptes();
-            m_Customers.AccountType = 1; Customers.Genre = 1;
+            m_Customers.AccountType = (int)WBApiTAccounttype.CUSTOMER; Customers.Genre = 1;
             // Suppliers
             m_Suppliers = new Comptes();
-            m_Suppliers.AccountType = 2; Suppliers.Genre = 1;
+            m_Suppliers.AccountType = (int)WBApiTAccounttype.SUPPLIER; Suppliers.Genre = 1;
             // General Account
             m_Account = new Comptes();
-            m_Account.AccountType = 0; m_Account.Genre = 1;
+            m_Account.AccountType = (int)WBApiTAccounttype.ACCOUNT; m_Account.Genre = 1;
             m_bInitEarlyDone = true;
         
 
@@ -1145,7 +1145,6 @@ namespace SolnoMex
             string strCentralReportAccount;
             string strFullBooyearReport;
             string strCurrentBookYearCurrency;
-            string strRecord;
             
             if (!m_DB.IsAlias("ACF")) {
                 return;
@@ -1156,7 +1155,7 @@ namespace SolnoMex
 
             strParam = m_Socparam.CurrentBookYearNum.ToString();
             strIndiceGLCentral = m_Socparam.SigIndiceOfYear(0).ToString();
-            strCurrentBookYearCurrency = m_Socparam.SocCurrency(m_Socparam.CurrentBookYearNum.ToString()).ToString();
+            strCurrentBookYearCurrency = m_Socparam.SocCurrency(m_Socparam.CurrentBookYearNum.ToString());
             strCentralReportAccount = "";
             
             
@@ -1173,11 +1172,10 @@ namespace SolnoMex
             VariablesSQL.ADD("CurrentBookYearNumber", strParam);
             VariablesSQL.ADD("CurrentBookyearIndice", strIndiceGLCentral); // "1" -->Num in index
             VariablesSQL.ADD("IsFullBookyearReport", strFullBooyearReport);
-            VariablesSQL.ADD("PreviousBookyearCurrencyRate", Convert.ToString(m_Socparam.SocCurrency((m_Socparam.CurrentBookYearNum - 1).ToString())) == "BEF" ? "40.3399" : "1");
+            VariablesSQL.ADD("PreviousBookyearCurrencyRate", m_Socparam.SocCurrency((m_Socparam.CurrentBookYearNum - 1).ToString()) == "BEF" ? "40.3399" : "1");
             VariablesSQL.ADD("PreviousBookyearCurrency", m_Socparam.SocCurrency((m_Socparam.CurrentBookYearNum - 1).ToString()));
             VariablesSQL.ADD("CurrentBookyearCurrency", strCurrentBookYearCurrency);
-            strRecord = strPreviousAlias;
-            m_DB.ActivateAlias(strRecord);
+            m_DB.ActivateAlias(strPreviousAlias);
         }
 
         /// <summary>
@@ -1198,7 +1196,6 @@ namespace SolnoMex
             }
             string strDBKTYPE2 = "";            
             string strPreviousAlias;
-            string strTheAlias = "";
             strPreviousAlias = m_DB.GetCurrentAlias(); 
             bool isSimulatedTransactionsPresent = false;
             if (m_DB.IsAlias("DBK"))
@@ -1227,8 +1224,7 @@ namespace SolnoMex
                 }
                 if (strPreviousAlias != "")
                 {
-                    strTheAlias = strPreviousAlias;
-                    m_DB.ActivateAlias(strTheAlias);
+                    m_DB.ActivateAlias(strPreviousAlias);
                 }
             }
             return isSimulatedTransactionsPresent;
