@@ -782,10 +782,10 @@ namespace SolnoMex
             m_DB.MoveTop();
             while (!m_DB.SelectionEof())
             {
-                string strRecordUserName = string.Concat(m_DB.GetFieldValue("USERS->NAME"), m_DB.GetFieldValue("USERS->CODESOC"));
-                string strUserNameFromSql = string.Concat(Tools.Tools.UnTrim(m_User.Name.ToUpper(), 15), Tools.Tools.UnTrim(ShortName, 15));
+                string strRecordUserAndDossier = string.Concat(m_DB.GetFieldValue("USERS->NAME"), m_DB.GetFieldValue("USERS->CODESOC"));
+                string strWantedUserAndDossier = string.Concat(Tools.Tools.UnTrim(m_User.Name.ToUpper(), 15), Tools.Tools.UnTrim(ShortName, 15));
               
-                if (strRecordUserName.Equals(strUserNameFromSql))
+                if (strRecordUserAndDossier.Equals(strWantedUserAndDossier))
                 {
 
                     strObdalinPath = strObdalinPath.Trim();                    
@@ -820,12 +820,12 @@ namespace SolnoMex
                     m_DB.MoveTop();
                     while (!m_DB.SelectionEof())
                     {
-                        strRecordUserName = string.Concat(m_DB.GetFieldValue("USERS->NAME"), m_DB.GetFieldValue("USERS->CODESOC"));
-                        strUserNameFromSql = string.Concat(Tools.Tools.UnTrim("SYSTEM", 15), Tools.Tools.UnTrim(m_Socparam.Name, 15));
+                        strRecordUserAndDossier = string.Concat(m_DB.GetFieldValue("USERS->NAME"), m_DB.GetFieldValue("USERS->CODESOC"));
+                        strWantedUserAndDossier = string.Concat(Tools.Tools.UnTrim("SYSTEM", 15), Tools.Tools.UnTrim(m_Socparam.Name, 15));
                         if (!bIsLocal)
                         {
                             // SEE THE INFORMATION ABOUT THE SYSQDOSS FOLDER, NORMALLY IS THE SAME AS THE OTHER ONE FOR THE MAIN USED BY THIS
-                            if (strRecordUserName.Equals(strUserNameFromSql))
+                            if (strRecordUserAndDossier.Equals(strWantedUserAndDossier))
                             {
                                 strObdalinPath = (string)m_DB.GetFieldValue("USERS->PATH");
                                 break;
@@ -1140,7 +1140,7 @@ namespace SolnoMex
                 return;
             }
             string strPreviousAlias;
-            string strParam;
+            string strCurrentBookYearNum;
             string strIndiceGLCentral;
             string strCentralReportAccount;
             string strFullBooyearReport;
@@ -1153,7 +1153,7 @@ namespace SolnoMex
             // get the previous alias
             strPreviousAlias = m_DB.GetCurrentAlias();
 
-            strParam = m_Socparam.CurrentBookYearNum.ToString();
+            strCurrentBookYearNum = m_Socparam.CurrentBookYearNum.ToString();
             strIndiceGLCentral = m_Socparam.SigIndiceOfYear(0).ToString();
             strCurrentBookYearCurrency = m_Socparam.SocCurrency(m_Socparam.CurrentBookYearNum.ToString());
             strCentralReportAccount = "";
@@ -1169,7 +1169,7 @@ namespace SolnoMex
             if (Db.SeekKey("REP67")) { strCentralReportAccount = m_DB.sx_GetString("ACF->NUMBER").Trim(); }
             VariablesSQL = new Obdalin.Classes.SQL.VariablesSQL();
             VariablesSQL.ADD("CentralReportAccount", strCentralReportAccount);
-            VariablesSQL.ADD("CurrentBookYearNumber", strParam);
+            VariablesSQL.ADD("CurrentBookYearNumber", strCurrentBookYearNum);
             VariablesSQL.ADD("CurrentBookyearIndice", strIndiceGLCentral); // "1" -->Num in index
             VariablesSQL.ADD("IsFullBookyearReport", strFullBooyearReport);
             VariablesSQL.ADD("PreviousBookyearCurrencyRate", m_Socparam.SocCurrency((m_Socparam.CurrentBookYearNum - 1).ToString()) == "BEF" ? "40.3399" : "1");
@@ -1194,7 +1194,7 @@ namespace SolnoMex
                 Log.Error = ("No Socparam object");
                 return false;
             }
-            string strDBKTYPE2 = "";            
+            string strSimulationJournalId = "";            
             string strPreviousAlias;
             strPreviousAlias = m_DB.GetCurrentAlias(); 
             bool isSimulatedTransactionsPresent = false;
@@ -1206,15 +1206,15 @@ namespace SolnoMex
                 {
                     if (m_DB.GetFieldValue("DBKTYPE2").ToString() == "6")
                     {
-                        strDBKTYPE2 = m_DB.GetFieldValue("DBKID").ToString();
+                        strSimulationJournalId = m_DB.GetFieldValue("DBKID").ToString();
                     }
                     m_DB.MoveNext();
                 }
                 m_DB.RemoveQuery("DBKSIMUL");
                 // Write information SQL
-                if (strDBKTYPE2 != "")
+                if (strSimulationJournalId != "")
                 {
-                    m_DB.AddQuery("ACT", "ACTSIMUL", "JNL", "", 0, strDBKTYPE2 + Tools.Tools.ValYear(m_Socparam.CurrentBookYearNum), strDBKTYPE2 + Tools.Tools.ValYear(m_Socparam.CurrentBookYearNum), "NO COMMENT");
+                    m_DB.AddQuery("ACT", "ACTSIMUL", "JNL", "", 0, strSimulationJournalId + Tools.Tools.ValYear(m_Socparam.CurrentBookYearNum), strSimulationJournalId + Tools.Tools.ValYear(m_Socparam.CurrentBookYearNum), "NO COMMENT");
                     m_DB.ActivateQuery("ACTSIMUL");
                     if (m_DB.SelectionRecCount != 0)
                     {
@@ -1487,17 +1487,17 @@ namespace SolnoMex
 
                         // nous créons les attributs de <ComputerInformation>
                         // nous les ajoutons aussi
-                        XmlAttribute CPUattrib = m_xmlLogFile.CreateAttribute("Company");
-                        computerInformationNode.Attributes.Append(CPUattrib);
-                        CPUattrib.Value = Application.CompanyName;
+                        XmlAttribute computerAttribute = m_xmlLogFile.CreateAttribute("Company");
+                        computerInformationNode.Attributes.Append(computerAttribute);
+                        computerAttribute.Value = Application.CompanyName;
 
-                        CPUattrib = m_xmlLogFile.CreateAttribute("Version");
-                        computerInformationNode.Attributes.Append(CPUattrib);
-                        CPUattrib.Value = Application.ProductVersion;
+                        computerAttribute = m_xmlLogFile.CreateAttribute("Version");
+                        computerInformationNode.Attributes.Append(computerAttribute);
+                        computerAttribute.Value = Application.ProductVersion;
 
-                        CPUattrib = m_xmlLogFile.CreateAttribute("Path");
-                        computerInformationNode.Attributes.Append(CPUattrib);
-                        CPUattrib.Value = Application.ExecutablePath;
+                        computerAttribute = m_xmlLogFile.CreateAttribute("Path");
+                        computerInformationNode.Attributes.Append(computerAttribute);
+                        computerAttribute.Value = Application.ExecutablePath;
 
                         // nous créons la balise <LogLines/> dans laquelle ns mettrons les lignes de logs
                         m_logLines = m_xmlLogFile.CreateElement("LogLines");
