@@ -67,11 +67,11 @@ namespace SolnoMex {
             string[] arrSortedList = null;
             long i = 0;
             long j = 0;
-            string strClient;
+            string strLoginName;
             string strFolderName;
-            string strClientInUserTable, strPaddedClient, sLocalClient;
+            string strClientInUserTable, strPaddedLoginName, sLocalLoginName;
             Dictionary<string,string> pathDic = new Dictionary<string, string>();
-            string tmp, lastKey;
+            string strHiddenCodes, lastKey;
             bool bIsArchived = false;
             
             // A value of 1 returns before any database access.
@@ -87,36 +87,36 @@ namespace SolnoMex {
                 return null;
             }
 
-            strClient = m_User.Name;
+            strLoginName = m_User.Name;
 
             // Needs an open USERS alias and a non-blank user name; otherwise it returns null.
-            if (! m_currentDB.IsAlias("USERS") || strClient.Trim() == "") {
+            if (! m_currentDB.IsAlias("USERS") || strLoginName.Trim() == "") {
                 return null;
             }
 
             m_currentDB.ActivateAlias("USERS");
 
-            sLocalClient = Tools.Tools.InsertCharInString(Tools.Tools.GetItemFromList(m_User.GetAlternateUsernameAndDossier(Tools.Tools.InsertCharInString(strClient,' ',15),false),1),' ', 15);
+            sLocalLoginName = Tools.Tools.InsertCharInString(Tools.Tools.GetItemFromList(m_User.GetAlternateUsernameAndDossier(Tools.Tools.InsertCharInString(strLoginName,' ',15),false),1),' ', 15);
             //If no data, then make sure Local dossier is empty
-            if (sLocalClient.Trim() == "")
+            if (sLocalLoginName.Trim() == "")
             {
                 // A blank local name is replaced by fifteen '=' characters, so it is never
                 // compared as a blank padded name.
-                sLocalClient = Tools.Tools.InsertCharInString("", '=', 15);
+                sLocalLoginName = Tools.Tools.InsertCharInString("", '=', 15);
             }
             // For users other than SYSTEM, any entry whose "$code$" appears in this string is left
             // out of the result later on.
-            if (Tools.Tools.InsertCharInString(strClient, ' ', 15) != Tools.Tools.InsertCharInString("SYSTEM", ' ', 15))
+            if (Tools.Tools.InsertCharInString(strLoginName, ' ', 15) != Tools.Tools.InsertCharInString("SYSTEM", ' ', 15))
             {
-                tmp = "$USERS$GROUPS$";
+                strHiddenCodes = "$USERS$GROUPS$";
             }
             else
             {
-                tmp = "";
+                strHiddenCodes = "";
             }
 
             m_currentDB.MoveTop();
-            strPaddedClient = Tools.Tools.InsertCharInString(strClient, ' ', 15);
+            strPaddedLoginName = Tools.Tools.InsertCharInString(strLoginName, ' ', 15);
 
             while (!m_currentDB.SelectionEof())
             {
@@ -135,8 +135,8 @@ namespace SolnoMex {
                 }
                 // Rows are matched on the full padded name, so the user's own rows and the
                 // local-name rows both count.
-                if (m_currentDB.GetFieldValue("USERS->NAME").ToString() == strPaddedClient ||
-                    m_currentDB.GetFieldValue("USERS->NAME").ToString() == sLocalClient)
+                if (m_currentDB.GetFieldValue("USERS->NAME").ToString() == strPaddedLoginName ||
+                    m_currentDB.GetFieldValue("USERS->NAME").ToString() == sLocalLoginName)
                 {
                     string Etat_BkyEnc = m_currentDB.GetFieldValue("CODESOC").ToString().Trim(); //Is Locked Bookyear
 
@@ -197,7 +197,7 @@ namespace SolnoMex {
             if (strListOfCompanies != null) {
                 for (i = strListOfCompanies.Length - 1; i >= 0; i--) {
                     if (! (strListOfCompanies[i] == lastKey)) {
-                        if (tmp.IndexOf("$" + strListOfCompanies[i].Trim() + "$") == -1) {
+                        if (strHiddenCodes.IndexOf("$" + strListOfCompanies[i].Trim() + "$") == -1) {
                             if (arrSortedList == null) {
                                 arrSortedList = new string[1];
                             } else {
@@ -215,7 +215,7 @@ namespace SolnoMex {
                 }
             } else {
                 // The empty result is logged, and null is returned.
-                Log.Error = "No information found for user : " + strClient;
+                Log.Error = "No information found for user : " + strLoginName;
             }
 
             return arrSortedList;
