@@ -134,10 +134,10 @@ namespace SolnoMex
             listpath = m_CurrentDBClass.ExecuteSQL(strVrComm, false, usersdbaccess);
             try
             {
-                IntPtr result2 = Tools.Tools.ConvertStringToIntPtr(Tools.Tools.GetItemFromList(listpath, 2));
-                if (m_CurrentDBClass.GetRecordCount(result2) != 0)
+                IntPtr resultHandle = Tools.Tools.ConvertStringToIntPtr(Tools.Tools.GetItemFromList(listpath, 2));
+                if (m_CurrentDBClass.GetRecordCount(resultHandle) != 0)
                 {
-                    string strPath = m_CurrentDBClass.GetFieldValue(result2, "PATH", true).ToString();
+                    string strPath = m_CurrentDBClass.GetFieldValue(resultHandle, "PATH", true).ToString();
                     if (strPath.Substring(0, 2) == "11")
                     {
                         m_CurrentAlternateUserNameAndDossier = ConstVariables.USERSYSTEM + ",";
