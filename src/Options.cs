@@ -88,34 +88,34 @@ namespace SolnoMex
         {
             // GetValue returns null when the key is missing, and the given default when only the
             // value is missing.
-            object oLoadParameters = Microsoft.Win32.Registry.GetValue(keyName, "IsNewSheet", "0");
-            if (oLoadParameters == null)
+            object oRegistryValue = Microsoft.Win32.Registry.GetValue(keyName, "IsNewSheet", "0");
+            if (oRegistryValue == null)
             {
                 NewSheet = false;
             }
             else
             {
-                NewSheet = ToBoolean(oLoadParameters, false);
+                NewSheet = ToBoolean(oRegistryValue, false);
             }
 
-            oLoadParameters = Microsoft.Win32.Registry.GetValue(keyName, "SheetRemove", "1");
-            if (oLoadParameters == null)
+            oRegistryValue = Microsoft.Win32.Registry.GetValue(keyName, "SheetRemove", "1");
+            if (oRegistryValue == null)
             {
                 ClearSheet = true;
             }
             else
             {
-                ClearSheet = ToBoolean(oLoadParameters, true);
+                ClearSheet = ToBoolean(oRegistryValue, true);
             }
 
-            oLoadParameters = Microsoft.Win32.Registry.GetValue(keyName, "WithTitle", "1");
-            if (oLoadParameters == null)
+            oRegistryValue = Microsoft.Win32.Registry.GetValue(keyName, "WithTitle", "1");
+            if (oRegistryValue == null)
             {
                 WithTitle = true;
             }
             else
             {
-                WithTitle = ToBoolean(oLoadParameters, true);
+                WithTitle = ToBoolean(oRegistryValue, true);
             }
         }
 
