@@ -376,7 +376,7 @@ namespace SolnoMex
             m_Suppliers.CurrentDB = m_DB;
             m_Customers.CurrentDB = m_DB;
             m_Account.CurrentDB = m_DB;
-            m_ObdalinIni.currentdbcls = m_DB;
+            m_ObdalinIni.CurrentDB = m_DB;
             m_Param.CurrentDB = m_DB;
             //---------------------------------------
 

@@ -26,7 +26,7 @@ namespace SolnoMex.Tools
         /// Only read by the FileName setter, so it must be assigned before FileName is set or the
         /// USERS alias lookup is skipped.
         /// </summary>
-        internal DbClass currentdbcls { get; set; }
+        internal DbClass CurrentDB { get; set; }
 
         private string _iniFileName;
         private string LocalIniFileName;
@@ -101,14 +101,14 @@ namespace SolnoMex.Tools
 
                 // UserDbfPath is read after _iniFileName may have changed, so it reflects the
                 // redirected file.
-                if (!string.IsNullOrEmpty(UserDbfPath) && currentdbcls != null)
+                if (!string.IsNullOrEmpty(UserDbfPath) && CurrentDB != null)
                 {
-                    if (currentdbcls.IsAlias("USERS"))
+                    if (CurrentDB.IsAlias("USERS"))
                     {
                         // A USERS alias in the database takes priority; otherwise a folder holding
                         // USERS.DBF and obdalin.ini but no obdalin.exe supplies the secondary
                         // file.
-                        AlternativeFileName = currentdbcls.BaseName("USERS");
+                        AlternativeFileName = CurrentDB.BaseName("USERS");
                     }
                     else
                     {
