@@ -14,7 +14,7 @@ namespace SolnoMex.Classes.Inner_Object
     {
         private string pParam = "";
 
-        private string pCode = "";
+        private string m_ConflictPosition = "";
 
         private DbClass m_currentDB;
 
@@ -50,7 +50,7 @@ namespace SolnoMex.Classes.Inner_Object
             }
             set
             {
-                this.pCode = value;
+                this.m_ConflictPosition = value;
             }
         }
 
@@ -99,7 +99,7 @@ namespace SolnoMex.Classes.Inner_Object
         {
             set
             {
-                string text = "";
+                string allowedResolutions = "";
                 if (this.m_currentDB == null)
                 {
                     ObdalinObject64.Log.Error = "No database object";
@@ -116,83 +116,83 @@ namespace SolnoMex.Classes.Inner_Object
                     switch (code)
                     {
                         case "ACC_MISS":
-                            text = "3";
+                            allowedResolutions = "3";
                             break;
                         case "MEM_DIFF":
-                            text = "2,4";
+                            allowedResolutions = "2,4";
                             break;
                         case "ACC_MOD":
-                            text = "2,4";
+                            allowedResolutions = "2,4";
                             break;
                         case "DBK_TYP":
-                            text = "3";
+                            allowedResolutions = "3";
                             break;
                         case "DOC_NUM":
-                            text = "2,4,6";
+                            allowedResolutions = "2,4,6";
                             break;
                         case "NOT_FILL":
-                            text = "3";
+                            allowedResolutions = "3";
                             break;
                         case "DOC_ANA":
-                            text = "2,4,6";
+                            allowedResolutions = "2,4,6";
                             break;
                         case "SEQ_RUPT":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "PER_CLO":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "ZON_GLA":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "ANF_MOD":
-                            text = "2,4";
+                            allowedResolutions = "2,4";
                             break;
                         case "ANA_BAL":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "TAB_MOD":
-                            text = "2";
+                            allowedResolutions = "2";
                             break;
                         case "OUT_DAT":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "OUT_BKY":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "DOC_SIM":
-                            text = "2,5";
+                            allowedResolutions = "2,5";
                             break;
                         case "CUR_ERR":
-                            text = "2";
+                            allowedResolutions = "2";
                             break;
                         case "SAM_FIL":
-                            text = "7";
+                            allowedResolutions = "7";
                             break;
                         case "FILE_REV":
-                            text = "7";
+                            allowedResolutions = "7";
                             break;
                         case "ACN_MIS":
-                            text = "3";
+                            allowedResolutions = "3";
                             break;
                         case "VAT_LOCK":
-                            text = "1";
+                            allowedResolutions = "1";
                             break;
                         case "LANG_ERR":
-                            text = "7";
+                            allowedResolutions = "7";
                             break;
                         case "GLAN_INC":
-                            text = "4";
+                            allowedResolutions = "4";
                             break;
                         default:
-                            text = "";
+                            allowedResolutions = "";
                             break;
                     }
                     
                     // This is a substring test on the text form of value. It only matches when
                     // that text appears in the list, e.g. "4" within "2,4,6". A value whose text
                     // is outside the list is ignored without any log entry.
-                    if(text.IndexOf(value.ToString()) != -1)
+                    if(allowedResolutions.IndexOf(value.ToString()) != -1)
                     {
                         this.m_currentDB.PutFieldValue("ACTION", value.ToString());
                     }
@@ -229,8 +229,8 @@ namespace SolnoMex.Classes.Inner_Object
 
         private void ActiveConflict()
         {
-            IntPtr intPtr = IntPtr.Zero;
-            int num = 1;
+            IntPtr conflictIndexHandle = IntPtr.Zero;
+            int conflictPosition = 1;
             if (this.m_currentDB == null)
             {
                 ObdalinObject64.Log.Error = "No database object";
@@ -242,20 +242,20 @@ namespace SolnoMex.Classes.Inner_Object
                 this.m_currentDB.AddQuery("CONFLICTS", "WCOUNT", "CONFLENUM", "", 0L, "1W", "1W", "NO COMMENT");
                 this.m_currentDB.ActivateQuery("WCOUNT");
                 this.m_currentDB.MoveTop();
-                intPtr = this.m_currentDB.GetCurrentSelectedIndexHandle;
+                conflictIndexHandle = this.m_currentDB.GetCurrentSelectedIndexHandle;
                 try
                 {
-                    // pCode holds the 1-based position given by Warnings.Item or LItem, not a
-                    // warning code. If it does not parse, num stays 1 and the first row is used.
+                    // m_ConflictPosition holds the 1-based position given by Warnings.Item or LItem, not a
+                    // warning code. If it does not parse, conflictPosition stays 1 and the first row is used.
                     // Example: a position of 5 skips 4 rows past the top.
-                    num = Convert.ToInt32(this.pCode);
+                    conflictPosition = Convert.ToInt32(this.m_ConflictPosition);
                 }
                 catch (Exception)
                 {
                 }
                 // The skip starts from the top of the WCOUNT selection, so each read re-positions
                 // on the same row whatever the cursor did in between.
-                this.m_currentDB.AdsSkipToPos(intPtr, num - 1);
+                this.m_currentDB.AdsSkipToPos(conflictIndexHandle, conflictPosition - 1);
             }
         }
     }
