@@ -89,7 +89,7 @@ namespace SolnoMex.Classes.Inner_Object
                 // names returned by AllowableActions. Both map the same codes to the same numbers:
                 // 1 wbAccept, 2 wbReplace, 3 wbBlankRecord, 4 wbIgnore, 5 wbDontCopy, 6
                 // wbEraseAll, 7 wbInformation.
-                string[] ArrayOfError = { "", "ACC_FLD", "ACC_MISS", "DBK_MISS", "SEQ_RUPT", "DOC_NUM", "DOC_BAL", "ACC_MOD", "DOC_EXI", "TAB_MOD", "DBK_TYP", "MEM_DIFF", "DOC_SIM", "SAM_FIL", "FILE_REV",
+                string[] knownErrorCodes = { "", "ACC_FLD", "ACC_MISS", "DBK_MISS", "SEQ_RUPT", "DOC_NUM", "DOC_BAL", "ACC_MOD", "DOC_EXI", "TAB_MOD", "DBK_TYP", "MEM_DIFF", "DOC_SIM", "SAM_FIL", "FILE_REV",
             "LANG_ERR", "NOT_FILL","MAT_ERR","VAT_NUM","LEN_ACCO","CUR_ERR","CAR_SPA","OUT_DAT","DBK_TYP2","CAR_ERR","DBK_ERR","YEAR_ERR","TYP_ERR","CID_ERR","NAM_ERR","BKC_ERR","VAT_ERR","PER_CLO",
             "ANF_MOD","ZON_GLA", "ANA_BAL","DOC_ANA","ACN_MIS","FLD_MISS","DEC_ERR","BAD_DATE","OUT_BKY","GLAN_INC","VAT_LOCK"};
                 string sResolution;
@@ -405,7 +405,7 @@ namespace SolnoMex.Classes.Inner_Object
                 // Index 0 is never used below. The index of each name matches the resolution
                 // number accepted by SetResolution, for example index 2 is wbReplace, which is
                 // resolution 2.
-                string[] ArrayOfError = {"wbToResolve", "wbAccept", "wbReplace", "wbBlankRecord", "wbIgnore", "wbDontCopy", "wbEraseAll", "wbInformation" };
+                string[] resolutionNames = {"wbToResolve", "wbAccept", "wbReplace", "wbBlankRecord", "wbIgnore", "wbDontCopy", "wbEraseAll", "wbInformation" };
                 // The case lists here must match the ones in SetResolution. A code listed in one
                 // place only would show an action that can never be stored, or store an action
                 // that is never shown.
@@ -415,16 +415,16 @@ namespace SolnoMex.Classes.Inner_Object
                     case "DBK_TYP":
                     case "NOT_FILL":
                     case "ACN_MIS":
-                        sManAction = ArrayOfError[3];
+                        sManAction = resolutionNames[3];
                         break;
                     case "MEM_DIFF":
                     case "ACC_MOD":
                     case "ANF_MOD":
-                        sManAction = ArrayOfError[2] + "," + ArrayOfError[4];
+                        sManAction = resolutionNames[2] + "," + resolutionNames[4];
                         break;
                     case "DOC_NUM":
                     case "DOC_ANA":
-                        sManAction = ArrayOfError[2] + "," + ArrayOfError[4] + "," + ArrayOfError[6];
+                        sManAction = resolutionNames[2] + "," + resolutionNames[4] + "," + resolutionNames[6];
                         break;
                     case "SEQ_RUPT":
                     case "OUT_DAT":
@@ -432,25 +432,25 @@ namespace SolnoMex.Classes.Inner_Object
                     case "ZON_GLA":
                     case "ANA_BAL":
                     case "OUT_BKY":
-                        sManAction = ArrayOfError[1];
+                        sManAction = resolutionNames[1];
                         break;
                     case "TAB_MOD":
                     case "CUR_ERR":
-                        sManAction = ArrayOfError[2];
+                        sManAction = resolutionNames[2];
                         break;
                     case "DOC_SIM":
-                        sManAction = ArrayOfError[2] + "," + ArrayOfError[5];
+                        sManAction = resolutionNames[2] + "," + resolutionNames[5];
                         break;
                     case "SAM_FIL":
                     case "FILE_REV":
                     case "LANG_ERR":
-                        sManAction = ArrayOfError[7];
+                        sManAction = resolutionNames[7];
                         break;
                     case "GLAN_INC":		// Error code 530
-                        sManAction = ArrayOfError[4];
+                        sManAction = resolutionNames[4];
                         break;
                     case "VAT_LOCK":		// Error code 550
-                        sManAction = ArrayOfError[1];
+                        sManAction = resolutionNames[1];
                         break;
                     // Codes without an entry return an empty list, meaning no resolution is
                     // offered.
@@ -463,250 +463,249 @@ namespace SolnoMex.Classes.Inner_Object
         }
 
         /// <summary>
-        /// Returns one message in three languages, chosen by WbLanguage. sERes holds the French
-        /// text, sNRes the Dutch text and sFRes the English text.
+        /// Returns one message in three languages, chosen by WbLanguage.
         /// </summary>
         private string Msgt(int NumMsg)
         {
-            string sFRes = "";
-            string sNRes = "";
-            string sERes = "";
+            string englishText = "";
+            string dutchText = "";
+            string frenchText = "";
             switch (NumMsg)
             {
                 case 10: //Des périodes vont être clôturées  /Periodes gaan afgesloten worden /'The periods will be closed
-                    sERes = "Des périodes vont être clôturées";
-                    sNRes = "Periodes gaan afgesloten worden";
-                    sFRes = "The periods will be closed"; break;
+                    frenchText = "Des périodes vont être clôturées";
+                    dutchText = "Periodes gaan afgesloten worden";
+                    englishText = "The periods will be closed"; break;
                 case 20: //Déséquilibre des montants TVA / De btw-bedragen zijn niet in evenwicht / Unbalance of the vat amounts
-                    sERes = "Déséquilibre des montants TVA";
-                    sNRes = "De btw-bedragen zijn niet in evenwicht";
-                    sFRes = "Unbalance of the vat amounts"; break;
+                    frenchText = "Déséquilibre des montants TVA";
+                    dutchText = "De btw-bedragen zijn niet in evenwicht";
+                    englishText = "Unbalance of the vat amounts"; break;
                 case 30: //Numéro TVA invalide / Ongeldige BTW nummer / Invalid VAT number
-                    sERes = "Numéro TVA invalide";
-                    sNRes = "Ongeldige BTW nummer";
-                    sFRes = "Invalid VAT number"; break;
+                    frenchText = "Numéro TVA invalide";
+                    dutchText = "Ongeldige BTW nummer";
+                    englishText = "Invalid VAT number"; break;
                 case 40: //Compte banquaire invalide / Ongeldige bankrekeningnummer / Invalid bank account
-                    sERes = "Compte banquaire invalide";
-                    sNRes = "Ongeldige bankrekeningnummer";
-                    sFRes = "Invalid bank account"; break;
+                    frenchText = "Compte banquaire invalide";
+                    dutchText = "Ongeldige bankrekeningnummer";
+                    englishText = "Invalid bank account"; break;
                 case 50: //L'intitulé de la fiche n'est pas rempli / De titel van de fiche werd niet ingevuld / The title of the style sheet is not filled
-                    sERes = "L'intitulé de la fiche n'est pas rempli";
-                    sNRes = "De titel van de fiche werd niet ingevuld";
-                    sFRes = "The title of the style sheet is not filled"; break;
+                    frenchText = "L'intitulé de la fiche n'est pas rempli";
+                    dutchText = "De titel van de fiche werd niet ingevuld";
+                    englishText = "The title of the style sheet is not filled"; break;
                 case 60: //Les centralisateurs sont incorrects / De centraliserende rekeningen zijn fout / The posting-up accounts are incorrect
-                    sERes = "Les centralisateurs sont incorrects";
-                    sNRes = "De centraliserende rekeningen zijn fout";
-                    sFRes = "The posting-up accounts are incorrect"; break;
+                    frenchText = "Les centralisateurs sont incorrects";
+                    dutchText = "De centraliserende rekeningen zijn fout";
+                    englishText = "The posting-up accounts are incorrect"; break;
                 case 70: //Il existe des types de documents non valide / Sommige documenttypes zijn fout / There is some invalid document types
-                    sERes = "Il existe des types de documents non valide";
-                    sNRes = "Sommige documenttypes zijn fout";
-                    sFRes = "There is some invalid document types"; break;
+                    frenchText = "Il existe des types de documents non valide";
+                    dutchText = "Sommige documenttypes zijn fout";
+                    englishText = "There is some invalid document types"; break;
                 case 80: //Présence d'une année comptable non valide dans les écritures / Het boekjaar vermeld in sommige boekingen is fout / There is an invalid fiscal year in the transactions
-                    sERes = "Présence d'une année comptable non valide dans les écritures";
-                    sNRes = "Het boekjaar vermeld in sommige boekingen is fout";
-                    sFRes = "There is an invalid fiscal year in the transactions"; break;
+                    frenchText = "Présence d'une année comptable non valide dans les écritures";
+                    dutchText = "Het boekjaar vermeld in sommige boekingen is fout";
+                    englishText = "There is an invalid fiscal year in the transactions"; break;
                 case 90: //Utilisation abusive du journal REOPEN, réservé à Obdalin / Verkeerd gebruik van het REOPEN dagboek (voorbehouden aan Obdalin) / Abusive use of daybook REOPEN, reserved to Obdalin
-                    sERes = "Utilisation abusive du journal REOPEN, réservé à Obdalin";
-                    sNRes = "Verkeerd gebruik van het REOPEN dagboek (voorbehouden aan Obdalin)";
-                    sFRes = "Abusive use of daybook REOPEN, reserved to Obdalin"; break;
+                    frenchText = "Utilisation abusive du journal REOPEN, réservé à Obdalin";
+                    dutchText = "Verkeerd gebruik van het REOPEN dagboek (voorbehouden aan Obdalin)";
+                    englishText = "Abusive use of daybook REOPEN, reserved to Obdalin"; break;
                 case 100: //Caractère interdit présent dans une référence / Ongeldig teken in een referentie / Forbidden character in reference field
-                    sERes = "Caractère interdit présent dans une référence";
-                    sNRes = "Ongeldig teken in een referentie";
-                    sFRes = "Forbidden character in reference field"; break;
+                    frenchText = "Caractère interdit présent dans une référence";
+                    dutchText = "Ongeldig teken in een referentie";
+                    englishText = "Forbidden character in reference field"; break;
                 case 110: //Erreur dans la cohérence des journaux / De dagboeken zijn niet coherent / Error in daybook consistency
-                    sERes = "Erreur dans la cohérence des journaux";
-                    sNRes = "De dagboeken zijn niet coherent";
-                    sFRes = "Error in daybook consistency"; break;
+                    frenchText = "Erreur dans la cohérence des journaux";
+                    dutchText = "De dagboeken zijn niet coherent";
+                    englishText = "Error in daybook consistency"; break;
                 case 120: //Document hors période / Document buiten periode / Document out of period
-                    sERes = "Document hors période";
-                    sNRes = "Document buiten periode";
-                    sFRes = "Document out of period"; break;
+                    frenchText = "Document hors période";
+                    dutchText = "Document buiten periode";
+                    englishText = "Document out of period"; break;
                 case 130: //Présence d'un espace comme premier caractère / Het eerste caracter is een spatie / The field start with a space
-                    sERes = "Présence d'un espace comme premier caractère";
-                    sNRes = "Het eerste caracter is een spatie";
-                    sFRes = "The field start with a space"; break;
+                    frenchText = "Présence d'un espace comme premier caractère";
+                    dutchText = "Het eerste caracter is een spatie";
+                    englishText = "The field start with a space"; break;
                 case 140: //Les monnaies ont été modifiées / De vreemde valuta's werden gewijzigd / The currencies has been updated
-                    sERes = "Les monnaies ont été modifiées";
-                    sNRes = "De vreemde valuta's werden gewijzigd";
-                    sFRes = "The currencies has been updated"; break;
+                    frenchText = "Les monnaies ont été modifiées";
+                    dutchText = "De vreemde valuta's werden gewijzigd";
+                    englishText = "The currencies has been updated"; break;
                 case 150: //Longueur des comptes différents / Verschillende lengtes van rekeningen / The length of accounts are different
-                    sERes = "Longueur des comptes différents";
-                    sNRes = "Verschillende lengtes van rekeningen";
-                    sFRes = "The length of accounts are different"; break;
+                    frenchText = "Longueur des comptes différents";
+                    dutchText = "Verschillende lengtes van rekeningen";
+                    englishText = "The length of accounts are different"; break;
                 case 160: //Code TVA inexistant dans Obdalin / Onbestaande BTW code / VAT code not exists in Obdalin
-                    sERes = "Code TVA inexistant dans Obdalin";
-                    sNRes = "Onbestaande BTW code";
-                    sFRes = "VAT code not exists in Obdalin"; break;
+                    frenchText = "Code TVA inexistant dans Obdalin";
+                    dutchText = "Onbestaande BTW code";
+                    englishText = "VAT code not exists in Obdalin"; break;
                 case 170: //Les informations de lettrages ne correspondent pas à la structure de Obdalin. / De gegevens omtrent matching stemmen niet overeen met de structuur van Obdalin. 
-                    sERes = "Les informations de lettrages ne correspondent pas à la structure de Obdalin.";
-                    sNRes = "De gegevens omtrent matching stemmen niet overeen met de structuur van Obdalin.";
-                    sFRes = "The matching information doesn't match to the Obdalin's structure."; break;
+                    frenchText = "Les informations de lettrages ne correspondent pas à la structure de Obdalin.";
+                    dutchText = "De gegevens omtrent matching stemmen niet overeen met de structuur van Obdalin.";
+                    englishText = "The matching information doesn't match to the Obdalin's structure."; break;
                 case 180: //Il y a des champs indispensables qui ne sont pas remplis / Sommige velden zijn leeg / There are mandatory field which are not filled
-                    sERes = "Il y a des champs indispensables qui ne sont pas remplis";
-                    sNRes = "Sommige velden zijn leeg";
-                    sFRes = "There are mandatory field which are not filled"; break;
+                    frenchText = "Il y a des champs indispensables qui ne sont pas remplis";
+                    dutchText = "Sommige velden zijn leeg";
+                    englishText = "There are mandatory field which are not filled"; break;
                 case 190: //Journaux rigoureusement identiques aux informations de lettrages près. / Op de matching na zijn deze dagboeken strikt identiek. / Daybooks strictly identical to the matching.
-                    sERes = "Journaux rigoureusement identiques aux informations de lettrages près.";
-                    sNRes = "Op de matching na zijn deze dagboeken strikt identiek.";
-                    sFRes = "Daybooks strictly identical to the matching."; break;
+                    frenchText = "Journaux rigoureusement identiques aux informations de lettrages près.";
+                    dutchText = "Op de matching na zijn deze dagboeken strikt identiek.";
+                    englishText = "Daybooks strictly identical to the matching."; break;
                 case 200: //Erreur dans un mémo associé / Fout in de verbonden memo / Error in an associated memo
-                    sERes = "Erreur dans un mémo associé";
-                    sNRes = "Fout in de verbonden memo";
-                    sFRes = "Error in an associated memo"; break;
+                    frenchText = "Erreur dans un mémo associé";
+                    dutchText = "Fout in de verbonden memo";
+                    englishText = "Error in an associated memo"; break;
                 case 210: //Le journal n'est pas semblable. /Het dagboek is niet gelijkaardig. /The daybook is not the same.
-                    sERes = "Le journal n'est pas semblable.";
-                    sNRes = "Het dagboek is niet gelijkaardig.";
-                    sFRes = "The daybook is not the same."; break;
+                    frenchText = "Le journal n'est pas semblable.";
+                    dutchText = "Het dagboek is niet gelijkaardig.";
+                    englishText = "The daybook is not the same."; break;
                 case 220: //La référence d'une table a été modifiée. /De referentie van een tabel werd gewijzigd. /The reference of a table has been updated.
-                    sERes = "La référence d'une table a été modifiée.";
-                    sNRes = "De referentie van een tabel werd gewijzigd.";
-                    sFRes = "The reference of a table has been updated."; break;
+                    frenchText = "La référence d'une table a été modifiée.";
+                    dutchText = "De referentie van een tabel werd gewijzigd.";
+                    englishText = "The reference of a table has been updated."; break;
                 case 230: //Un document avec ce numéro existe déjà dans la comptabilité / Een document met deze nummer bestaat in de boekhouding /A document with this number already exists in the accounting
-                    sERes = "Un document avec ce numéro existe déjà dans la comptabilité";
-                    sNRes = "Een document met deze nummer bestaat in de boekhouding";
-                    sFRes = "A document with this number already exists in the accounting"; break;
+                    frenchText = "Un document avec ce numéro existe déjà dans la comptabilité";
+                    dutchText = "Een document met deze nummer bestaat in de boekhouding";
+                    englishText = "A document with this number already exists in the accounting"; break;
                 case 240: //Le contenu d'une fiche a été modifié  /De inhoud van een fiche werd gewijzigd  /The contents of a style sheet has been modified 
-                    sERes = "Le contenu d'une fiche a été modifié ";
-                    sNRes = "De inhoud van een fiche werd gewijzigd ";
-                    sFRes = "The contents of a style sheet has been modified "; break;
+                    frenchText = "Le contenu d'une fiche a été modifié ";
+                    dutchText = "De inhoud van een fiche werd gewijzigd ";
+                    englishText = "The contents of a style sheet has been modified "; break;
                 case 250: //Opération déséquilibrée / Onevenwichtige verrichting / Unbalanced operation
-                    sERes = "Opération déséquilibrée";
-                    sNRes = "Onevenwichtige verrichting";
-                    sFRes = "Unbalanced operation"; break;
+                    frenchText = "Opération déséquilibrée";
+                    dutchText = "Onevenwichtige verrichting";
+                    englishText = "Unbalanced operation"; break;
                 case 260: //Il existe déjà des écritures pour une des périodes importées / Er bestaan reeds boekingen voor een van de geïmporteerde periodes / There are already transactions for one of the imported periods
-                    sERes = "Il existe déjà des écritures pour une des périodes importées";
-                    sNRes = "Er bestaan reeds boekingen voor een van de geïmporteerde periodes";
-                    sFRes = "There are already transactions for one of the imported periods"; break;
+                    frenchText = "Il existe déjà des écritures pour une des périodes importées";
+                    dutchText = "Er bestaan reeds boekingen voor een van de geïmporteerde periodes";
+                    englishText = "There are already transactions for one of the imported periods"; break;
                 case 270: //Rupture de séquentialité / Onderbreking in de sequentie / Sequentiality break
-                    sERes = "Rupture de séquentialité";
-                    sNRes = "Onderbreking in de sequentie";
-                    sFRes = "Sequentiality break"; break;
+                    frenchText = "Rupture de séquentialité";
+                    dutchText = "Onderbreking in de sequentie";
+                    englishText = "Sequentiality break"; break;
                 case 280: //Le journal n'existe pas / Het dagboek bestaat niet / The daybook doesn't exist
-                    sERes = "Le journal n'existe pas";
-                    sNRes = "Het dagboek bestaat niet";
-                    sFRes = "The daybook doesn't exist"; break;
+                    frenchText = "Le journal n'existe pas";
+                    dutchText = "Het dagboek bestaat niet";
+                    englishText = "The daybook doesn't exist"; break;
                 case 290: //La référence n'existe nulle part. / De referentie bestaat niet. / The reference doesn't exist.
-                    sERes = "La référence n'existe nulle part.";
-                    sNRes = "De referentie bestaat niet.";
-                    sFRes = "The reference doesn't exist."; break;
+                    frenchText = "La référence n'existe nulle part.";
+                    dutchText = "De referentie bestaat niet.";
+                    englishText = "The reference doesn't exist."; break;
                 case 300: //Le nombre de champs est différent / Er zijn niet evenveel velden / The number of fields is different
-                    sERes = "Le nombre de champs est différent";
-                    sNRes = "Er zijn niet evenveel velden";
-                    sFRes = "The number of fields is different"; break;
+                    frenchText = "Le nombre de champs est différent";
+                    dutchText = "Er zijn niet evenveel velden";
+                    englishText = "The number of fields is different"; break;
                 case 310: //Langue du dossier incorrecte / Foutieve taal van het dossier / Dossier language is incorrect
-                    sERes = "Langue du dossier incorrecte";
-                    sNRes = "Foutieve taal van het dossier";
-                    sFRes = "Dossier language is incorrect"; break;
+                    frenchText = "Langue du dossier incorrecte";
+                    dutchText = "Foutieve taal van het dossier";
+                    englishText = "Dossier language is incorrect"; break;
                 case 320: //Version des fichiers incorrectes / Foutieve versie van de bestanden / File versioning is incorrect
-                    sERes = "Version des fichiers incorrectes";
-                    sNRes = "Foutieve versie van de bestanden";
-                    sFRes = "File versioning is incorrect"; break;
+                    frenchText = "Version des fichiers incorrectes";
+                    dutchText = "Foutieve versie van de bestanden";
+                    englishText = "File versioning is incorrect"; break;
                 case 330: //Nombre de zone incorrecte ou nulle ! / Foutieve aantal velden of aantal nul ! / Number of field incorrect or null ! 
-                    sERes = "Nombre de zone incorrecte ou nulle !";
-                    sNRes = "Foutieve aantal velden of aantal nul !";
-                    sFRes = "Number of field incorrect or null !"; break;
+                    frenchText = "Nombre de zone incorrecte ou nulle !";
+                    dutchText = "Foutieve aantal velden of aantal nul !";
+                    englishText = "Number of field incorrect or null !"; break;
                 case 340: //Zone analytique non reprise (ni dans l'import, ni dans la destination) / Analytisch veld niet teruggenomen (noch in de import noch in de bestemming) / Cost field not kept (neither in the import or in the destination)
-                    sERes = "Zone analytique non reprise (ni dans l'import, ni dans la destination)";
-                    sNRes = "Analytisch veld niet teruggenomen (noch in de import noch in de bestemming)";
-                    sFRes = "Cost field not kept (neither in the import or in the destination)"; break;
+                    frenchText = "Zone analytique non reprise (ni dans l'import, ni dans la destination)";
+                    dutchText = "Analytisch veld niet teruggenomen (noch in de import noch in de bestemming)";
+                    englishText = "Cost field not kept (neither in the import or in the destination)"; break;
                 case 350: //La contrepartie n'existe pas dans la comptabilité / De tegenboeking bestaat niet in de boekhouding / The counterparty doesn't exist in the accounting
-                    sERes = "La contrepartie n'existe pas dans la comptabilité";
-                    sNRes = "De tegenboeking bestaat niet in de boekhouding";
-                    sFRes = "The counterparty doesn't exist in the accounting"; break;
+                    frenchText = "La contrepartie n'existe pas dans la comptabilité";
+                    dutchText = "De tegenboeking bestaat niet in de boekhouding";
+                    englishText = "The counterparty doesn't exist in the accounting"; break;
                 case 360: //Le compte général n'existe pas / De algemene rekening bestaat niet / The general account doesn't exist
-                    sERes = "Le compte général n'existe pas";
-                    sNRes = "De algemene rekening bestaat niet";
-                    sFRes = "The general account doesn't exist"; break;
+                    frenchText = "Le compte général n'existe pas";
+                    dutchText = "De algemene rekening bestaat niet";
+                    englishText = "The general account doesn't exist"; break;
                 case 370: //Le journal n'existe pas / Het dagboek bestaat niet / The daybook doesn't exist
-                    sERes = "Le journal n'existe pas";
-                    sNRes = "Het dagboek bestaat niet";
-                    sFRes = "The daybook doesn't exist"; break;
+                    frenchText = "Le journal n'existe pas";
+                    dutchText = "Het dagboek bestaat niet";
+                    englishText = "The daybook doesn't exist"; break;
                 // 380 is kept as an empty entry, so DBK_EMP gets an empty description in every
                 // language.
                 case 380: //Le journal est vide -> UNUSED
-                    sERes = "";
-                    sNRes = "";
-                    sFRes = ""; break;
+                    frenchText = "";
+                    dutchText = "";
+                    englishText = ""; break;
                 case 390: //Le type de document est incorrect / Foutieve documentstype / The document type is incorrect
-                    sERes = "Le type de document est incorrect";
-                    sNRes = "Foutieve documentstype";
-                    sFRes = "The document type is incorrect"; break;
+                    frenchText = "Le type de document est incorrect";
+                    dutchText = "Foutieve documentstype";
+                    englishText = "The document type is incorrect"; break;
                 case 400: //Les structures de zones analytiques n'existent pas / De structuren van de analytische velden bestaan niet / The structures of the cost fields do not exist
-                    sERes = "Les structures de zones analytiques n'existent pas";
-                    sNRes = "De structuren van de analytische velden bestaan niet";
-                    sFRes = "The structures of the cost fields do not exist"; break;
+                    frenchText = "Les structures de zones analytiques n'existent pas";
+                    dutchText = "De structuren van de analytische velden bestaan niet";
+                    englishText = "The structures of the cost fields do not exist"; break;
                 case 410: //La longueur des zones analytique ne correspondent pas / De lengte van de analytische velden stemmen niet overeen / The length of the cost fields doesn't match
-                    sERes = "La longueur des zones analytique ne correspondent pas";
-                    sNRes = "De lengte van de analytische velden stemmen niet overeen";
-                    sFRes = "The length of the cost fields doesn't match"; break;
+                    frenchText = "La longueur des zones analytique ne correspondent pas";
+                    dutchText = "De lengte van de analytische velden stemmen niet overeen";
+                    englishText = "The length of the cost fields doesn't match"; break;
                 case 420: //Une zone incorrecte est remplie / Een foutief veld werd ingevuld / An incorrect field is filled
-                    sERes = "Une zone incorrecte est remplie";
-                    sNRes = "Een foutief veld werd ingevuld";
-                    sFRes = "An incorrect field is filled"; break;
+                    frenchText = "Une zone incorrecte est remplie";
+                    dutchText = "Een foutief veld werd ingevuld";
+                    englishText = "An incorrect field is filled"; break;
                 case 430: //Discordance entre les montants analytique et la transaction / Tegenstrijdigheid tussen de analytische bedragen en de verrichting / Discrepancy between the cost account and the transaction
-                    sERes = "Discordance entre les montants analytique et la transaction";
-                    sNRes = "Tegenstrijdigheid tussen de analytische bedragen en de verrichting";
-                    sFRes = "Discrepancy between the cost account and the transaction"; break;
+                    frenchText = "Discordance entre les montants analytique et la transaction";
+                    dutchText = "Tegenstrijdigheid tussen de analytische bedragen en de verrichting";
+                    englishText = "Discrepancy between the cost account and the transaction"; break;
                 case 440: //Ecritures analytique existent déjà / De analytische boekingen bestaan reeds / Cost data transactions already exist
-                    sERes = "Ecritures analytique existent déjà";
-                    sNRes = "De analytische boekingen bestaan reeds";
-                    sFRes = "Cost data transactions already exist"; break;
+                    frenchText = "Ecritures analytique existent déjà";
+                    dutchText = "De analytische boekingen bestaan reeds";
+                    englishText = "Cost data transactions already exist"; break;
                 case 450: //Le compte est différent / De rekening is niet dezelfde / The account is different
-                    sERes = "Le compte est différent";
-                    sNRes = "De rekening is niet dezelfde";
-                    sFRes = "The account is different"; break;
+                    frenchText = "Le compte est différent";
+                    dutchText = "De rekening is niet dezelfde";
+                    englishText = "The account is different"; break;
                 case 460: //Utilisation d'un caractère interdit / Gebruik van een verboden caracter / Used of a forbidden character
-                    sERes = "Utilisation d'un caractère interdit";
-                    sNRes = "Gebruik van een verboden caracter";
-                    sFRes = "Used of a forbidden character"; break;
+                    frenchText = "Utilisation d'un caractère interdit";
+                    dutchText = "Gebruik van een verboden caracter";
+                    englishText = "Used of a forbidden character"; break;
                 case 470: //Période bloquée / Geblokkeerde periode / Period locked
-                    sERes = "Période bloquée";
-                    sNRes = "Geblokkeerde periode";
-                    sFRes = "Period locked"; break;
+                    frenchText = "Période bloquée";
+                    dutchText = "Geblokkeerde periode";
+                    englishText = "Period locked"; break;
                 case 480: //Période validée / Gevalideerde periode / Period validated
-                    sERes = "Période validée";
-                    sNRes = "Gevalideerde periode";
-                    sFRes = "Period validated"; break;
+                    frenchText = "Période validée";
+                    dutchText = "Gevalideerde periode";
+                    englishText = "Period validated"; break;
                 case 490: //Champs obligatoire manquant / Het verplicht veld is ontbreekt / Mandatory field missing
-                    sERes = "Champs obligatoire manquant";
-                    sNRes = "Het verplicht veld is ontbreekt";
-                    sFRes = "Mandatory field missing"; break;
+                    frenchText = "Champs obligatoire manquant";
+                    dutchText = "Het verplicht veld is ontbreekt";
+                    englishText = "Mandatory field missing"; break;
                 // Entries with an empty Dutch or English text return an empty string for that
                 // language. There is no fallback to another language.
                 case 500: //Le nombre de décimale autorisée dans Obdalin est de maximum 2 / The number of decimal allowed in Obdalin is maximum 2
-                    sERes = "Le nombre de décimale autorisée dans Obdalin est de maximum 2";
-                    sNRes = "";
-                    sFRes = "The number of decimal allowed in Obdalin is maximum 2"; break;
+                    frenchText = "Le nombre de décimale autorisée dans Obdalin est de maximum 2";
+                    dutchText = "";
+                    englishText = "The number of decimal allowed in Obdalin is maximum 2"; break;
                 case 510: //Le code TVA utilisé nécessite une seconde ligne / The VAT code used requires a second line
-                    sERes = "Le code TVA utilisé nécessite une seconde ligne";
-                    sNRes = "";
-                    sFRes = "The VAT code used requires a second line"; break;
+                    frenchText = "Le code TVA utilisé nécessite une seconde ligne";
+                    dutchText = "";
+                    englishText = "The VAT code used requires a second line"; break;
                 case 520: //Format de date incorrect / Onjuiste datumlayout / Incorrect date format
-                    sERes = "Format de date incorrect";
-                    sNRes = "Onjuiste datumlayout";
-                    sFRes = "Incorrect date format"; break;
+                    frenchText = "Format de date incorrect";
+                    dutchText = "Onjuiste datumlayout";
+                    englishText = "Incorrect date format"; break;
                 case 530: //Utilisation d'un plan analytique non défini pour le compte général / Er wordt gebruik gemaakt van een analytisch plan die niet bepaald werd voor deze algemene rekening / Using an undefined cost plan for the general account
-                    sERes = "Utilisation d'un plan analytique non défini pour le compte général";
-                    sNRes = "Er wordt gebruik gemaakt van een analytisch plan die niet bepaald werd voor deze algemene rekening";
-                    sFRes = "Using an undefined cost plan for the general account"; break;
+                    frenchText = "Utilisation d'un plan analytique non défini pour le compte général";
+                    dutchText = "Er wordt gebruik gemaakt van een analytisch plan die niet bepaald werd voor deze algemene rekening";
+                    englishText = "Using an undefined cost plan for the general account"; break;
                 case 540: //Exercice comptable incorrect / Verkeerd boekjaar / Bookyear is incorrect 
-                    sERes = "Exercice comptable incorrect";
-                    sNRes = "Verkeerd boekjaar";
-                    sFRes = "Bookyear is incorrect "; break;
+                    frenchText = "Exercice comptable incorrect";
+                    dutchText = "Verkeerd boekjaar";
+                    englishText = "Bookyear is incorrect "; break;
                 case 550: //Période TVA déjà clôturée
-                    sERes = "Période TVA déjà clôturée";
-                    sNRes = "";
-                    sFRes = ""; break;
+                    frenchText = "Période TVA déjà clôturée";
+                    dutchText = "";
+                    englishText = ""; break;
                 default:
-                    sERes = "";
-                    sNRes = "";
-                    sFRes = ""; break;
+                    frenchText = "";
+                    dutchText = "";
+                    englishText = ""; break;
             }
             // Only exact uppercase "N" and "E" are recognised. "n", "e" or any other value returns
             // the French text.
-            if (WbLanguage == "N") { return sNRes; }
-            if (WbLanguage == "E") { return sFRes; }
-            return sERes;
+            if (WbLanguage == "N") { return dutchText; }
+            if (WbLanguage == "E") { return englishText; }
+            return frenchText;
         }
     }
     #endregion
@@ -816,7 +815,7 @@ namespace SolnoMex.Classes.Inner_Object
         /// it with Convert.ToInt32, so the default empty string throws FormatException if Code is
         /// read before this is set.
         /// </summary>
-        private string pCode = "";
+        private string m_ConflictPosition = "";
 
         internal DbClass CurrentDB
         {
@@ -863,7 +862,7 @@ namespace SolnoMex.Classes.Inner_Object
             }
             set
             {
-                pCode = value;
+                m_ConflictPosition = value;
             }
         }
 
@@ -882,12 +881,12 @@ namespace SolnoMex.Classes.Inner_Object
             m_currentDB.MoveTop();
             IntPtr hIndex = m_currentDB.GetCurrentSelectedIndexHandle;
 
-            // pCode is 1-based while the skip counts from the top record. Code "3" therefore skips
+            // m_ConflictPosition is 1-based while the skip counts from the top record. Code "3" therefore skips
             // 2 records and lands on the third fatal error.
-            int n = Convert.ToInt32(pCode);
+            int fatalPosition = Convert.ToInt32(m_ConflictPosition);
             // Positions beyond the selection are left to AdsSkipToPos. No range check against
             // FatalErrors.Count is made here.
-            m_currentDB.AdsSkipToPos(hIndex, (n - 1));
+            m_currentDB.AdsSkipToPos(hIndex, (fatalPosition - 1));
 
         }
     }
