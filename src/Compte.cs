@@ -226,7 +226,7 @@ namespace SolnoMex
             long startingrow, startingrow2, startingcol, i;
             long l_count = 0;
             long expectedvisiblefield = 0;
-            string strByte = "";
+            string rep67Number = "";
             long reccount;
             bool Hidden = false;
 
@@ -255,7 +255,7 @@ namespace SolnoMex
             Db.MoveTop();
             if (Db.SeekKey("REP67"))
             {
-                strByte = Db.sx_GetString("NUMBER");
+                rep67Number = Db.sx_GetString("NUMBER");
             }
 
             if (m_ExcelApp == null)
@@ -269,7 +269,7 @@ namespace SolnoMex
             {
                 try
                 {
-                    oProgressBar = (TextBox)m_pObj_callBack;
+                    oProgressBar = m_pObj_callBack;
                 }
                 catch
                 {
@@ -304,7 +304,7 @@ namespace SolnoMex
 
             Range oCell_User;
 
-            Worksheet oSheet_User = (Worksheet)(m_ExcelApp.ActiveSheet as Worksheet);
+            Worksheet oSheet_User = m_ExcelApp.ActiveSheet as Worksheet;
             oCell_User = m_ExcelApp.ActiveCell;
             startingrow2 = startingrow = oCell_User.Row;
             startingcol = oCell_User.Column;
@@ -418,12 +418,12 @@ namespace SolnoMex
                                 if (m_FieldS.Item(p).Name.Trim() == "SOLDE")
                                 {
                                     object oSecret = Db.GetFieldValue("ACF->SECRET");
-                                    bool b = false;
+                                    bool isSecret = false;
                                     if (oSecret != null)
                                     {
-                                        b = Convert.ToBoolean(oSecret);
+                                        isSecret = Convert.ToBoolean(oSecret);
                                     }
-                                    if (!IsAccessToAllAccounts && (bool)b)
+                                    if (!IsAccessToAllAccounts && isSecret)
                                     {
                                         Item[startingcol + l_count] = "**********************";
                                     }
@@ -437,7 +437,7 @@ namespace SolnoMex
 
                                                     double dDebit = Db.GetDoubleValue("TOTDEB1");
                                                     double dCredit = Db.GetDoubleValue("TOTCRE1");
-                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(dDebit - dCredit), FieldS.Item(p).Format);
+                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(dDebit - dCredit, FieldS.Item(p).Format);
                                                 }
                                                 catch { }
                                                 break;
@@ -445,31 +445,31 @@ namespace SolnoMex
                                                 switch (AccountType)
                                                 {
                                                     case 0:
-                                                        if (Db.GetFieldValue("NUMBER").ToString() == strByte)
+                                                        if (Db.GetFieldValue("NUMBER").ToString() == rep67Number)
                                                         {
                                                             if (!SocParam.IsYear1BEFYear2EUR)
                                                             {
-                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(Solde67), FieldS.Item(p).Format);
+                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Solde67, FieldS.Item(p).Format);
                                                             }
                                                             else
                                                             {
-                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)Math.Round((double)(Solde67) / (double)40.3399, 2), FieldS.Item(p).Format);
+                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Math.Round(Solde67 / 40.3399, 2), FieldS.Item(p).Format);
                                                             }
                                                         }
                                                         else
                                                             if ((Db.GetFieldValue("NUMBER").ToString().Substring(0, 1) == "6") | (Db.GetFieldValue("NUMBER").ToString().Substring(0, 1) == "7"))
                                                             {
-                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
+                                                                Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2"), FieldS.Item(p).Format);
                                                             }
                                                             else
                                                             {
                                                                 if (!SocParam.IsYear1BEFYear2EUR)
                                                                 {
-                                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1") + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2"))), FieldS.Item(p).Format);
+                                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1") + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
                                                                 }
                                                                 else
                                                                 {
-                                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)Math.Round((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / (double)40.3399, 2) + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
+                                                                    Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Math.Round((Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / 40.3399, 2) + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
                                                                 }
                                                             }
                                                         break;
@@ -477,11 +477,11 @@ namespace SolnoMex
                                                     case 2:
                                                         if (!SocParam.IsYear1BEFYear2EUR)
                                                         {
-                                                            Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1") + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2"))), FieldS.Item(p).Format);
+                                                            Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1") + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
                                                         }
                                                         else
                                                         {
-                                                            Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)Math.Round((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / (double)40.3399, 2) + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
+                                                            Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Math.Round((Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / 40.3399, 2) + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
                                                         }
                                                         break;
                                                 }
@@ -511,11 +511,11 @@ namespace SolnoMex
                                                 case 2:
                                                     if (!SocParam.IsYear1BEFYear2EUR)
                                                     {
-                                                        Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")), FieldS.Item(p).Format);
+                                                        Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1"), FieldS.Item(p).Format);
                                                     }
                                                     else
                                                     {
-                                                        Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString((double)Math.Round((double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / (double)40.3399, 2), FieldS.Item(p).Format);
+                                                        Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Math.Round((Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1")) / 40.3399, 2), FieldS.Item(p).Format);
                                                     }
                                                     break;
                                                 default:
@@ -581,8 +581,8 @@ namespace SolnoMex
                 Range oCr = cells[startingrow2, startingcol] as Range;
                 Range oCu = cells[startingrow, startingcol + l_count] as Range;
                 Range oRg = oSheet_User.Range[oCr, oCu];
-                dynamic k = oRg.Columns.Item[nSortOrder];
-                oRg.Sort(k, XlSortOrder.xlAscending, System.Type.Missing, System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo, System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
+                dynamic sortKey = oRg.Columns.Item[nSortOrder];
+                oRg.Sort(sortKey, XlSortOrder.xlAscending, System.Type.Missing, System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo, System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
                 Marshal.ReleaseComObject(oRg);
                 oRg = null;
                 Marshal.ReleaseComObject(oCr);
@@ -645,7 +645,7 @@ namespace SolnoMex
                 Db.MoveTop();
                 while (!Db.SelectionEof())
                 {
-                    dRet += (double)(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1"));
+                    dRet += Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1");
                     Db.MoveNext();
                 }
                 Db.ActivateQuery("LIST");
@@ -664,7 +664,7 @@ namespace SolnoMex
             m_ExcelApp.DisplayAlerts = false;
             string sh;
             Window oWnd = m_ExcelApp.ActiveWindow;
-            Worksheet oSheet = (Worksheet)(oWnd.ActiveSheet as Worksheet);
+            Worksheet oSheet = oWnd.ActiveSheet as Worksheet;
             Workbook oBook = m_ExcelApp.ActiveWorkbook;
             Sheets oSheets = m_ExcelApp.ActiveWorkbook.Sheets;
             sh = oSheet.Name;
@@ -718,7 +718,7 @@ namespace SolnoMex
         {
             string strFieldname = "";
             int iIndex = 0;
-            iIndex = System.Convert.ToInt32(FieldNameorNum);
+            iIndex = FieldNameorNum;
             strFieldname = m_FieldS.Item(iIndex).Name;
             string TableName = "";
             switch (AccountType)
