@@ -143,21 +143,20 @@ namespace SolnoMex
             }
             set
             {
-                int v = value;
                 // A zero value leaves the stored per-type sort order untouched, yet m_ntSortOrder
                 // still records the zero.
-                if (v != 0)
+                if (value != 0)
                 {
                     switch (m_AccounType)
                     {
                         case ((int)SolnoMex.ListType.ACCOUNTS):
-                            m_nAccountTransSortedBy = v;
+                            m_nAccountTransSortedBy = value;
                             break;
                         case ((int)SolnoMex.ListType.SUPPLIERS):
-                            m_nSupplierTransSortedBy = v;
+                            m_nSupplierTransSortedBy = value;
                             break;
                         case ((int)SolnoMex.ListType.CUSTOMERS):
-                            m_nCustomerTransSortedBy = v;
+                            m_nCustomerTransSortedBy = value;
                             break;
 
                         default:
@@ -166,7 +165,7 @@ namespace SolnoMex
 
                 }
 
-                m_ntSortOrder = v;
+                m_ntSortOrder = value;
             }
         }
         /// <summary>
@@ -303,7 +302,7 @@ namespace SolnoMex
                     object pAccountType = CurrentDB.GetFieldValue("TYPE");
                     if (pAccountType != null)
                     {
-                        pCompte.AccountType = (int)System.Convert.ToInt32(pAccountType);
+                        pCompte.AccountType = System.Convert.ToInt32(pAccountType);
                     }
                 }
                 catch (Exception)
@@ -345,7 +344,7 @@ namespace SolnoMex
         {
             if (m_AccountsList != null)
             {
-                return m_AccountsList.Count; ;
+                return m_AccountsList.Count;
             }
             return 0;
         }
