@@ -9,7 +9,7 @@ namespace SolnoMex
     {
         string m_Name = null;
         int m_pBookYearNum = 0;
-        int m_pNumber = 0;
+        int m_PeriodIndex = 0;
         SocParam m_SocParam = null;
 
         /// <summary>
@@ -31,8 +31,8 @@ namespace SolnoMex
                         // Slots are read one character in. For example, index 2 reads
                         // Substring(17, 8) and needs length 25. When the string is shorter, the
                         // whole PerLib is returned.
-                        if (perLib.Length >= ((m_pNumber * 8) + 9))
-                            perLib = perLib.Substring((m_pNumber * 8) + 1, 8);
+                        if (perLib.Length >= ((m_PeriodIndex * 8) + 9))
+                            perLib = perLib.Substring((m_PeriodIndex * 8) + 1, 8);
                     }
                     return perLib;
                 }
@@ -49,8 +49,8 @@ namespace SolnoMex
 
         public int index
         {
-            get { return m_pNumber; }
-            set { m_pNumber = value; }
+            get { return m_PeriodIndex; }
+            set { m_PeriodIndex = value; }
         }   
         internal SocParam SocParam
         {
@@ -79,8 +79,7 @@ namespace SolnoMex
             if (NamePeriod != "")
                 if (NamePeriod.IndexOf("Clô", 0) == 0 || NamePeriod.IndexOf("Afs", 0) == 0 || NamePeriod.IndexOf("Clo", 0) == 0)//CLOTURE
                 {
-                    paraN = "99";
-                    return paraN;
+                    return "99";
                 }
 
             // This is a case-insensitive search from position 1. The one-based hit position minus
