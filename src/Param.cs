@@ -156,7 +156,6 @@ namespace SolnoMex
                 {
                     if (lsSoc.Length > 4)
                     {
-                        string s = lsSoc.Substring(lsSoc.Length - 4);
                         bArchive = ((lsSoc.Length - lsSoc.LastIndexOf("-") - 1) == 4 && Convert.ToInt32(lsSoc.Substring(lsSoc.Length - 4)) > 1900 && lsSoc.LastIndexOf("-") != -1);
                     }
                 }
