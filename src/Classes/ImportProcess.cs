@@ -55,10 +55,8 @@ namespace SolnoMex.Classes
 		public int Execute(bool Deuxpasse = false)
 		{
 			// Clears the last error and always reports 0 without doing any import work.
-			int iReturn = 0;
-
             LastErrorMsg = "";
-			return iReturn;
+			return 0;
 		}
     }
 }
