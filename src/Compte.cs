@@ -101,7 +101,7 @@ namespace SolnoMex
                 {
                     switch (AccountType)
                     {
-                        case 0:
+                        case (int)ListType.ACCOUNTS:
                             if (SocParam != null)
                             {
                                 Db.AddQuery("ACF", "LIST", "GLNUMBER" + SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + value, "3" + value, "");
@@ -112,7 +112,7 @@ namespace SolnoMex
                                 ObdalinObject64.Log.Warning("number seek not found");
                             }
                             break;
-                        case 1:
+                        case (int)ListType.CUSTOMERS:
                             Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "1" + value, "1" + value, "");
                             Db.ActivateQuery("LIST");
                             if (!Db.SeekKey("1" + value.Trim()))
@@ -120,7 +120,7 @@ namespace SolnoMex
                                 ObdalinObject64.Log.Warning("number seek not found");
                             }
                             break;
-                        case 2:
+                        case (int)ListType.SUPPLIERS:
                             Db.AddQuery("CSF", "LIST", "NUMBER", "", 0, "2" + value, "2" + value, "");
                             Db.ActivateQuery("LIST");
                             if (!Db.SeekKey("2" + value.Trim()))
@@ -177,13 +177,13 @@ namespace SolnoMex
                 }
                 switch (AccountType)
                 {
-                    case 0:
+                    case (int)ListType.ACCOUNTS:
                         Db.AddQuery("ACF", "LIST", "GLNUMBER" + SocParam.SigIndiceOfYear(0).ToString(), sfilter, 0, "3" + pScope[0, 0], "3" + pScope[0, 1], "");
                         break;
-                    case 1:
+                    case (int)ListType.CUSTOMERS:
                         Db.AddQuery("CSF", "LIST", "NUMBER", sfilter, 0, "1" + pScope[1, 0], "1" + pScope[1, 1], "");
                         break;
-                    case 2:
+                    case (int)ListType.SUPPLIERS:
                         Db.AddQuery("CSF", "LIST", "NUMBER", sfilter, 0, "2" + pScope[2, 0], "2" + pScope[2, 1], "");
                         break;
                     default:
@@ -444,7 +444,7 @@ namespace SolnoMex
                                             case 2:
                                                 switch (AccountType)
                                                 {
-                                                    case 0:
+                                                    case (int)ListType.ACCOUNTS:
                                                         if (Db.GetFieldValue("NUMBER").ToString() == rep67Number)
                                                         {
                                                             if (!SocParam.IsYear1BEFYear2EUR)
@@ -473,8 +473,8 @@ namespace SolnoMex
                                                                 }
                                                             }
                                                         break;
-                                                    case 1:
-                                                    case 2:
+                                                    case (int)ListType.CUSTOMERS:
+                                                    case (int)ListType.SUPPLIERS:
                                                         if (!SocParam.IsYear1BEFYear2EUR)
                                                         {
                                                             Item[startingcol + l_count] = Tools.Tools.FormatDecimalToExcelString(Db.GetDoubleValue("TOTDEB1") - Db.GetDoubleValue("TOTCRE1") + (Db.GetDoubleValue("TOTDEB2") - Db.GetDoubleValue("TOTCRE2")), FieldS.Item(p).Format);
@@ -692,13 +692,13 @@ namespace SolnoMex
             string TableName = "";
             switch (AccountType)
             {
-                case 1:
+                case (int)ListType.CUSTOMERS:
                     TableName = "CSF";
                     break;
-                case 2:
+                case (int)ListType.SUPPLIERS:
                     TableName = "CSF";
                     break;
-                case 0:
+                case (int)ListType.ACCOUNTS:
                     TableName = "ACF";
                     break;
                 default:
@@ -723,13 +723,13 @@ namespace SolnoMex
             string TableName = "";
             switch (AccountType)
             {
-                case 1:
+                case (int)ListType.CUSTOMERS:
                     TableName = "CSF";
                     break;
-                case 2:
+                case (int)ListType.SUPPLIERS:
                     TableName = "CSF";
                     break;
-                case 0:
+                case (int)ListType.ACCOUNTS:
                     TableName = "ACF";
                     break;
                 default:
