@@ -30,7 +30,7 @@ namespace SolnoMex
         private Int32 m_nTheBookyearNum;
         private Boolean m_bnWithMatched;
         private Param m_Param;
-        private string ai;
+        private string m_strAccountNumber;
 
         public bool SocIsFullReport
         {
@@ -158,11 +158,11 @@ namespace SolnoMex
 
             // Always reads from the first record of "LIST", so the value belongs to the account
             // selected by Number or DetermineCompte. A null field returns "".
-            string tst = FieldName.ToUpper();
+            string upperFieldName = FieldName.ToUpper();
             Db.ActivateQuery("LIST");
             Db.MoveTop();
             object val = null;
-            val = Db.GetFieldValue(tst);
+            val = Db.GetFieldValue(upperFieldName);
             if (val != null)
             {
                 return val;
@@ -206,7 +206,7 @@ namespace SolnoMex
 
             get
             {
-                return ai;
+                return m_strAccountNumber;
             }
             // Stores the number, seeks its master record in "LIST", then defines and opens
             // "EXTRACTTRANSACTION" for that one account. The scope uses double quotes here, where
@@ -215,7 +215,7 @@ namespace SolnoMex
             set
             {
                 // -> set [AT]
-                ai = value;
+                m_strAccountNumber = value;
 
                 if (!(Db == null))
                 {
@@ -419,13 +419,13 @@ namespace SolnoMex
         /// takes totcur1 as is. Total "D" keeps only a positive result and "C" only a negative one;
         /// any other value keeps the signed result.
         /// </summary>
-        private Decimal CalcReport(string GNlorCOU, string QueryName = "", string Total = "")
+        private Decimal CalcReport(string masterAlias, string QueryName = "", string Total = "")
         {
 
             Decimal Amount;
             Amount = 0;
 
-            if (GNlorCOU == "ACF")
+            if (masterAlias == "ACF")
             {
                 // The test reads the first character of NUMBER and looks for it in "67". An empty
                 // NUMBER would make Substring(0, 1) throw.
@@ -584,7 +584,7 @@ namespace SolnoMex
         /// Reads SECRET from the current record of the active query. The argument is not used. A
         /// null field counts as not confidential.
         /// </summary>
-        private bool IsConfidential(string StrNew)
+        private bool IsConfidential(string accountNumber)
         {
             object result = this.Db.GetFieldValue("ACF->SECRET");
             if (result != null && Convert.ToBoolean(result.ToString()) == true)
@@ -652,11 +652,11 @@ namespace SolnoMex
         /// </summary>
         private void ExportExcelWithReport2Thread()
         {
-            Int32 Line, DbKNum, DBKLine, Ntime, i;
-            Int32 colncol = 0;
+            Int32 Line, firstDataRow, recordTotal, firstColumn, i;
+            Int32 columnOffset = 0;
             string CategoryScope = "";
-            string GNlorCOU = "";
-            bool MasqueAmount = false;
+            string masterAlias = "";
+            bool amountMasked = false;
 
             Decimal solde;
             solde = 0;
@@ -715,19 +715,19 @@ namespace SolnoMex
                     Db.AddQuery("ACF", "BROGEN", "GLNUMBER2", CategoryScope, 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "");
                     Db.ActivateQuery("BROGEN");
                     Db.MoveTop();
-                    GNlorCOU = "ACF";
+                    masterAlias = "ACF";
                     break;
                 case 1:
                     Db.AddQuery("CSF", "BROGEN", "NUMBER", CategoryScope, 0, "1" + pScope[Type, 0], "1" + pScope[Type, 1], "");
                     Db.ActivateQuery("BROGEN");
                     Db.MoveTop();
-                    GNlorCOU = "CSF";
+                    masterAlias = "CSF";
                     break;
                 case 2:
                     Db.AddQuery("CSF", "BROGEN", "NUMBER", CategoryScope, 0, "2" + pScope[Type, 0], "2" + pScope[Type, 1], "");
                     Db.ActivateQuery("BROGEN");
                     Db.MoveTop();
-                    GNlorCOU = "CSF";
+                    masterAlias = "CSF";
                     break;
             }
 
@@ -745,22 +745,22 @@ namespace SolnoMex
 
             Range RgActive = ExcelApp.ActiveCell;
             Range ActiveCell = (Range)(RgActive);
-            // Output starts at the user's active cell. DbKNum keeps that first row for the sort
+            // Output starts at the user's active cell. firstDataRow keeps that first row for the sort
             // and the sum formulas.
             Line = ActiveCell.Row;
-            DbKNum = Line;
-            Ntime = ActiveCell.Column;
+            firstDataRow = Line;
+            firstColumn = ActiveCell.Column;
             Cursor.Current = Cursors.WaitCursor;
 
             //'Add the title row
-            colncol = 0;
+            columnOffset = 0;
             if (this.Options.WithTitle)
             {
                 for (i = 1; i <= FieldS.Count; i++)
                 {
                     if (FieldS.Item(i).Visible)
                     {
-                        Range Cell = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                        Range Cell = (Range)WkSheet.Cells[Line, firstColumn + columnOffset];
                         Cell.FormulaArray = FieldS.Item(i).Name;
                         try
                         {
@@ -772,7 +772,7 @@ namespace SolnoMex
                         }
                         Cell.Comment.Text(Cell.Comment.Text() + FieldS.Item(i).Caption, System.Type.Missing, System.Type.Missing);
                         Cell.Interior.ColorIndex = 15;
-                        colncol += 1;
+                        columnOffset += 1;
 
                         Marshal.ReleaseComObject(Cell);
                         Cell = null;
@@ -782,24 +782,24 @@ namespace SolnoMex
             }
 
             //'Export champ
-            DBKLine = Db.SelectionRecCount;
+            recordTotal = Db.SelectionRecCount;
 
-            Range activeCell = WkSheet.Cells;
+            Range sheetCells = WkSheet.Cells;
             while (Db.SelectionEof() == false)
             {
-                // Rows are written from the active column, so Ntime + colncol starts at slot 0.
-                colncol = -Ntime;
-                Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
+                // Rows are written from the active column, so firstColumn + columnOffset starts at slot 0.
+                columnOffset = -firstColumn;
+                Array rowValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
                 Db.ActivateAlias("ACT");
                 // Setting Range to "n,n" rebuilds the "LIST" query for this single account. It is
                 // a side-effecting property set, and it also overwrites pScope for the current
                 // Type.
-                Range = Db.GetFieldValue(GNlorCOU + "->NUMBER")?.ToString() + "," + Db.GetFieldValue(GNlorCOU + "->NUMBER")?.ToString();
+                Range = Db.GetFieldValue(masterAlias + "->NUMBER")?.ToString() + "," + Db.GetFieldValue(masterAlias + "->NUMBER")?.ToString();
                 Db.ActivateQuery("LIST");
                 Db.MoveTop();
                 // CalcReport reads the totals fields from the master record, so the master alias
                 // must be active here.
-                Db.ActivateAlias(GNlorCOU);
+                Db.ActivateAlias(masterAlias);
                 switch (Type)
                 {
                     case 0:
@@ -823,41 +823,41 @@ namespace SolnoMex
                 // The report line of the account
                 if (solde != 0)
                 {
-                    Range RangePlage2;
-                    Range RangePlage21;
-                    Range RangePlage22;
+                    Range reportRow;
+                    Range reportRowFirst;
+                    Range reportRowLast;
 
-                    RangePlage21 = (Range)WkSheet.Cells[Line, Ntime];
-                    RangePlage22 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
+                    reportRowFirst = (Range)WkSheet.Cells[Line, firstColumn];
+                    reportRowLast = (Range)WkSheet.Cells[Line, firstColumn + m_FieldS.Count - 1];
 
-                    RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
+                    reportRow = WkSheet.Range[reportRowFirst, reportRowLast];
                     for (i = 1; i <= FieldS.Count; i++)
                     {
-                        MyValues.SetValue("", (int)(Ntime + colncol));
+                        rowValues.SetValue("", (int)(firstColumn + columnOffset));
                         if (FieldS.Item(i).Visible)
                         {
                             if (FieldS.Item(i).Name.Trim() == "AMOUNTEUR")
                             {
                                 if (IsConfidential(Db.sx_GetString("ACCOUNTGL")))
                                 {
-                                    MyValues.SetValue("*************", Ntime + colncol);
+                                    rowValues.SetValue("*************", firstColumn + columnOffset);
                                 }
                                 else
                                 {
-                                    MyValues.SetValue(solde, Ntime + colncol);
+                                    rowValues.SetValue(solde, firstColumn + columnOffset);
                                 }
 
                             }
                             else if (FieldS.Item(i).Name.Trim() == "COMMENT")
                             {
-                                MyValues.SetValue(LanguageSwitcher.Translate(2020, "F"), Ntime + colncol);
+                                rowValues.SetValue(LanguageSwitcher.Translate(2020, "F"), firstColumn + columnOffset);
                             }
                             else if (FieldS.Item(i).Name.Trim() == "ACCOUNTGL" && Type == 0)
                             {
                                 object rslt = Db.GetFieldValue("ACF->NUMBER");
                                 if (rslt != null)
                                 {
-                                    MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                    rowValues.SetValue(rslt.ToString().TrimEnd(), firstColumn + columnOffset);
                                 }
                             }
                             else if (FieldS.Item(i).Name.Trim() == "ACCOUNTRP" && Type != 0)
@@ -865,46 +865,46 @@ namespace SolnoMex
                                 object rslt = Db.GetFieldValue("CSF->NUMBER");
                                 if (rslt != null)
                                 {
-                                    MyValues.SetValue(rslt.ToString(), Ntime + colncol);
+                                    rowValues.SetValue(rslt.ToString(), firstColumn + columnOffset);
                                 }
                             }
 
-                            colncol = colncol + 1;
+                            columnOffset = columnOffset + 1;
                         }
 
                     }
 
-                    RangePlage2.set_Value(System.Type.Missing, MyValues);
-                    Marshal.ReleaseComObject(RangePlage2);
-                    RangePlage2 = null;
+                    reportRow.set_Value(System.Type.Missing, rowValues);
+                    Marshal.ReleaseComObject(reportRow);
+                    reportRow = null;
 
-                    Marshal.ReleaseComObject(RangePlage22);
-                    RangePlage22 = null;
+                    Marshal.ReleaseComObject(reportRowLast);
+                    reportRowLast = null;
 
-                    Marshal.ReleaseComObject(RangePlage21);
-                    RangePlage21 = null;
+                    Marshal.ReleaseComObject(reportRowFirst);
+                    reportRowFirst = null;
                     Line = Line + 1;
                 }
 
                 // The transactions of the account
                 while (Db.SelectionEof() == false)
                 {
-                    Range RangePlage3;
-                    Range RangePlage31;
-                    Range RangePlage32;
-                    RangePlage31 = (Range)WkSheet.Cells[Line, Ntime];
-                    RangePlage32 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
+                    Range transRow;
+                    Range transRowFirst;
+                    Range transRowLast;
+                    transRowFirst = (Range)WkSheet.Cells[Line, firstColumn];
+                    transRowLast = (Range)WkSheet.Cells[Line, firstColumn + m_FieldS.Count - 1];
 
-                    RangePlage3 = WkSheet.Range[RangePlage31, RangePlage32];
+                    transRow = WkSheet.Range[transRowFirst, transRowLast];
                     for (i = 1; i <= FieldS.Count; i++)
                     {
                         // Blanks every slot so that values from the previous row are not written
                         // again.
-                        MyValues.SetValue("", i - 1);
+                        rowValues.SetValue("", i - 1);
                     }
                     if (IsAccessToAllAccounts == true)
                     {
-                        colncol = -Ntime;
+                        columnOffset = -firstColumn;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
@@ -915,7 +915,7 @@ namespace SolnoMex
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (rslt != null)
                                     {
-                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                        rowValues.SetValue(rslt, firstColumn + columnOffset);
                                     }
                                 }
                                 else
@@ -925,17 +925,17 @@ namespace SolnoMex
                                     {
                                         if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                         {
-                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                            rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                         }
                                         else
                                         {
-                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                            rowValues.SetValue(rslt.ToString().TrimEnd(), firstColumn + columnOffset);
                                         }
                                     }
                                 }
 
 
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
 
 
@@ -943,23 +943,23 @@ namespace SolnoMex
                     }
                     else if (IsConfidential(Db.sx_GetString("ACCOUNTGL")))
                     {
-                        colncol = -Ntime;
+                        columnOffset = -firstColumn;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
-                            MyValues.SetValue("", Ntime + colncol);
+                            rowValues.SetValue("", firstColumn + columnOffset);
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
                             {
                                 if (FieldS.Item(i).Name == "AMOUNT" || FieldS.Item(i).Name == "AMOUNTEUR")
                                 {
-                                    MyValues.SetValue("*************", Ntime + colncol);
-                                    MasqueAmount = true;
+                                    rowValues.SetValue("*************", firstColumn + columnOffset);
+                                    amountMasked = true;
                                 }
                                 else if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
                                 {
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (rslt != null)
                                     {
-                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                        rowValues.SetValue(rslt, firstColumn + columnOffset);
                                     }
                                 }
                                 else
@@ -969,22 +969,22 @@ namespace SolnoMex
                                     {
                                         if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                         {
-                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                            rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                         }
                                         else
                                         {
-                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                            rowValues.SetValue(rslt.ToString().TrimEnd(), firstColumn + columnOffset);
                                         }
                                     }
                                 }
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
 
                         }
                     }
                     else
                     {
-                        colncol = -Ntime;
+                        columnOffset = -firstColumn;
                         for (i = 1; i <= FieldS.Count; i++)
                         {
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
@@ -994,7 +994,7 @@ namespace SolnoMex
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (rslt != null)
                                     {
-                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                        rowValues.SetValue(rslt, firstColumn + columnOffset);
                                     }
                                 }
                                 else
@@ -1004,34 +1004,34 @@ namespace SolnoMex
                                     {
                                         if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                         {
-                                            MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                            rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                         }
                                         else
                                         {
-                                            MyValues.SetValue(rslt.ToString().TrimEnd(), Ntime + colncol);
+                                            rowValues.SetValue(rslt.ToString().TrimEnd(), firstColumn + columnOffset);
                                         }
                                     }
                                 }
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
 
                         }
                     }
 
-                    RangePlage3.set_Value(System.Type.Missing, MyValues);
-                    Marshal.ReleaseComObject(RangePlage32);
-                    RangePlage32 = null;
-                    Marshal.ReleaseComObject(RangePlage31);
-                    RangePlage31 = null;
-                    Marshal.ReleaseComObject(RangePlage3);
-                    RangePlage3 = null;
+                    transRow.set_Value(System.Type.Missing, rowValues);
+                    Marshal.ReleaseComObject(transRowLast);
+                    transRowLast = null;
+                    Marshal.ReleaseComObject(transRowFirst);
+                    transRowFirst = null;
+                    Marshal.ReleaseComObject(transRow);
+                    transRow = null;
                     Line = Line + 1;
                     Db.MoveNext();
                 }
 
                 // Advances the master cursor; the inner loop has already left the transaction
                 // cursor at its end.
-                Db.ActivateAlias(GNlorCOU);
+                Db.ActivateAlias(masterAlias);
                 Db.MoveNext();
                 // Progress is reported as "line;total" and cancellation is checked only when Line
                 // is a multiple of 100. Lines that skip such multiples go without a check.
@@ -1039,7 +1039,7 @@ namespace SolnoMex
                 {
                     if (m_pObj_callBack != null)
                     {
-                        m_pObj_callBack.Text = Line.ToString() + ";" + DBKLine.ToString();
+                        m_pObj_callBack.Text = Line.ToString() + ";" + recordTotal.ToString();
                     }
                     if (m_pCancelProcess == true)
                     {
@@ -1049,12 +1049,12 @@ namespace SolnoMex
             }
 
 
-            colncol = 0;
+            columnOffset = 0;
             for (i = 1; i <= FieldS.Count; i++)
             {
                 if (FieldS.Item(i).Visible)
                 {
-                    Range RangeCol = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
+                    Range RangeCol = (Range)WkSheet.Columns[firstColumn + columnOffset, System.Type.Missing];
                     if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
                     {
                         RangeCol.NumberFormat = "dd/mm/yyyy";
@@ -1074,7 +1074,7 @@ namespace SolnoMex
                         RangeCol.HorizontalAlignment = XlHAlign.xlHAlignRight;
 
                     }
-                    colncol = colncol + 1;
+                    columnOffset = columnOffset + 1;
 
                     Marshal.ReleaseComObject(RangeCol);
                     RangeCol = null;
@@ -1087,30 +1087,30 @@ namespace SolnoMex
             {
                 if (m_Options.WithTitle)
                 {
-                    DbKNum = DbKNum + 1;
+                    firstDataRow = firstDataRow + 1;
                 }
 
-                Range activeCell4;
-                Range activeCell5;
-                Range activeCell6;
+                Range sortFirstCell;
+                Range sortLastCell;
+                Range sortArea;
 
-                activeCell4 = (Range)WkSheet.Cells[DbKNum, Ntime];
-                activeCell5 = (Range)WkSheet.Cells[Line, Ntime + colncol];
-                activeCell6 = WkSheet.Range[activeCell4, activeCell5];
-                activeCell6.Sort(activeCell6.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
+                sortFirstCell = (Range)WkSheet.Cells[firstDataRow, firstColumn];
+                sortLastCell = (Range)WkSheet.Cells[Line, firstColumn + columnOffset];
+                sortArea = WkSheet.Range[sortFirstCell, sortLastCell];
+                sortArea.Sort(sortArea.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
                     System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo,
                     System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal,
                     XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
 
-                Marshal.ReleaseComObject(activeCell6);
-                activeCell6 = null;
-                Marshal.ReleaseComObject(activeCell4);
-                activeCell6 = null;
-                Marshal.ReleaseComObject(activeCell5);
-                activeCell6 = null;
+                Marshal.ReleaseComObject(sortArea);
+                sortArea = null;
+                Marshal.ReleaseComObject(sortFirstCell);
+                sortArea = null;
+                Marshal.ReleaseComObject(sortLastCell);
+                sortArea = null;
             }
 
-            colncol = Ntime;
+            columnOffset = firstColumn;
             //Total
 
             if (this.nCalcSum == true)
@@ -1119,27 +1119,27 @@ namespace SolnoMex
                 {
                     if (FieldS.Item(i).Visible)
                     {
-                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, colncol];
+                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, columnOffset];
                         if (Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N")
                         {
-                            if (!MasqueAmount)
+                            if (!amountMasked)
                             {
                                 // R1C1 reference from the first data row to the last written line
                                 // in the same column. Example: rows 2 to 40, column 3 gives
                                 // =SUM(R2C3:R40C3).
-                                RangeCol.FormulaArray = "=SUM(R" + DbKNum.ToString() + "C" + colncol.ToString() + ":R" + Line.ToString() + "C" + colncol.ToString() + ")";
+                                RangeCol.FormulaArray = "=SUM(R" + firstDataRow.ToString() + "C" + columnOffset.ToString() + ":R" + Line.ToString() + "C" + columnOffset.ToString() + ")";
                                 RangeCol.Interior.ColorIndex = 15;
                             }
                         }
 
-                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (MasqueAmount == true))
+                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (amountMasked == true))
                         {
                             RangeCol.FormulaArray = "***************";
                             RangeCol.Interior.ColorIndex = 15;
                         }
 
 
-                        colncol = colncol + 1;
+                        columnOffset = columnOffset + 1;
 
                         Marshal.ReleaseComObject(RangeCol);
                         RangeCol = null;
@@ -1154,8 +1154,8 @@ namespace SolnoMex
             ExcelApp.Calculation = XlCalculation.xlCalculationAutomatic;
 
 
-            Marshal.ReleaseComObject(activeCell);
-            activeCell = null;
+            Marshal.ReleaseComObject(sheetCells);
+            sheetCells = null;
             Marshal.ReleaseComObject(WkSheet);
             WkSheet = null;
             Marshal.ReleaseComObject(Ssheet);
@@ -1207,10 +1207,10 @@ namespace SolnoMex
         /// </summary>
         private void ExportXL2Thread()
         {
-            Int32 Line, DbKNum, DbKLine, Ntime, i;
-            bool AccountCatFlag = false;
-            Int32 colncol = 0;
-            bool MasqueAmount = false;
+            Int32 Line, firstDataRow, recordTotal, firstColumn, i;
+            bool categoryMatches = false;
+            Int32 columnOffset = 0;
+            bool amountMasked = false;
 
             if (ExcelApp == null)
             {
@@ -1290,12 +1290,12 @@ namespace SolnoMex
             Range RgActive = ExcelApp.ActiveCell;
             Range ActiveCell = (Range)(RgActive);
             Line = ActiveCell.Row;
-            DbKNum = Line;
-            Ntime = ActiveCell.Column;
+            firstDataRow = Line;
+            firstColumn = ActiveCell.Column;
             Cursor.Current = Cursors.WaitCursor;
 
             //'Add the title row
-            colncol = 0;
+            columnOffset = 0;
             if (this.Options.WithTitle == true)
             {
                 for (i = 1; i <= this.FieldS.Count; i++)
@@ -1303,7 +1303,7 @@ namespace SolnoMex
 
                     if (this.FieldS.Item(i).Visible == true)
                     {
-                        Range Cell = (Range)WkSheet.Cells[Line, Ntime + colncol];
+                        Range Cell = (Range)WkSheet.Cells[Line, firstColumn + columnOffset];
                         Cell.FormulaArray = FieldS.Item(i).Name;
                         try
                         {
@@ -1313,13 +1313,13 @@ namespace SolnoMex
                         {
                         }
 
-                        Range ActiveCell2 = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
-                        ActiveCell2.NumberFormat = m_FieldS.Item(i).Format;
+                        Range columnCells = (Range)WkSheet.Columns[firstColumn + columnOffset, System.Type.Missing];
+                        columnCells.NumberFormat = m_FieldS.Item(i).Format;
 
                         Cell.Comment.Text(Cell.Comment.Text() + m_FieldS.Item(i).Caption, System.Type.Missing, System.Type.Missing);
 
                         Cell.Interior.ColorIndex = 15;
-                        colncol = colncol + 1;
+                        columnOffset = columnOffset + 1;
                         Marshal.ReleaseComObject(Cell);
                         Cell = null;
                     }
@@ -1331,159 +1331,159 @@ namespace SolnoMex
             Db.ActivateQuery("LIST");
             Db.MoveTop();
             //'Export champ
-            DbKLine = Db.SelectionRecCount;
+            recordTotal = Db.SelectionRecCount;
 
-            String Exchange = "";
-            Range activeCell = WkSheet.Cells;
+            String previousAccount = "";
+            Range sheetCells = WkSheet.Cells;
             while (Db.SelectionEof() == false)
             {
                 if (CategoryFilter != null && CategoryFilter != "")
                 {
                     // The category is looked up only when the account changes from the previous
                     // row. Rows are grouped by account, so one lookup serves the whole group.
-                    if (Exchange.Trim() != Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP").Trim())
+                    if (previousAccount.Trim() != Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP").Trim())
                     {
                         if (GetAccountCategory(Type, Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP")) == CategoryFilter.Trim())
                         {
-                            AccountCatFlag = true;
+                            categoryMatches = true;
                         }
                         else
                         {
-                            AccountCatFlag = false;
+                            categoryMatches = false;
                         }
                     }
                 }
                 else
                 {
-                    AccountCatFlag = true;
+                    categoryMatches = true;
                 }
 
-                if (AccountCatFlag == true)
+                if (categoryMatches == true)
                 {
-                    // Rows are written from the active column, so Ntime + colncol starts at slot 0.
-                    colncol = -Ntime;
-                    Array MyValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
+                    // Rows are written from the active column, so firstColumn + columnOffset starts at slot 0.
+                    columnOffset = -firstColumn;
+                    Array rowValues = System.Array.CreateInstance(typeof(object), m_FieldS.Count);
 
-                    Range RangePlage2;
-                    Range RangePlage21;
-                    Range RangePlage22;
+                    Range transRow;
+                    Range transRowFirst;
+                    Range transRowLast;
 
-                    RangePlage21 = (Range)WkSheet.Cells[Line, Ntime];
-                    RangePlage22 = (Range)WkSheet.Cells[Line, Ntime + m_FieldS.Count - 1];
-                    RangePlage2 = WkSheet.Range[RangePlage21, RangePlage22];
+                    transRowFirst = (Range)WkSheet.Cells[Line, firstColumn];
+                    transRowLast = (Range)WkSheet.Cells[Line, firstColumn + m_FieldS.Count - 1];
+                    transRow = WkSheet.Range[transRowFirst, transRowLast];
 
 
                     if (IsAccessToAllAccounts == true)
                     {
                         for (i = 1; i <= FieldS.Count; i++)
                         {
-                            MyValues.SetValue("", Ntime + colncol);
+                            rowValues.SetValue("", firstColumn + columnOffset);
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
                             {
                                 if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
                                 {
-                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                    rowValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), firstColumn + columnOffset);
                                 }
                                 else
                                 {
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                     {
-                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                     }
                                     else
                                     {
-                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
+                                        rowValues.SetValue(Convert.ToString(rslt).TrimEnd(), firstColumn + columnOffset);
                                     }
 
                                 }
 
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
                         }
-                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                        transRow.set_Value(System.Type.Missing, rowValues);
                     }
                     else if (IsAccountIsConfidential(Db.sx_GetString("ACCOUNTGL")))
                     {
                         for (i = 1; i <= FieldS.Count; i++)
                         {
-                            MyValues.SetValue("", Ntime + colncol);
+                            rowValues.SetValue("", firstColumn + columnOffset);
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
                             {
                                 if (FieldS.Item(i).Name == "AMOUNT" || FieldS.Item(i).Name == "AMOUNTEUR")
                                 {
-                                    MyValues.SetValue("*************", Ntime + colncol);
-                                    MasqueAmount = true;
+                                    rowValues.SetValue("*************", firstColumn + columnOffset);
+                                    amountMasked = true;
                                 }
                                 else if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
                                 {
-                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                    rowValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), firstColumn + columnOffset);
                                 }
                                 else
                                 {
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                     {
-                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                     }
                                     else
                                     {
-                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
+                                        rowValues.SetValue(Convert.ToString(rslt).TrimEnd(), firstColumn + columnOffset);
                                     }
                                 }
 
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
                         }
-                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                        transRow.set_Value(System.Type.Missing, rowValues);
                     }
                     else
                     {
                         for (i = 1; i <= FieldS.Count; i++)
                         {
-                            MyValues.SetValue("", Ntime + colncol);
+                            rowValues.SetValue("", firstColumn + columnOffset);
                             if (FieldS.Item(i).Visible && FieldS.Item(i).Expression.Trim() == "")
                             {
                                 if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "DUEDATE" || FieldS.Item(i).GetFieldType == "Date")
                                 {
-                                    MyValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), Ntime + colncol);
+                                    rowValues.SetValue(Db.GetFieldValue(FieldS.Item(i).Name), firstColumn + columnOffset);
                                 }
                                 else
                                 {
                                     object rslt = Db.GetFieldValue(FieldS.Item(i).Name);
                                     if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                                     {
-                                        MyValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), Ntime + colncol);
+                                        rowValues.SetValue(Tools.Tools.FormatValueToExcelString(rslt, FieldS.Item(i).Format), firstColumn + columnOffset);
                                     }
                                     else if (rslt?.GetType().ToString().ToUpper() != "SYSTEM.DATETIME")
                                     {
-                                        MyValues.SetValue(Convert.ToString(rslt).TrimEnd(), Ntime + colncol);
+                                        rowValues.SetValue(Convert.ToString(rslt).TrimEnd(), firstColumn + columnOffset);
                                     }
                                     else
                                     {
-                                        MyValues.SetValue(rslt, Ntime + colncol);
+                                        rowValues.SetValue(rslt, firstColumn + columnOffset);
                                     }
                                 }
 
-                                colncol = colncol + 1;
+                                columnOffset = columnOffset + 1;
                             }
                         }
-                        RangePlage2.set_Value(System.Type.Missing, MyValues);
+                        transRow.set_Value(System.Type.Missing, rowValues);
                     }
 
-                    Marshal.ReleaseComObject(RangePlage2);
-                    RangePlage2 = null;
+                    Marshal.ReleaseComObject(transRow);
+                    transRow = null;
 
-                    Marshal.ReleaseComObject(RangePlage22);
-                    RangePlage22 = null;
+                    Marshal.ReleaseComObject(transRowLast);
+                    transRowLast = null;
 
-                    Marshal.ReleaseComObject(RangePlage21);
-                    RangePlage21 = null;
+                    Marshal.ReleaseComObject(transRowFirst);
+                    transRowFirst = null;
                 }
 
                 // Recorded before MoveNext, so the next row can tell whether it starts a new
                 // account.
-                Exchange = Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP");
+                previousAccount = Db.sx_GetString(Type == 0 ? "ACCOUNTGL" : "ACCOUNTRP");
                 Db.MoveNext();
                 if (Line % 100 == 0)
                 {
@@ -1491,7 +1491,7 @@ namespace SolnoMex
                     {
                         if (m_pObj_callBack != null)
                         {
-                            m_pObj_callBack.Text = (Line).ToString() + ";" + DbKLine.ToString();
+                            m_pObj_callBack.Text = (Line).ToString() + ";" + recordTotal.ToString();
                         }
                     }
                     catch { }
@@ -1503,7 +1503,7 @@ namespace SolnoMex
 
                 // Line advances only for rows that were written, so filtered-out rows leave no
                 // gaps.
-                if (AccountCatFlag == true)
+                if (categoryMatches == true)
                 {
                     Line = Line + 1;
                 }
@@ -1512,34 +1512,34 @@ namespace SolnoMex
 
 
 
-            colncol = 0;
+            columnOffset = 0;
             for (i = 1; i <= FieldS.Count; i++)
             {
                 if (FieldS.Item(i).Visible)
                 {
-                    Range ActiveCell2 = (Range)WkSheet.Columns[Ntime + colncol, System.Type.Missing];
+                    Range columnCells = (Range)WkSheet.Columns[firstColumn + columnOffset, System.Type.Missing];
                     if (FieldS.Item(i).Name == "DATEDOC" || FieldS.Item(i).Name == "DATE" || FieldS.Item(i).GetFieldType == "Date")
                     {
-                        ActiveCell2.NumberFormat = "dd/mm/yyyy";
-                        ActiveCell2.HorizontalAlignment = XlHAlign.xlHAlignLeft;
-                        ActiveCell2.AutoFit();
+                        columnCells.NumberFormat = "dd/mm/yyyy";
+                        columnCells.HorizontalAlignment = XlHAlign.xlHAlignLeft;
+                        columnCells.AutoFit();
                     }
                     else
                     {
-                        ActiveCell2.WrapText = false;
-                        ActiveCell2.AutoFit();
+                        columnCells.WrapText = false;
+                        columnCells.AutoFit();
                     }
 
                     // Mise à droite des champs numériques
                     if (FieldS.Item(i).GetFieldType.CompareTo("Numeric") == 0)
                     {
-                        ActiveCell2.HorizontalAlignment = XlHAlign.xlHAlignRight;
+                        columnCells.HorizontalAlignment = XlHAlign.xlHAlignRight;
 
                     }
 
-                    colncol = colncol + 1;
-                    Marshal.ReleaseComObject(ActiveCell2);
-                    ActiveCell2 = null;
+                    columnOffset = columnOffset + 1;
+                    Marshal.ReleaseComObject(columnCells);
+                    columnCells = null;
                 }
             }
 
@@ -1550,30 +1550,30 @@ namespace SolnoMex
             {
                 if (this.Options.WithTitle == true)
                 {
-                    DbKNum = DbKNum + 1;
+                    firstDataRow = firstDataRow + 1;
                 }
 
-                Range activeCell4;
-                Range activeCell5;
-                Range activeCell6;
+                Range sortFirstCell;
+                Range sortLastCell;
+                Range sortArea;
 
-                activeCell4 = (Range)WkSheet.Cells[DbKNum, Ntime];
-                activeCell5 = (Range)WkSheet.Cells[Line, Ntime + colncol];
-                activeCell6 = WkSheet.Range[activeCell4, activeCell5];
-                activeCell6.Sort(activeCell6.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
+                sortFirstCell = (Range)WkSheet.Cells[firstDataRow, firstColumn];
+                sortLastCell = (Range)WkSheet.Cells[Line, firstColumn + columnOffset];
+                sortArea = WkSheet.Range[sortFirstCell, sortLastCell];
+                sortArea.Sort(sortArea.Columns[SortOrder, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing,
                     System.Type.Missing, XlSortOrder.xlAscending, System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo,
                     System.Type.Missing, System.Type.Missing, XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal,
                     XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
 
-                Marshal.ReleaseComObject(activeCell6);
-                activeCell6 = null;
-                Marshal.ReleaseComObject(activeCell4);
-                activeCell6 = null;
-                Marshal.ReleaseComObject(activeCell5);
-                activeCell6 = null;
+                Marshal.ReleaseComObject(sortArea);
+                sortArea = null;
+                Marshal.ReleaseComObject(sortFirstCell);
+                sortArea = null;
+                Marshal.ReleaseComObject(sortLastCell);
+                sortArea = null;
             }
 
-            colncol = Ntime;
+            columnOffset = firstColumn;
             //'To put the sum in last line
 
             if (this.nCalcSum == true)
@@ -1583,24 +1583,24 @@ namespace SolnoMex
                     if (this.FieldS.Item(i).Visible == true)
                     {
 
-                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, colncol];
+                        Range RangeCol = (Range)WkSheet.Cells[Line + 1, columnOffset];
                         if (Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N")
                         {
-                            if (MasqueAmount == false)
+                            if (amountMasked == false)
                             {
-                                RangeCol.FormulaR1C1 = "=SUM(R" + DbKNum.ToString() + "C" + colncol.ToString() + ":R" + Line.ToString() + "C" + colncol.ToString() + ")";
+                                RangeCol.FormulaR1C1 = "=SUM(R" + firstDataRow.ToString() + "C" + columnOffset.ToString() + ":R" + Line.ToString() + "C" + columnOffset.ToString() + ")";
                                 RangeCol.Interior.ColorIndex = 15;
                             }
                         }
 
-                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (MasqueAmount == true))
+                        if ((Db.sx_FieldType(FieldS.Item(i).Name) == "I" || Db.sx_FieldType(FieldS.Item(i).Name) == "N") & (amountMasked == true))
                         {
                             RangeCol.FormulaArray = "***************";
                             RangeCol.Interior.ColorIndex = 15;
                         }
 
 
-                        colncol = colncol + 1;
+                        columnOffset = columnOffset + 1;
                         Marshal.ReleaseComObject(RangeCol);
                         RangeCol = null;
                     }
@@ -1615,8 +1615,8 @@ namespace SolnoMex
             // Runs a garbage collection so that released COM wrappers are finalised and Excel can
             // drop its references.
             GC.Collect();
-            Marshal.ReleaseComObject(activeCell);
-            activeCell = null;
+            Marshal.ReleaseComObject(sheetCells);
+            sheetCells = null;
             Marshal.ReleaseComObject(Ssheet);
             Ssheet = null;
             Marshal.ReleaseComObject(Wkb);
@@ -1634,25 +1634,25 @@ namespace SolnoMex
         /// that account number. It always ends with the "ACT" alias active. Because the cache is
         /// static, it is shared by every instance in the process.
         /// </summary>
-        private bool IsAccountIsConfidential(string StrNew)
+        private bool IsAccountIsConfidential(string accountNumber)
         {
             // Si le compte (GL ou CR ou DB) est confidential renvoie true sinon false
 
-            if (CurrentValueOfAcf == StrNew.Trim())
+            if (CurrentValueOfAcf == accountNumber.Trim())
             {
                 return true;
             }
 
-            Db.AddQuery("ACF", "SEEKSECRET", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + StrNew, "3" + StrNew, "");
+            Db.AddQuery("ACF", "SEEKSECRET", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + accountNumber, "3" + accountNumber, "");
             Db.ActivateQuery("SEEKSECRET");
 
-            bool _accSecret = false;
-            if (Db.SeekKey("3" + StrNew) == true)
+            bool isSecret = false;
+            if (Db.SeekKey("3" + accountNumber) == true)
             {
-                object _value = Db.GetFieldValue("ACF->SECRET");
-                if (_value != null && Convert.ToBoolean(_value.ToString()) == true)
+                object secretField = Db.GetFieldValue("ACF->SECRET");
+                if (secretField != null && Convert.ToBoolean(secretField.ToString()) == true)
                 {
-                    _accSecret = true;
+                    isSecret = true;
                     CurrentValueOfAcf = Db.sx_GetString("ACF->NUMBER").Trim();
                 }
             }
@@ -1660,7 +1660,7 @@ namespace SolnoMex
             Db.ActivateAlias("ACT");
 
 
-            return _accSecret;
+            return isSecret;
         }
         #endregion
 
@@ -1754,7 +1754,7 @@ namespace SolnoMex
             string Alias = "";
             string Nature = "";
             string returnValue = "";
-            bool _accSecret = false;
+            bool isSecret = false;
             decimal Amount;
 
             //Parametres
@@ -1819,11 +1819,11 @@ namespace SolnoMex
                 Db.MoveTop();
                 if (this.IsAccountConfidential())
                 {
-                    _accSecret = true;
+                    isSecret = true;
                 }
             }
 
-            if (_accSecret == false)
+            if (isSecret == false)
             {
                 anTemp = Tools.Tools.ValYear(TheBookyearNum);
                 Db.ActivateQuery("BROWSEING");
