@@ -1745,14 +1745,14 @@ namespace SolnoMex
         /// </summary>
         public object Balance(String Total = "")
         {
-            decimal retour;
-            retour = 0;
+            decimal balanceSum;
+            balanceSum = 0;
 
             string AmountField = "";
-            string temAccount = "";
-            string anTemp = "";
+            string paddedAccount = "";
+            string yearKey = "";
             string Alias = "";
-            string Nature = "";
+            string keyKind = "";
             string returnValue = "";
             bool isSecret = false;
             decimal Amount;
@@ -1792,7 +1792,7 @@ namespace SolnoMex
             {
                 case 0:
                     Db.AddQuery("ACF", "BROWSEING", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
-                    Nature = "NUMBER";
+                    keyKind = "NUMBER";
                     Alias = "ACF";
                     break;
 
@@ -1801,13 +1801,13 @@ namespace SolnoMex
                     // width. The GL branch uses the raw scope instead.
                     Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 1].ToUpper(), 10), "NO COMMENT");
                     Alias = "CSF";
-                    Nature = "ACCOUNTRP1";
+                    keyKind = "ACCOUNTRP1";
                     break;
 
                 case 2:
                     Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "2" + Tools.Tools.UnTrim(pScope[Type, 1], 10), "NO COMMENT");
                     Alias = "CSF";
-                    Nature = "ACCOUNTRP2";
+                    keyKind = "ACCOUNTRP2";
                     break;
 
             }
@@ -1825,29 +1825,29 @@ namespace SolnoMex
 
             if (isSecret == false)
             {
-                anTemp = Tools.Tools.ValYear(TheBookyearNum);
+                yearKey = Tools.Tools.ValYear(TheBookyearNum);
                 Db.ActivateQuery("BROWSEING");
                 Db.MoveTop();
                 SocYear1BefYear2Eur = this.SocParam.IsYear1BEFYear2EUR;
                 SocIsFullReport = this.SocParam.IsFullBookYearReport;
                 while (!Db.SelectionEof())
                 {
-                    switch (Nature)
+                    switch (keyKind)
                     {
                         case "NUMBER":
-                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 8);
+                            paddedAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 8);
                             // Transaction key = account padded to 8, then the book year value,
                             // then the period. Example: "604000  " + year + "01" to "604000  " +
                             // year + "12".
-                            Db.AddQuery("ACT", "BROWSET", "GL", "", 0, temAccount + anTemp + pRange[0], temAccount + anTemp + pRange[1], "NO COMMENT");
+                            Db.AddQuery("ACT", "BROWSET", "GL", "", 0, paddedAccount + yearKey + pRange[0], paddedAccount + yearKey + pRange[1], "NO COMMENT");
                             break;
                         case "ACCOUNTRP1":
-                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
-                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + temAccount + anTemp + pRange[0], "1" + temAccount + anTemp + pRange[1], "NO COMMENT");
+                            paddedAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + paddedAccount + yearKey + pRange[0], "1" + paddedAccount + yearKey + pRange[1], "NO COMMENT");
                             break;
                         case "ACCOUNTRP2":
-                            temAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
-                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + temAccount + anTemp + pRange[0], "2" + temAccount + anTemp + pRange[1], "NO COMMENT");
+                            paddedAccount = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
+                            Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + paddedAccount + yearKey + pRange[0], "2" + paddedAccount + yearKey + pRange[1], "NO COMMENT");
                             break;
                         default:
                             break;
@@ -1876,7 +1876,7 @@ namespace SolnoMex
                             default:
                                 break;
                         }
-                        retour = retour + Amount;
+                        balanceSum = balanceSum + Amount;
                         Db.MoveNext();
                     }
 
@@ -1885,11 +1885,11 @@ namespace SolnoMex
                     Db.ActivateAlias(Alias);
                     if (this.SocParam.SigIndiceOfYear(0) == 2 && pRange[0] == "00")
                     {
-                        retour = retour + CalcReport(Alias, "BROWSEING", Total);
+                        balanceSum = balanceSum + CalcReport(Alias, "BROWSEING", Total);
                     }
                     Db.MoveNext();
                 }
-                return retour;
+                return balanceSum;
             }
             else
             {
@@ -1913,23 +1913,23 @@ namespace SolnoMex
 
             // Warning: Do not work for 2 bookyears
             decimal Result = 0;
-            String TategACC = "";
-            bool ActualisAccUsr = false;
-            String acc1;
+            String amountField = "";
+            bool hasSecretAccount = false;
+            String masterAlias;
             decimal Amount;
             Amount = 0;
-            string balForeach = "";
+            string periodText = "";
 
             if (Db == null)
             {
                 ObdalinObject64.Log.Error = "No Db object initialized";
-                return balForeach;
+                return periodText;
             }
 
             if (this.SocParam == null)
             {
                 ObdalinObject64.Log.Error = "No socparam initialized";
-                return balForeach;
+                return periodText;
             }
 
             // With a currency other than EUR or BEF, the field name stays "" and sx_GetDouble is
@@ -1937,10 +1937,10 @@ namespace SolnoMex
             switch (this.SocParam.SocCurrency(""))
             {
                 case CODEEURO:
-                    TategACC = "AMOUNTEUR";
+                    amountField = "AMOUNTEUR";
                     break;
                 case "BEF":
-                    TategACC = "AMOUNT";
+                    amountField = "AMOUNT";
                     break;
             }
 
@@ -1949,7 +1949,7 @@ namespace SolnoMex
             Db.AddQuery("ACF", "BROWSEACF", "GLNUMBER" + this.SocParam.SigIndiceOfYear(0).ToString(), "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
             Db.AddQuery("ACTTOT", "BROWSEING", "GL", "", 0, "3" + pScope[Type, 0], "3" + pScope[Type, 1], "NO COMMENT");
 
-            acc1 = "ACF";
+            masterAlias = "ACF";
 
             // We need to verify que l'utilisateur as le droit de voir le compte
             if (!(IsAccessToAllAccounts == true))
@@ -1960,11 +1960,11 @@ namespace SolnoMex
 
                 if (IsAccountConfidential())
                 {
-                    ActualisAccUsr = true;
+                    hasSecretAccount = true;
                 }
             }
 
-            if (!(ActualisAccUsr))
+            if (!(hasSecretAccount))
             {
 
                 // Open the query
@@ -1973,14 +1973,14 @@ namespace SolnoMex
 
                 while (!(Db.SelectionEof()))
                 {
-                    balForeach = Db.sx_GetString("ACTTOT->PERIOD");
-                    if (pRange[0] != "" && balForeach != "" && pRange[1] != "")
+                    periodText = Db.sx_GetString("ACTTOT->PERIOD");
+                    if (pRange[0] != "" && periodText != "" && pRange[1] != "")
                     {
                         try
                         {
-                            if (Convert.ToInt32(pRange[0]) <= Convert.ToInt32(balForeach) && Convert.ToInt32(pRange[1]) >= Convert.ToInt32(balForeach))
+                            if (Convert.ToInt32(pRange[0]) <= Convert.ToInt32(periodText) && Convert.ToInt32(pRange[1]) >= Convert.ToInt32(periodText))
                             {
-                                Amount = Db.sx_GetDouble(TategACC);
+                                Amount = Db.sx_GetDouble(amountField);
                                 switch (Total)
                                 {
                                     case "D":
@@ -2018,7 +2018,7 @@ namespace SolnoMex
                     this.SocIsFullReport = this.SocParam.IsFullBookYearReport;
                     while (!(Db.SelectionEof()))
                     {
-                        Result = Result + CalcReport(acc1, "BROWSEACF", Total);
+                        Result = Result + CalcReport(masterAlias, "BROWSEACF", Total);
                         Db.MoveNext();
                     }
                 }
@@ -2026,8 +2026,8 @@ namespace SolnoMex
             }
             else
             {
-                balForeach = "**********";
-                return balForeach;
+                periodText = "**********";
+                return periodText;
             }
         }
 
@@ -2099,9 +2099,9 @@ namespace SolnoMex
             // CurrentBookYearNum
             // Type
             decimal Result = 0;
-            decimal Lesolde;
+            decimal carriedBalance;
             String CurrentAcYear, QueryName;
-            bool ActualisAccUsr = false;
+            bool hasSecretAccount = false;
             decimal debit1, credit1;
 
 
@@ -2127,10 +2127,10 @@ namespace SolnoMex
                 Db.ActivateQuery("LIST");
                 Db.MoveTop();
 
-                ActualisAccUsr = IsAccountConfidential();
+                hasSecretAccount = IsAccountConfidential();
             }
 
-            if (!(ActualisAccUsr))
+            if (!(hasSecretAccount))
             {
                 // Recalculate the amAount 67
                 if (CurrentAcYear == "2" && !(this.SocParam.IsFullBookYearReport))
@@ -2166,52 +2166,52 @@ namespace SolnoMex
                         {
                             debit1 = Db.sx_GetDouble("totdeb1");
                             credit1 = Db.sx_GetDouble("totcre1");
-                            Lesolde = 0;
+                            carriedBalance = 0;
                             switch (Total)
                             {
                                 case "D":
-                                    Lesolde = Db.sx_GetDouble("totdeb1");
+                                    carriedBalance = Db.sx_GetDouble("totdeb1");
                                     break;
                                 case "C":
-                                    Lesolde = -Db.sx_GetDouble("totcre1");
+                                    carriedBalance = -Db.sx_GetDouble("totcre1");
                                     break;
                                 default:
-                                    Lesolde = debit1 - credit1;
+                                    carriedBalance = debit1 - credit1;
                                     break;
                             }
 
 
                             if (!(this.SocParam.IsYear1BEFYear2EUR))
                             {
-                                Result = Result + Lesolde;
+                                Result = Result + carriedBalance;
                             }
                             else
                             {
                                 if (Db.sx_GetString("ACF->CURRENCY") == CODEEURO && ((Db.sx_GetString("ACF->CENTRALID") + " ").Substring(0, 1)) == "F")
                                 {
-                                    Lesolde = Db.sx_GetDouble("totcur1");
+                                    carriedBalance = Db.sx_GetDouble("totcur1");
                                     switch (Total)
                                     {
                                         case "D":
-                                            if (Lesolde < 0)
+                                            if (carriedBalance < 0)
                                             {
-                                                Lesolde = 0;
+                                                carriedBalance = 0;
                                             }
                                             break;
                                         case "C":
-                                            if (Lesolde > 0)
+                                            if (carriedBalance > 0)
                                             {
-                                                Lesolde = 0;
+                                                carriedBalance = 0;
                                             }
                                             break;
                                         default:
                                             break;
                                     }
-                                    Result = Result + Lesolde;
+                                    Result = Result + carriedBalance;
                                 }
                                 else
                                 {
-                                    Result = Result + Math.Round(Lesolde / COURSEURO, 2);
+                                    Result = Result + Math.Round(carriedBalance / COURSEURO, 2);
                                 }
                             }
                         }
@@ -2220,19 +2220,19 @@ namespace SolnoMex
                         {
                             if (!(this.SocParam.IsFullBookYearReport))
                             {
-                                Lesolde = TotClasse67;
+                                carriedBalance = TotClasse67;
                                 switch (Total)
                                 {
                                     case "D":
-                                        if (Lesolde < 0)
+                                        if (carriedBalance < 0)
                                         {
-                                            Lesolde = 0;
+                                            carriedBalance = 0;
                                         }
                                         break;
                                     case "C":
-                                        if (Lesolde > 0)
+                                        if (carriedBalance > 0)
                                         {
-                                            Lesolde = 0;
+                                            carriedBalance = 0;
                                         }
                                         break;
                                     default:
@@ -2243,11 +2243,11 @@ namespace SolnoMex
                                     // Assignment rather than addition: for REP67 the result is
                                     // replaced, which discards whatever was summed before this
                                     // record.
-                                    Result = Lesolde;
+                                    Result = carriedBalance;
                                 }
                                 else
                                 {
-                                    Result = Math.Round(Lesolde / COURSEURO, 2);
+                                    Result = Math.Round(carriedBalance / COURSEURO, 2);
                                 }
                             }
                             else
@@ -2287,8 +2287,8 @@ namespace SolnoMex
             get
             {
                 decimal Result = 0;
-                String pActname = "", accPrefix = "", Memtransaction = "", tempAcc = "";
-                bool ActualisAccUsr = false;
+                String yearKey = "", accPrefix = "", masterAlias = "", tempAcc = "";
+                bool hasSecretAccount = false;
                 String returnValue = "";
 
                 if (this.SocParam == null)
@@ -2310,11 +2310,11 @@ namespace SolnoMex
                 {
                     case 1:
                         Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "NO COMMENT");
-                        Memtransaction = "CSF";
+                        masterAlias = "CSF";
                         break;
                     case 2:
                         Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "2" + Tools.Tools.UnTrim(pScope[Type, 0], 10), "NO COMMENT");
-                        Memtransaction = "CSF";
+                        masterAlias = "CSF";
                         break;
                 }
 
@@ -2327,15 +2327,15 @@ namespace SolnoMex
 
                     if (IsAccountConfidential())
                     {
-                        ActualisAccUsr = true;
+                        hasSecretAccount = true;
                     }
                 }
 
 
 
-                if (ActualisAccUsr == false)
+                if (hasSecretAccount == false)
                 {
-                    pActname = Tools.Tools.ValYear(TheBookyearNum);
+                    yearKey = Tools.Tools.ValYear(TheBookyearNum);
                     Db.ActivateQuery("BROWSEING");
                     Db.MoveTop();
 
@@ -2346,7 +2346,7 @@ namespace SolnoMex
                     {
                         tempAcc = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
                         accPrefix = Tools.Tools.UnTrim(pScope[Type, 1], 8);
-                        Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "3" + tempAcc + pActname + pRange[0], "3" + tempAcc + pActname + pRange[1], "NO COMMENT");
+                        Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "3" + tempAcc + yearKey + pRange[0], "3" + tempAcc + yearKey + pRange[1], "NO COMMENT");
 
                         Db.ActivateQuery("BROWSET");
                         Db.MoveTop();
@@ -2378,7 +2378,7 @@ namespace SolnoMex
                             Db.MoveNext();
                         }
 
-                        Db.ActivateAlias(Memtransaction);
+                        Db.ActivateAlias(masterAlias);
                         Db.MoveNext();
                     }
 
@@ -2407,8 +2407,8 @@ namespace SolnoMex
             get
             {
                 decimal Result = 0;
-                string pActname = "", QueryName = "", Memtransaction = "", tempAcc = "";
-                bool ActualisAccUsr = false;
+                string yearKey = "", masterAlias = "", keyKind = "", tempAcc = "";
+                bool hasSecretAccount = false;
                 string returnValue;
 
                 if (this.SocParam == null)
@@ -2431,13 +2431,13 @@ namespace SolnoMex
                 {
                     case 1:
                         Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "1" + Tools.Tools.UnTrim(pScope[1, 0].ToUpper(), 10), "1" + Tools.Tools.UnTrim(pScope[1, 1].ToUpper(), 10), "NO COMMENT");
-                        QueryName = "CSF";
-                        Memtransaction = "ACCOUNTRP1";
+                        masterAlias = "CSF";
+                        keyKind = "ACCOUNTRP1";
                         break;
                     case 2:
                         Db.AddQuery("CSF", "BROWSEING", "NUMBER", "", 0, "2" + Tools.Tools.UnTrim(pScope[2, 0].ToUpper(), 10), "2" + Tools.Tools.UnTrim(pScope[2, 1].ToUpper(), 10), "NO COMMENT");
-                        QueryName = "CSF";
-                        Memtransaction = "ACCOUNTRP2";
+                        masterAlias = "CSF";
+                        keyKind = "ACCOUNTRP2";
                         break;
                 }
                 if (false == IsAccessToAllAccounts && 0 == Type)
@@ -2447,14 +2447,14 @@ namespace SolnoMex
 
                     if (IsAccountConfidential())
                     {
-                        ActualisAccUsr = true;
+                        hasSecretAccount = true;
                     }
                 }
 
 
-                if (ActualisAccUsr == false)
+                if (hasSecretAccount == false)
                 {
-                    pActname = Tools.Tools.ValYear(TheBookyearNum);
+                    yearKey = Tools.Tools.ValYear(TheBookyearNum);
                     Db.ActivateQuery("BROWSEING");
                     Db.MoveTop();
 
@@ -2463,13 +2463,13 @@ namespace SolnoMex
                     while (!(Db.SelectionEof()))
                     {
                         tempAcc = Tools.Tools.UnTrim(Db.sx_GetString("NUMBER"), 10);
-                        switch (Memtransaction)
+                        switch (keyKind)
                         {
                             case "ACCOUNTRP1":
-                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + tempAcc + pActname + pRange[0], "1" + tempAcc + pActname + pRange[1], "NO COMMENT");
+                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "1" + tempAcc + yearKey + pRange[0], "1" + tempAcc + yearKey + pRange[1], "NO COMMENT");
                                 break;
                             case "ACCOUNTRP2":
-                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + tempAcc + pActname + pRange[0], "2" + tempAcc + pActname + pRange[1], "NO COMMENT");
+                                Db.AddQuery("ACT", "BROWSET", "GLCUSTSUPP", "", 0, "2" + tempAcc + yearKey + pRange[0], "2" + tempAcc + yearKey + pRange[1], "NO COMMENT");
                                 break;
                             default:
                                 break;
@@ -2484,7 +2484,7 @@ namespace SolnoMex
                             Db.MoveNext();
                         }
 
-                        Db.ActivateAlias(QueryName);
+                        Db.ActivateAlias(masterAlias);
                         Db.MoveNext();
                     }
 
