@@ -743,8 +743,7 @@ namespace SolnoMex
 
             WkSheet = (Worksheet)ExcelApp.ActiveWindow.ActiveSheet;
 
-            Range RgActive = ExcelApp.ActiveCell;
-            Range ActiveCell = (Range)(RgActive);
+            Range ActiveCell = ExcelApp.ActiveCell;
             // Output starts at the user's active cell. firstDataRow keeps that first row for the sort
             // and the sum formulas.
             Line = ActiveCell.Row;
@@ -833,7 +832,7 @@ namespace SolnoMex
                     reportRow = WkSheet.Range[reportRowFirst, reportRowLast];
                     for (i = 1; i <= FieldS.Count; i++)
                     {
-                        rowValues.SetValue("", (int)(firstColumn + columnOffset));
+                        rowValues.SetValue("", firstColumn + columnOffset);
                         if (FieldS.Item(i).Visible)
                         {
                             if (FieldS.Item(i).Name.Trim() == "AMOUNTEUR")
@@ -1287,8 +1286,7 @@ namespace SolnoMex
             WkSheet = (Worksheet)ExcelApp.ActiveSheet;
 
             // The range
-            Range RgActive = ExcelApp.ActiveCell;
-            Range ActiveCell = (Range)(RgActive);
+            Range ActiveCell = ExcelApp.ActiveCell;
             Line = ActiveCell.Row;
             firstDataRow = Line;
             firstColumn = ActiveCell.Column;
@@ -1753,7 +1751,6 @@ namespace SolnoMex
             string yearKey = "";
             string Alias = "";
             string keyKind = "";
-            string returnValue = "";
             bool isSecret = false;
             decimal Amount;
 
@@ -1893,8 +1890,7 @@ namespace SolnoMex
             }
             else
             {
-                returnValue = "**********";
-                return returnValue;
+                return "**********";
             }
         }
 
@@ -1923,13 +1919,13 @@ namespace SolnoMex
             if (Db == null)
             {
                 ObdalinObject64.Log.Error = "No Db object initialized";
-                return periodText;
+                return "";
             }
 
             if (this.SocParam == null)
             {
                 ObdalinObject64.Log.Error = "No socparam initialized";
-                return periodText;
+                return "";
             }
 
             // With a currency other than EUR or BEF, the field name stays "" and sx_GetDouble is
@@ -2026,8 +2022,7 @@ namespace SolnoMex
             }
             else
             {
-                periodText = "**********";
-                return periodText;
+                return "**********";
             }
         }
 
@@ -2100,7 +2095,7 @@ namespace SolnoMex
             // Type
             decimal Result = 0;
             decimal carriedBalance;
-            String CurrentAcYear, QueryName;
+            String CurrentAcYear;
             bool hasSecretAccount = false;
             decimal debit1, credit1;
 
@@ -2268,8 +2263,7 @@ namespace SolnoMex
             }
             else
             {
-                QueryName = "*********";
-                return QueryName;
+                return "*********";
             }
         }
         #endregion
@@ -2289,7 +2283,6 @@ namespace SolnoMex
                 decimal Result = 0;
                 String yearKey = "", accPrefix = "", masterAlias = "", tempAcc = "";
                 bool hasSecretAccount = false;
-                String returnValue = "";
 
                 if (this.SocParam == null)
                 {
@@ -2387,8 +2380,7 @@ namespace SolnoMex
                 else
                 {
 
-                    returnValue = "**********";
-                    return returnValue;
+                    return "**********";
                 }
             }
         }
@@ -2409,7 +2401,6 @@ namespace SolnoMex
                 decimal Result = 0;
                 string yearKey = "", masterAlias = "", keyKind = "", tempAcc = "";
                 bool hasSecretAccount = false;
-                string returnValue;
 
                 if (this.SocParam == null)
                 {
@@ -2492,8 +2483,7 @@ namespace SolnoMex
                 }
                 else
                 {
-                    returnValue = "**********";
-                    return returnValue;
+                    return "**********";
                 }
             }
         }
