@@ -140,11 +140,11 @@ namespace SolnoMex
             set
             {
                 m_strThePeriodRange = value;
-                Periods cPer = new Periods();
-                string[] Rang = new string[2];
-                int Cont;
-                string PerVal = "";
-                string PerInd = "";
+                Periods yearPeriods = new Periods();
+                string[] periodCodes = new string[2];
+                int rangeSlot;
+                string fromPeriod = "";
+                string toPeriod = "";
                 // Param is needed both to validate and to turn names into codes, so without it the
                 // range falls back to "1000" and the error is logged.
                 if(m_Param == null)
@@ -158,44 +158,44 @@ namespace SolnoMex
                     m_strThePeriodRange = "1000";
                     return;
                 }
-                int SortVal = 0;
+                int parsedDigit = 0;
                 bool changed = false;
                 // A first character that is not a digit means the item is a period name, so it is
                 // converted to its code within TheBookyearNum.
-                if (!int.TryParse(value.Substring(0, 1), out SortVal) && value.Substring(0, 1) != "0")
+                if (!int.TryParse(value.Substring(0, 1), out parsedDigit) && value.Substring(0, 1) != "0")
                 {
-                    PerVal = this.Param.TranformPeriodToVal(Tools.Tools.GetItemFromList(value, 1), TheBookyearNum);
+                    fromPeriod = this.Param.TranformPeriodToVal(Tools.Tools.GetItemFromList(value, 1), TheBookyearNum);
                     changed = true;
                 }
                 else
                 {
-                    PerVal = Tools.Tools.GetItemFromList(value, 1);
+                    fromPeriod = Tools.Tools.GetItemFromList(value, 1);
                 }
-                if (!int.TryParse(Tools.Tools.GetItemFromList(value, 2).Substring(0, 1), out SortVal) && Tools.Tools.GetItemFromList(value, 2).Substring(0, 1) != "0")
+                if (!int.TryParse(Tools.Tools.GetItemFromList(value, 2).Substring(0, 1), out parsedDigit) && Tools.Tools.GetItemFromList(value, 2).Substring(0, 1) != "0")
                 {
-                    PerInd = this.Param.TranformPeriodToVal(Tools.Tools.GetItemFromList(value, 2), TheBookyearNum);
+                    toPeriod = this.Param.TranformPeriodToVal(Tools.Tools.GetItemFromList(value, 2), TheBookyearNum);
                     changed = true;
                 }
                 else
                 {
-                    PerInd = Tools.Tools.GetItemFromList(value, 2);
+                    toPeriod = Tools.Tools.GetItemFromList(value, 2);
                 }
                 
                 // The range is rebuilt only when a name was converted. If both conversions return
                 // blank, "Error,Error" is passed on, which parses to 0 below.
                 if(changed)
                 {
-                    if (PerVal.Trim() == "" && PerInd.Trim()=="")
+                    if (fromPeriod.Trim() == "" && toPeriod.Trim()=="")
                     {
                         value = "Error,Error";
                     }
                     else
                     {
-                        value = $"{PerVal},{PerInd}";
+                        value = $"{fromPeriod},{toPeriod}";
                     }
                 }
-                cPer.SocParam = this.SocParam;
-                cPer.BookYearNum = this.SocParam.SigIndiceOfYear();
+                yearPeriods.SocParam = this.SocParam;
+                yearPeriods.BookYearNum = this.SocParam.SigIndiceOfYear();
                 // Items shorter than 8 characters are taken as numeric codes. Anything that does
                 // not parse becomes 0, so "3" gives "03" and "abc" gives "00".
                 if (Tools.Tools.GetItemFromList(value, 1).Length < 8)
@@ -209,7 +209,7 @@ namespace SolnoMex
                     catch
                     {
                     }
-                    Rang[0] = i.ToString("00");
+                    periodCodes[0] = i.ToString("00");
                     i = 0;
                     val = Tools.Tools.GetItemFromList(value, 2);
                     try
@@ -219,26 +219,26 @@ namespace SolnoMex
                     catch
                     {
                     }
-                    Rang[1] = i.ToString("00");
+                    periodCodes[1] = i.ToString("00");
                 }
                 else
                 {
                     // Items of 8 or more characters are looked up as names in the PerLib string,
                     // which holds 8-character slots. Their position is the offset divided by 8, so
                     // an offset of 16 gives "02".
-                    for (Cont = 0; Cont <= 1; Cont++)
+                    for (rangeSlot = 0; rangeSlot <= 1; rangeSlot++)
                     {
                         // Book year 0 means the company's current book year.
                         var index = (TheBookyearNum == 0 ? this.SocParam.CurrentBookYearNum : TheBookyearNum).ToString();
-                        int IndiceVal = m_SocParam.PerLib(index).IndexOf(Tools.Tools.GetItemFromList(value,1+Cont)) / 8;
-                        Rang[Cont] = IndiceVal.ToString("00");
-                        if(System.Convert.ToInt32(Rang[Cont]) + 1==cPer.Count)
+                        int periodIndex = m_SocParam.PerLib(index).IndexOf(Tools.Tools.GetItemFromList(value,1+rangeSlot)) / 8;
+                        periodCodes[rangeSlot] = periodIndex.ToString("00");
+                        if(System.Convert.ToInt32(periodCodes[rangeSlot]) + 1==yearPeriods.Count)
                         {
-                            Rang[Cont] = "99";
+                            periodCodes[rangeSlot] = "99";
                         }                
                     }
                 }
-                m_strThePeriodRange = $"{Rang[0]},{Rang[1]}";
+                m_strThePeriodRange = $"{periodCodes[0]},{periodCodes[1]}";
             }
             get
             {
@@ -252,7 +252,7 @@ namespace SolnoMex
         /// </summary>
         public bool ValidatePeriod( string strPeriod)
         {
-            string strRound;
+            string adjustedPeriod;
             if(strPeriod.IndexOf(',')!=-1)
             {
                 strPeriod = strPeriod.Substring(0, strPeriod.IndexOf(','));
@@ -275,8 +275,8 @@ namespace SolnoMex
             {
                 if (strPeriod != "00" && strPeriod != "0")
                 {
-                    strRound = this.Param.AdjustPeriode(strPeriod);
-                    if (strRound == "Error")
+                    adjustedPeriod = this.Param.AdjustPeriode(strPeriod);
+                    if (adjustedPeriod == "Error")
                     {
                         return false;
                     }
@@ -365,14 +365,14 @@ namespace SolnoMex
         {
             get
             {
-                string strFilterBy = "";
+                string yearIndex = "";
                 string strPathFile = "";
 
                 if (m_SocParam != null)
                 {
 
-                    strFilterBy = m_SocParam.SigIndiceOfYear().ToString();
-                    strPathFile = m_SocParam.PathName + "\\" + m_SocParam.Name.Trim() + "_TOTPER0" + strFilterBy;
+                    yearIndex = m_SocParam.SigIndiceOfYear().ToString();
+                    strPathFile = m_SocParam.PathName + "\\" + m_SocParam.Name.Trim() + "_TOTPER0" + yearIndex;
                 }
                 if (System.IO.File.Exists(strPathFile + ".DBF") == true)
                 {
@@ -467,8 +467,8 @@ namespace SolnoMex
             {
                 if(m_SocParam !=null)
                 {
-                    string strFilterBy = m_SocParam.SigIndiceOfYear().ToString();
-                    string strFilterFile = m_SocParam.PathName + "\\" + m_SocParam.SocShortName.Trim() + "_TOTPER0" + strFilterBy + ".DBF";
+                    string yearIndex = m_SocParam.SigIndiceOfYear().ToString();
+                    string strFilterFile = m_SocParam.PathName + "\\" + m_SocParam.SocShortName.Trim() + "_TOTPER0" + yearIndex + ".DBF";
                     if(System.IO.File.Exists(strFilterFile))
                     {
                         return true;
@@ -484,13 +484,13 @@ namespace SolnoMex
         /// </summary>
         public AccountTransaction WichAccount(string Account, int ty)
         {
-            var x = new AccountTransaction();
-            x.Type = ty;
-            x.Db = CurrentDB;
-            x.SocParam = this.SocParam;
-            x.IsAccessToAllAccounts = IsAccessToAllAccounts;
-            x.DetermineCompte = Account;
-            return x;
+            var accountLookup = new AccountTransaction();
+            accountLookup.Type = ty;
+            accountLookup.Db = CurrentDB;
+            accountLookup.SocParam = this.SocParam;
+            accountLookup.IsAccessToAllAccounts = IsAccessToAllAccounts;
+            accountLookup.DetermineCompte = Account;
+            return accountLookup;
         }
         /// <summary>
         /// Creates the ACTTOT table (type, 8-character account, 2-character period, amount) and
@@ -556,12 +556,12 @@ namespace SolnoMex
                 ObdalinObject64.Log.Error = "No currentDB object";
                 return false;
             }
-            string strFilterBy = m_SocParam.SigIndiceOfYear().ToString();
-          string strPathFile = m_SocParam.PathName + "\\" + m_SocParam.SocShortName.Trim() + "_TOTPER0" + strFilterBy;
-            string strVal;
-            string ind;
+            string yearPart = m_SocParam.SigIndiceOfYear().ToString();
+          string strPathFile = m_SocParam.PathName + "\\" + m_SocParam.SocShortName.Trim() + "_TOTPER0" + yearPart;
+            string paddedAccount;
+            string periodCode;
             string strField = "";
-            decimal nTot;
+            decimal periodTotal;
             try
             {
                 // Si le fichier total périodique existe on le détruit
@@ -577,7 +577,7 @@ namespace SolnoMex
                 {
                     return true;
                 }
-                if (!BlnCreateFile(m_SocParam.PathName, m_SocParam.SocShortName.Trim() + "_TOTPER0" + strFilterBy))
+                if (!BlnCreateFile(m_SocParam.PathName, m_SocParam.SocShortName.Trim() + "_TOTPER0" + yearPart))
                 {
                     return false;
                 }
@@ -602,8 +602,8 @@ namespace SolnoMex
                 // Deleted records get a key of 9 spaces, the width of acctype (1) plus account
                 // (8), so they sort ahead of live keys.
                 DbClass.IndexStructure TheIndexStructure = new DbClass.IndexStructure("ACTTOT", "GL", strPathFile + ".CDX", "iif (.not. deleted(),acctype+account,space(9))", DbClass.IndexStructure.IndexType.idxNone, DbClass.IndexStructure.IndexDirection.idxAscend);
-                IntPtr pTest = IntPtr.Zero;
-                m_CurrentDB.CreateNewIndexes(TheIndexStructure, pTest);
+                IntPtr noTableHandle = IntPtr.Zero;
+                m_CurrentDB.CreateNewIndexes(TheIndexStructure, noTableHandle);
                 m_CurrentDB.CloseAlias("ACTTOT");
                 if (!m_CurrentDB.FileOpenExternal("ACTTOT", strPathFile + ".DBF", "SHARED", strPathFile + ".CDX", false))
                 {
@@ -611,48 +611,48 @@ namespace SolnoMex
                 }
                 // Accounts are taken from ACF through the year-specific GLNUMBER index, limited to
                 // key value "3", which matches the ACCTYPE written below.
-                m_CurrentDB.AddQuery("ACF", "BROWACF", "GLNUMBER" + strFilterBy, "", 0, "3", "3", "NO COMMENT");
+                m_CurrentDB.AddQuery("ACF", "BROWACF", "GLNUMBER" + yearPart, "", 0, "3", "3", "NO COMMENT");
                 m_CurrentDB.ActivateQuery("BROWACF");
                 m_CurrentDB.MoveTop();
-                // strFilterBy is reused from here on as the year part of the ACT key, not the file
+                // yearPart is reused from here on as the year part of the ACT key, not the file
                 // suffix.
-                strFilterBy = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
+                yearPart = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
                 // Period 0 is included, so 12 periods per year give passes 0 to 12, then the last
                 // pass is the closing period 99.
-                int nbrP = m_SocParam.NbrPerByYear() + 1;
+                int closingPass = m_SocParam.NbrPerByYear() + 1;
 
                 while (!m_CurrentDB.SelectionEof())
                 {
                     // The account is padded to 8 characters so the composite key lines up with the
                     // GL index, as account + year + period.
-                    strVal = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), 8);
+                    paddedAccount = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), 8);
 
                     if(CallbackObject!=null)
                     {
-                        CallbackObject.Text= strVal;
+                        CallbackObject.Text= paddedAccount;
                     }
-                    for (int i = 0; i <= nbrP; i++)
+                    for (int i = 0; i <= closingPass; i++)
                     {
-                        if (i == nbrP)
+                        if (i == closingPass)
                         {
                             i = 99;
                         }
-                        ind = Tools.Tools.AdjustPer(i.ToString());
+                        periodCode = Tools.Tools.AdjustPer(i.ToString());
                         //compte + exercice + période
-                        string key = strVal + strFilterBy + ind;
+                        string key = paddedAccount + yearPart + periodCode;
                         // The query selects exactly one key, so the loop below sums every line of
                         // that account in that period.
                         m_CurrentDB.AddQuery("ACT", "ACTRES", "GL", "", 0, key, key, "NO COMMENT");
                         m_CurrentDB.ActivateQuery("ACTRES");
                         m_CurrentDB.MoveTop();
-                        nTot = 0;
+                        periodTotal = 0;
                         while (!m_CurrentDB.SelectionEof())
                         {
                             try
                             {
                                 // Amounts that cannot be read or converted are skipped instead of
                                 // stopping the whole pass.
-                                nTot = nTot + Convert.ToDecimal(m_CurrentDB.sx_GetDouble(strField));
+                                periodTotal = periodTotal + Convert.ToDecimal(m_CurrentDB.sx_GetDouble(strField));
                             }
                             catch (Exception)
                             {
@@ -661,16 +661,16 @@ namespace SolnoMex
                         }
                         // Only non-zero totals are written, so a missing account/period row means
                         // a total of zero.
-                        if (nTot != 0)
+                        if (periodTotal != 0)
                         {
                             m_CurrentDB.ActivateAlias("ACTTOT");
                             if (m_CurrentDB.RecordAdd("ACTTOT"))
                             {
                                 List<Object> vals = new List<Object>();
                                 vals.Add("ACCTYPE"); vals.Add("3");
-                                vals.Add("PERIOD"); vals.Add(ind);
-                                vals.Add(strField);vals.Add( nTot.ToString());
-                                vals.Add("ACCOUNT");vals.Add(strVal);
+                                vals.Add("PERIOD"); vals.Add(periodCode);
+                                vals.Add(strField);vals.Add( periodTotal.ToString());
+                                vals.Add("ACCOUNT");vals.Add(paddedAccount);
 
                                 m_CurrentDB.PutFieldValue(vals.ToArray());
                             }
