@@ -652,7 +652,7 @@ namespace SolnoMex
                             {
                                 // Amounts that cannot be read or converted are skipped instead of
                                 // stopping the whole pass.
-                                periodTotal = periodTotal + Convert.ToDecimal(m_CurrentDB.sx_GetDouble(strField));
+                                periodTotal = periodTotal + m_CurrentDB.sx_GetDouble(strField);
                             }
                             catch (Exception)
                             {
