@@ -644,7 +644,7 @@ namespace SolnoMex
         private string m_docname;
 
         /// <summary>
-        /// Worker-thread body of ExportExcelWithReport2. For each master account in "BROWGEN", the
+        /// Worker-thread body of ExportExcelWithReport2. For each master account in "BROGEN", the
         /// account's transaction list is rebuilt through Range, a report line is written when the
         /// carried balance is not zero, and then its transactions are written row by row. Range and
         /// Type must be set before it runs. Screen updating and automatic calculation are turned
