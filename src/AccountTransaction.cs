@@ -23,7 +23,7 @@ namespace SolnoMex
 
         private bool m_SocIsFullReport;
 
-        private string m_nCategoryFilter = "";
+        private string m_strCategoryFilter = "";
         private bool m_bIsAccessToAllAccounts;
         private Options m_Options;
         private string m_strThePeriodRange;
@@ -69,8 +69,8 @@ namespace SolnoMex
         /// </summary>
         public string CategoryFilter
         {
-            get { return m_nCategoryFilter; }
-            set { m_nCategoryFilter = value; }
+            get { return m_strCategoryFilter; }
+            set { m_strCategoryFilter = value; }
         }
 
         /// <summary>
@@ -1401,7 +1401,7 @@ namespace SolnoMex
                         }
                         transRow.set_Value(System.Type.Missing, rowValues);
                     }
-                    else if (IsAccountIsConfidential(Db.sx_GetString("ACCOUNTGL")))
+                    else if (IsAccountNumberConfidential(Db.sx_GetString("ACCOUNTGL")))
                     {
                         for (i = 1; i <= FieldS.Count; i++)
                         {
@@ -1632,7 +1632,7 @@ namespace SolnoMex
         /// that account number. It always ends with the "ACT" alias active. Because the cache is
         /// static, it is shared by every instance in the process.
         /// </summary>
-        private bool IsAccountIsConfidential(string accountNumber)
+        private bool IsAccountNumberConfidential(string accountNumber)
         {
             // Si le compte (GL ou CR ou DB) est confidential renvoie true sinon false
 
@@ -1663,7 +1663,7 @@ namespace SolnoMex
         #endregion
 
         /// <summary>
-        /// Static cache of the last account number that IsAccountIsConfidential found, compared
+        /// Static cache of the last account number that IsAccountNumberConfidential found, compared
         /// after Trim. It survives between exports and across instances, and is only overwritten,
         /// never cleared.
         /// </summary>
