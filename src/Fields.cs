@@ -149,7 +149,7 @@ namespace SolnoMex
             // This book-year index controls visibility of the year-specific columns. When it is 1,
             // TOTDEB1/TOTCRE1 (and NAME11 for ledger accounts) are visible. When it is 2, the "2"
             // columns are visible instead. Any other value leaves both sets hidden.
-            int num = m_currentSocParam.SigIndiceOfYear(0);
+            int bookYearIndex = m_currentSocParam.SigIndiceOfYear(0);
             // Euro book years format amounts with two decimals ("#,##0.00", so 1234.5 shows as
             // 1,234.50). Otherwise amounts get a whole-number grouping ("#,###", so 1234.5 shows
             // rounded with grouping). Only the fields that use sFormatDec follow this switch.
@@ -171,7 +171,7 @@ namespace SolnoMex
                 m_pFieldDefs.Clear();
             }
             
-            string sNameCSO = "";
+            string zoneName = "";
             // This is a fixed two-decimal format that ignores the book-year currency. Analytical,
             // asset, invoicing and most entry amount fields use it, so they always show two
             // decimals.
@@ -214,12 +214,12 @@ namespace SolnoMex
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "CURRENCY"), false, "CURRENCY", "", "Character", 3, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "LASTREMLEV"), false, "LASTREMLEV", "", "Character", 1, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "LASTREMDAT"), false, "LASTREMDAT", "DD/MM/YYYY", "Date", 8, "", "");
-                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEB1"), (num == 1) ? true : false, "TOTDEB1", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRE1"), (num == 1) ? true : false, "TOTCRE1", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEB1"), bookYearIndex == 1, "TOTDEB1", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRE1"), bookYearIndex == 1, "TOTCRE1", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEBTMP1"), false, "TOTDEBTMP1", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRETMP1"), false, "TOTCRETMP1", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEB2"), (num == 2) ? true : false, "TOTDEB2", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRE2"), (num == 2) ? true : false, "TOTCRE2", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEB2"), bookYearIndex == 2, "TOTDEB2", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRE2"), bookYearIndex == 2, "TOTCRE2", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTDEBTMP2"), false, "TOTDEBTMP2", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TOTCRETMP2"), false, "TOTCRETMP2", sFormatDec, "Numeric", 17, 3, "");
                         // SOLDE and REPORT have no storage type and a width of 0. They carry an
@@ -237,13 +237,13 @@ namespace SolnoMex
                         {
                             for (int j = 1; j <= this.m_currentSocParam.SigCSParamZoneCount; j++)
                             {
-                                sNameCSO = this.m_currentSocParam.GetSigParamItemValue("CLIFOU", "NAME", j);
+                                zoneName = this.m_currentSocParam.GetSigParamItemValue("CLIFOU", "NAME", j);
                                 // Substring(0, 1) requires SIGTYP to be at least one character
                                 // long for every zone that has a non-blank name. A shorter value
                                 // throws ArgumentOutOfRangeException and aborts the load partway,
                                 // leaving the list partly filled. The name test runs first, so
                                 // blank-named zones never reach the Substring.
-                                if ((sNameCSO.Trim() != "") && (m_currentSocParam.GetSigParamItemValue("CLIFOU", "SIGTYP", j).Substring(0, 1) == "1"))
+                                if ((zoneName.Trim() != "") && (m_currentSocParam.GetSigParamItemValue("CLIFOU", "SIGTYP", j).Substring(0, 1) == "1"))
                                 {
                                     // Only an exact "N" makes the zone numeric. Lower-case "n",
                                     // padded values and everything else become Character.
@@ -251,7 +251,7 @@ namespace SolnoMex
                                     // Len is passed as the raw parameter string, which selects the
                                     // string-Width overload. The zone width is stored exactly as
                                     // configured, with no conversion or check.
-                                    this.FieldDefsAdd(false, 1, m_currentSocParam.GetSigParamItemValue("CLIFOU", "TIT1", j), false, sNameCSO, "", sFormatType, m_currentSocParam.GetSigParamItemValue("CLIFOU", "Len", j), "", "");
+                                    this.FieldDefsAdd(false, 1, m_currentSocParam.GetSigParamItemValue("CLIFOU", "TIT1", j), false, zoneName, "", sFormatType, m_currentSocParam.GetSigParamItemValue("CLIFOU", "Len", j), "", "");
                                 }
                             }
                             return;
@@ -260,26 +260,26 @@ namespace SolnoMex
                         // and including SigCSParamZoneCount.
                         for (int j = 1; j <= CurrentSocParam.SigCSParamZoneCount; j++)
                         {
-                            sNameCSO = CurrentSocParam.GetSigParamItemValue("CLIFOU", "NAME", j);
+                            zoneName = CurrentSocParam.GetSigParamItemValue("CLIFOU", "NAME", j);
                             // Suppliers use the second character of SIGTYP, so for a named zone
                             // the value must be at least two characters long. A one-character
                             // SIGTYP throws here. A zone whose SIGTYP has "1" in both positions
                             // appears for both customers and suppliers.
-                            if ((sNameCSO.Trim() != "") && (CurrentSocParam.GetSigParamItemValue("CLIFOU", "SIGTYP", j).Substring(1, 1) == "1"))
+                            if ((zoneName.Trim() != "") && (CurrentSocParam.GetSigParamItemValue("CLIFOU", "SIGTYP", j).Substring(1, 1) == "1"))
                             {
                                 string sFormatType = ((m_currentSocParam.GetSigParamItemValue("CLIFOU", "USERTYP", j) == "N") ? "Numeric" : "Character");
-                                FieldDefsAdd(false, 2, CurrentSocParam.GetSigParamItemValue("CLIFOU", "TIT1", j), false, sNameCSO, "", sFormatType, m_currentSocParam.GetSigParamItemValue("CLIFOU", "Len", j), "", "");
+                                FieldDefsAdd(false, 2, CurrentSocParam.GetSigParamItemValue("CLIFOU", "TIT1", j), false, zoneName, "", sFormatType, m_currentSocParam.GetSigParamItemValue("CLIFOU", "Len", j), "", "");
                             }
                         }
                         return;
                     case 0:
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TYPE"), false, "TYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NUMBER"), true, "NUMBER", "@", "Character", 8, "", "");
-                        // Only the description column for the active book year is shown. With num
-                        // 1, NAME11 is visible and NAME12 hidden, and with num 2 the reverse.
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME11"), (num == 1) ? true : false, "NAME11", "", "Character", 40, "", "");
+                        // Only the description column for the active book year is shown. With bookYearIndex
+                        // 1, NAME11 is visible and NAME12 hidden, and with 2 the reverse.
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME11"), bookYearIndex == 1, "NAME11", "", "Character", 40, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME21"), false, "NAME21", "", "Character", 40, "", "");
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME12"), (num == 2) ? true : false, "NAME12", "", "Character", 40, "", "");
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME12"), bookYearIndex == 2, "NAME12", "", "Character", 40, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NAME22"), false, "NAME22", "", "Character", 40, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "ISINBY1"), false, "ISINBY1", "", "Logical", 1, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "ISINBY2"), false, "ISINBY2", "", "Logical", 1, "", "");
@@ -292,12 +292,12 @@ namespace SolnoMex
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "VATCODE"), false, "VATCODE", "", "Character", 10, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "CURRENCY"), false, "CURRENCY", "", "Character", 3, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "CNCYONLY"), false, "CNCYONLY", "", "Logical", 1, "", "");
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEB1"), (num == 1) ? true : false, "TOTDEB1", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRE1"), (num == 1) ? true : false, "TOTCRE1", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEB1"), bookYearIndex == 1, "TOTDEB1", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRE1"), bookYearIndex == 1, "TOTCRE1", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEBTMP1"), false, "TOTDEBTMP1", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRETMP1"), false, "TOTCRETMP1", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEB2"), (num == 2) ? true : false, "TOTDEB2", sFormatDec, "Numeric", 17, 3, "");
-                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRE2"), (num == 2) ? true : false, "TOTCRE2", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEB2"), bookYearIndex == 2, "TOTDEB2", sFormatDec, "Numeric", 17, 3, "");
+                        this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRE2"), bookYearIndex == 2, "TOTCRE2", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTDEBTMP2"), false, "TOTDEBTMP2", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCRETMP2"), false, "TOTCRETMP2", sFormatDec, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TOTCUR1"), false, "TOTCUR1", sFormatDec, "Numeric", 17, 3, "");
@@ -311,13 +311,13 @@ namespace SolnoMex
                         // Ledger-account zones are numbered from 1 through SigGlParamZoneCount.
                         for (int k = 1; k <= this.m_currentSocParam.SigGlParamZoneCount; k++)
                         {
-                            sNameCSO = m_currentSocParam.GetSigParamItemValue("GEN", "NAME", k);
+                            zoneName = m_currentSocParam.GetSigParamItemValue("GEN", "NAME", k);
                             // Zones with a blank or whitespace-only NAME are skipped. There is no
                             // SIGTYP filter here, so every named general-ledger zone is listed.
-                            if (sNameCSO.Trim() != "")
+                            if (zoneName.Trim() != "")
                             {
                                 string sFormatType = ((m_currentSocParam.GetSigParamItemValue("GEN", "USERTYP", k) == "N") ? "Numeric" : "Character");
-                                FieldDefsAdd(false, 0, m_currentSocParam.GetSigParamItemValue("GEN", "TIT1", k), false, sNameCSO, "", sFormatType, m_currentSocParam.GetSigParamItemValue("GEN", "Len", k), "", "");
+                                FieldDefsAdd(false, 0, m_currentSocParam.GetSigParamItemValue("GEN", "TIT1", k), false, zoneName, "", sFormatType, m_currentSocParam.GetSigParamItemValue("GEN", "Len", k), "", "");
                             }
                         }
                         return;
@@ -488,11 +488,11 @@ namespace SolnoMex
                             // lookup is case-sensitive.
                             for (int k = 1; k <= this.m_currentSocParam.SigAssetParamZoneCount; k++)
                             {
-                                sNameCSO = this.m_currentSocParam.GetSigParamItemValue("ASSET", "NAME", k);
-                                if (sNameCSO.Trim() != "")
+                                zoneName = this.m_currentSocParam.GetSigParamItemValue("ASSET", "NAME", k);
+                                if (zoneName.Trim() != "")
                                 {
                                     string sFormatType = ((this.m_currentSocParam.GetSigParamItemValue("ASSET", "USERTYP", k) == "N") ? "Numeric" : "Character");
-                                    this.FieldDefsAdd(false, this.pType, this.m_currentSocParam.GetSigParamItemValue("ASSET", "TIT1", k), false, sNameCSO, "", sFormatType, this.m_currentSocParam.GetSigParamItemValue("ASSET", "LEN", k), "", "");
+                                    this.FieldDefsAdd(false, this.pType, this.m_currentSocParam.GetSigParamItemValue("ASSET", "TIT1", k), false, zoneName, "", sFormatType, this.m_currentSocParam.GetSigParamItemValue("ASSET", "LEN", k), "", "");
                                 }
                             }
                         }
@@ -522,11 +522,11 @@ namespace SolnoMex
                             // inclusive. Blank names are skipped and there is no SIGTYP filter.
                             for (int k = 1; k <= this.m_currentSocParam.SigArParamZoneCount; k++)
                             {
-                                sNameCSO = this.m_currentSocParam.GetSigParamItemValue("ART", "NAME", k);
-                                if (sNameCSO.Trim() != "")
+                                zoneName = this.m_currentSocParam.GetSigParamItemValue("ART", "NAME", k);
+                                if (zoneName.Trim() != "")
                                 {
                                     string sFormatType = ((this.m_currentSocParam.GetSigParamItemValue("ART", "USERTYP", k) == "N") ? "Numeric" : "Character");
-                                    this.FieldDefsAdd(false, this.pType, this.m_currentSocParam.GetSigParamItemValue("ART", "TIT1", k), false, sNameCSO, "", sFormatType, this.m_currentSocParam.GetSigParamItemValue("ART", "Len", k), "", "");
+                                    this.FieldDefsAdd(false, this.pType, this.m_currentSocParam.GetSigParamItemValue("ART", "TIT1", k), false, zoneName, "", sFormatType, this.m_currentSocParam.GetSigParamItemValue("ART", "Len", k), "", "");
                                 }
                             }
                         }
@@ -806,23 +806,23 @@ namespace SolnoMex
 
             // The FieldDef is built before the duplicate check, so a rejected duplicate costs one
             // discarded object but never changes the list.
-            FieldDef _FieldDef = new FieldDef();
-            _FieldDef.Caption = Caption;
-            _FieldDef.Visible = Visible;
-            _FieldDef.Name = Name;
-            _FieldDef.Format = Format;
-            _FieldDef.Expression = Expression;
-            _FieldDef.Decimals = Decimals;
-            _FieldDef.GetFieldType = GetFieldType;
-            _FieldDef.Width = Width;
+            FieldDef newFieldDef = new FieldDef();
+            newFieldDef.Caption = Caption;
+            newFieldDef.Visible = Visible;
+            newFieldDef.Name = Name;
+            newFieldDef.Format = Format;
+            newFieldDef.Expression = Expression;
+            newFieldDef.Decimals = Decimals;
+            newFieldDef.GetFieldType = GetFieldType;
+            newFieldDef.Width = Width;
 
             // check if not doublon
-            if (m_pFieldDefs.Exists(x => x.Name == _FieldDef.Name))
+            if (m_pFieldDefs.Exists(x => x.Name == newFieldDef.Name))
             {
                 return;
             }
             // add
-            m_pFieldDefs.Add(_FieldDef);
+            m_pFieldDefs.Add(newFieldDef);
         }
     }
 }
