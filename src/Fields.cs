@@ -179,7 +179,7 @@ namespace SolnoMex
 
             // Only genre 1 selects the master-data tables. Every other genre value, including 0
             // and negatives, falls through to the entry tables in the else branch.
-            if (this.pGenre == 1)
+            if (this.pGenre == ConstVariables.GENRE_LIST)
             {
                 // A pType not listed in this switch leaves the list empty after the clear above.
                 // Count is then 0 and every get returns an empty FieldDef.
@@ -187,8 +187,8 @@ namespace SolnoMex
                 {
                     // Customers (1) and suppliers (2) share the same standard field list. They
                     // differ only in which user-defined zones are appended afterwards.
-                    case 1:
-                    case 2:
+                    case ConstVariables.CLI:
+                    case ConstVariables.FOU:
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "NUMBER"), true, "NUMBER", "@", "Character", 10, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "TYPE"), false, "TYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CSF", "NAME1"), true, "NAME1", "", "Character", 40, "", "");
@@ -233,7 +233,7 @@ namespace SolnoMex
                         // Customers take their extra zones from the first character of SIGTYP. The
                         // return after this loop keeps the supplier loop below from running for
                         // customers.
-                        if (this.pType == 1)
+                        if (this.pType == ConstVariables.CLI)
                         {
                             for (int j = 1; j <= this.m_currentSocParam.SigCSParamZoneCount; j++)
                             {
@@ -272,7 +272,7 @@ namespace SolnoMex
                             }
                         }
                         return;
-                    case 0:
+                    case ConstVariables.GEN:
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "TYPE"), false, "TYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(false, 0, this.m_CurrentDB.GetFieldDescription("ACF", "NUMBER"), true, "NUMBER", "@", "Character", 8, "", "");
                         // Only the description column for the active book year is shown. With bookYearIndex
@@ -322,55 +322,55 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 101:
-                        this.FieldDefsAdd(false, 0x65, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "ZIPCODEID"), true, "ZIPCODEID", "", "Character", 10, "", "");
-                        this.FieldDefsAdd(false, 0x65, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "CITY"), true, "CITY", "", "Character", 30, "", "");
-                        this.FieldDefsAdd(false, 0x65, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "LANGUAGE"), true, "LANGUAGE", "", "Character", 1, "", "");
+                    case ConstVariables.ZIP:
+                        this.FieldDefsAdd(false, ConstVariables.ZIP, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "ZIPCODEID"), true, "ZIPCODEID", "", "Character", 10, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.ZIP, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "CITY"), true, "CITY", "", "Character", 30, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.ZIP, this.m_CurrentDB.GetFieldDescription("ZIPCODE", "LANGUAGE"), true, "LANGUAGE", "", "Character", 1, "", "");
                         return;
 
-                    case 102:
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "COUNTRYID"), true, "COUNTRYID", "", "Character", 3, "", "");
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "COUNTRYISO"), false, "COUNTRYISO", "", "Character", 3, "", "");
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "NAME"), true, "NAME", "", "Character", 35, "", "");
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "CATEGORY"), false, "CATEGORY", "", "Character", 9, "", "");
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "INTRACODE"), false, "INTRACODE", "", "Character", 9, "", "");
-                        this.FieldDefsAdd(false, 0x66, this.m_CurrentDB.GetFieldDescription("COUNTRY", "CURRENCYID"), false, "CURRENCYID", "", "Character", 3, "", "");
+                    case ConstVariables.COUNTRY:
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "COUNTRYID"), true, "COUNTRYID", "", "Character", 3, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "COUNTRYISO"), false, "COUNTRYISO", "", "Character", 3, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "NAME"), true, "NAME", "", "Character", 35, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "CATEGORY"), false, "CATEGORY", "", "Character", 9, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "INTRACODE"), false, "INTRACODE", "", "Character", 9, "", "");
+                        this.FieldDefsAdd(false, ConstVariables.COUNTRY, this.m_CurrentDB.GetFieldDescription("COUNTRY", "CURRENCYID"), false, "CURRENCYID", "", "Character", 3, "", "");
                         return;
 
                     // Codes 103 to 105 all describe the same generic TABLE layout. pType is passed
                     // through, so each code keeps its own number but gets identical fields.
-                    case 103:
-                    case 104:
-                    case 105:
+                    case ConstVariables.CIVILITY:
+                    case ConstVariables.Language:
+                    case ConstVariables.PAYCODE:
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TTYPE"), false, "TTYPE", "", "Character", 10, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TID"), true, "TID", "", "Character", 5, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TDESC"), true, "TDESC", "", "Character", 35, "", "");
                         return;
 
-                    // Codes 0x6D to 0x71 (109 to 113) reuse the same three TABLE fields as 103 to
+                    // Codes 109 to 113 reuse the same three TABLE fields as 103 to
                     // 105.
-                    case 0x6D:
-                    case 0x6E:
-                    case 0x6F:
-                    case 0x70:
-                    case 0x71:
+                    case ConstVariables.CATACCOUNT:
+                    case ConstVariables.CATCUST:
+                    case ConstVariables.CATSUPP:
+                    case ConstVariables.CATANA:
+                    case ConstVariables.CATASSET:
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TTYPE"), false, "TTYPE", "", "Character", 10, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TID"), true, "TID", "", "Character", 5, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("TABLE", "TDESC"), true, "TDESC", "", "Character", 35, "", "");
                         return;
 
-                    case 0x6A:
+                    case ConstVariables.CURCY:
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "CURRENCYID"), true, "CURRENCYID", "", "Character", 3, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "NAME"), true, "NAME", "", "Character", 40, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "DECNUM"), false, "DECNUM", "", "Numeric", 2, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "RATE_DATE"), true, "RATE_DATE", "DD/MM/YYYY", "Date", 8, "", "");
-                        // The rate uses width 0x12 (18) with 9 decimals, but it is displayed
+                        // The rate uses width 18 with 9 decimals, but it is displayed
                         // through sFormatFixed, which shows only two decimals.
-                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "RATE"), true, "RATE", sFormatFixed, "Numeric", 0x12, 9, "");
+                        this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "RATE"), true, "RATE", sFormatFixed, "Numeric", 18, 9, "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("CURRENCY", "CURRINS"), true, "CURRINS", "", "Logical", 1, "", "");
                         return;
 
-                    case 0x6B:
+                    case ConstVariables.DRBOOK:
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("DBK", "DBKID"), true, "DBKID", "", "Character", 6, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("DBK", "DBKDESC"), true, "DBKDESC", "", "Character", 40, "", "");
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("DBK", "DBKTYPE"), true, "DBKTYPE", "", "Character", 1, "", "");
@@ -382,7 +382,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(false, this.pType, this.m_CurrentDB.GetFieldDescription("DBK", "DBKLOCKED"), false, "DBKLOCKED", "", "Logical", 1, "", "");
                         return;
 
-                    case 0x63:
+                    case ConstVariables.ANACPT:
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANF", "TYPE"), true, "TYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANF", "NUMBER"), true, "NUMBER", "@", "Character", 10, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANF", "NAME1"), true, "NAME1", "", "Character", 40, "", "");
@@ -399,7 +399,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANF", "TOTCRE2"), true, "TOTCRE2", sFormatFixed, "Numeric", 17, 3, "");
                         return;
 
-                    case 108:
+                    case ConstVariables.LOGINBOOK:
                         // Log book fields are listed only when the module tested by
                         // IsNewModuleRegistered(0x80) is registered. Otherwise this type yields an
                         // empty list, even though the switch case matched.
@@ -418,7 +418,7 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 0x62:
+                    case ConstVariables.DICOANA:
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("DICANA", "DICTYPE"), true, "DICTYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("DICANA", "DICREF"), true, "DICREF", "", "Character", 12, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("DICANA", "DICORDER"), true, "DICORDER", "", "Character", 3, "", "");
@@ -429,7 +429,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("DICANA", "COMMENT"), true, "COMMENT", "", "Character", 40, "", "");
                         return;
 
-                    case 200:
+                    case ConstVariables.ASSETTRANS:
                         // Asset entry fields depend on the IsAsset flag. Without it, pType 200
                         // returns an empty list.
                         if (this.m_currentSocParam.IsAsset)
@@ -454,7 +454,7 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 0xC7:
+                    case ConstVariables.ASSETCPT:
                         // Asset file fields and their user zones are both skipped when IsAsset is
                         // false.
                         if (this.m_currentSocParam.IsAsset)
@@ -498,7 +498,7 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 0xC9:
+                    case ConstVariables.ART:
                         // Article definitions and their user zones require the invoicing flag.
                         // Without it, this type yields nothing.
                         if (this.m_currentSocParam.IsInvoice)
@@ -512,7 +512,7 @@ namespace SolnoMex
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "AOBSOLETE"), true, "AOBSOLETE", "", "Character", 1, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "ACATEGORY"), true, "ACATEGORY", "", "Character", 5, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "ACATEGCSF"), true, "ACATEGCSF", "", "Character", 5, "", "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "APRICE"), true, "APRICE", sFormatFixed, "Numeric", 0x11, 2, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "APRICE"), true, "APRICE", sFormatFixed, "Numeric", 17, 2, "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "AACCOUNT"), true, "AACCOUNT", "", "Character", 8, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "AVATCODE"), true, "AVATCODE", "", "Character", 6, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ART", "AMEMOGEN"), true, "AMEMOGEN", "", "Character", 8, "", "");
@@ -532,7 +532,7 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 0xCC:
+                    case ConstVariables.FACIHDC:
                         // Invoice header fields are listed only when invoicing is active.
                         if (this.m_currentSocParam.IsInvoice)
                         {
@@ -569,7 +569,7 @@ namespace SolnoMex
                         }
                         return;
 
-                    case 0xCD:
+                    case ConstVariables.FACILDC:
                         // Invoice line fields are listed only when invoicing is active.
                         if (this.m_currentSocParam.IsInvoice)
                         {
@@ -583,13 +583,13 @@ namespace SolnoMex
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LDOCNUM"), true, "LDOCNUM", "", "Character", 8, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LDATEDOC"), true, "LDATEDOC", "DD/MM/YYYY", "Date", 8, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LBOOKYEAR"), true, "LBOOKYEAR", "", "Character", 1, "", "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LQTY"), true, "LQTY", sFormatFixed, "Numeric", 0x11, 3, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRU"), true, "LPRU", sFormatFixed, "Numeric", 0x11, 3, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRUEUR"), true, "LPRUEUR", sFormatFixed, "Numeric", 0x11, 3, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRUCUR"), true, "LPRUCUR", sFormatFixed, "Numeric", 0x11, 3, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNET"), true, "LPRNET", sFormatFixed, "Numeric", 0x11, 2, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNETEUR"), true, "LPRNETEUR", sFormatFixed, "Numeric", 0x11, 2, "");
-                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNETCUR"), true, "LPRNETCUR", sFormatFixed, "Numeric", 0x11, 2, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LQTY"), true, "LQTY", sFormatFixed, "Numeric", 17, 3, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRU"), true, "LPRU", sFormatFixed, "Numeric", 17, 3, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRUEUR"), true, "LPRUEUR", sFormatFixed, "Numeric", 17, 3, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRUCUR"), true, "LPRUCUR", sFormatFixed, "Numeric", 17, 3, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNET"), true, "LPRNET", sFormatFixed, "Numeric", 17, 2, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNETEUR"), true, "LPRNETEUR", sFormatFixed, "Numeric", 17, 2, "");
+                            this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LPRNETCUR"), true, "LPRNETCUR", sFormatFixed, "Numeric", 17, 2, "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LACCOUNT"), true, "LACCOUNT", "", "Character", 10, "", "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LDISCOUNT"), true, "LDISCOUNT", "", "Numeric", 5, 2, "");
                             this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("LDC", "LCURRATE"), true, "LCURRATE", "", "Numeric", 8, 5, "");
@@ -601,7 +601,7 @@ namespace SolnoMex
 
                     // VAT codes are not gated by any module flag and are always listed for this
                     // type.
-                    case 0xCA:
+                    case ConstVariables.VatCode:
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("CODEVAT", "CODE"), true, "CODE", "", "Character", 6, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("CODEVAT", "USRCODE1"), true, "USRCODE1", "", "Character", 5, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("CODEVAT", "USRCODE2"), true, "USRCODE2", "", "Character", 5, "", "");
@@ -641,8 +641,8 @@ namespace SolnoMex
                     // Customer and supplier entries share one layout. Compared with ledger entries
                     // (case 0), VATBASE has no format here, VATTAX uses the fixed two-decimal
                     // format, and MEMOTYPE is visible.
-                    case 1:
-                    case 2:
+                    case ConstVariables.CLI:
+                    case ConstVariables.FOU:
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DOCTYPE"), false, "DOCTYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DBKCODE"), true, "DBKCODE", "", "Character", 6, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DBKTYPE"), false, "DBKTYPE", "", "Character", 1, "", "");
@@ -657,7 +657,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DATEDOC"), true, "DATEDOC", "DD/MM/YYYY", "Date", 8, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DUEDATE"), false, "DUEDATE", "DD/MM/YYYY", "Date", 8, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENT"), true, "COMMENT", "", "Character", 40, "", "");
-                        this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENTEXT"), false, "COMMENTEXT", "", "Character", 0x23, "", "");
+                        this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENTEXT"), false, "COMMENTEXT", "", "Character", 35, "", "");
                         // AMOUNT always uses the whole-number format, whatever the book-year
                         // currency is, while AMOUNTEUR beside it uses the fixed two-decimal
                         // format.
@@ -684,7 +684,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DOCSTATUS"), false, "DOCSTATUS", "", "Character", 1, "", "");
                         return;
 
-                    case 0:
+                    case ConstVariables.GEN:
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DOCTYPE"), false, "DOCTYPE", "", "Character", 1, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DBKCODE"), true, "DBKCODE", "", "Character", 6, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DBKTYPE"), false, "DBKTYPE", "", "Character", 1, "", "");
@@ -699,7 +699,7 @@ namespace SolnoMex
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DATEDOC"), true, "DATEDOC", "DD/MM/YYYY", "Date", 8, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "DUEDATE"), false, "DUEDATE", "DD/MM/YYYY", "Date", 8, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENT"), true, "COMMENT", "", "Character", 40, "", "");
-                        this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENTEXT"), false, "COMMENTEXT", "", "Character", 0x23, "", "");
+                        this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "COMMENTEXT"), false, "COMMENTEXT", "", "Character", 35, "", "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "AMOUNT"), false, "AMOUNT", "#,###", "Numeric", 17, 3, "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "AMOUNTEUR"), true, "AMOUNTEUR", sFormatFixed, "Numeric", 17, 3, "");
                         this.FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ACT", "VATBASE"), false, "VATBASE", "#,###", "Numeric", 17, 3, "");
@@ -727,7 +727,7 @@ namespace SolnoMex
 
                     // Analytical entries ask for descriptions with the parameter object passed in,
                     // except AMOUNTGL at the end, which uses the two-argument call.
-                    case 3:
+                    case ConstVariables.ANA:
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "DBKCODE", this.m_currentSocParam), true, "DBKCODE", "", "Character", 6, "", "");
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "DBKTYPE", this.m_currentSocParam), true, "DBKTYPE", "", "Character", 1, "", "");
                         FieldDefsAdd(true, this.pType, this.m_CurrentDB.GetFieldDescription("ANT", "DOCNUMBER", this.m_currentSocParam), true, "DOCNUMBER", "", "Character", 8, "", "");
@@ -766,7 +766,7 @@ namespace SolnoMex
                                 // count. With "AT" sections at 1 and 3, the names are ZONANA1 and
                                 // ZONANA3, with no ZONANA2. The caption is the section name and
                                 // the width is the section length.
-                                FieldDefsAdd(true, 0x64, m_paramAnalytical.SectionName(i), true, "ZONANA" + i.ToString(), "", "Character", m_paramAnalytical.SectionLength(i), "", "");
+                                FieldDefsAdd(true, ConstVariables.ANATRANS, m_paramAnalytical.SectionName(i), true, "ZONANA" + i.ToString(), "", "Character", m_paramAnalytical.SectionLength(i), "", "");
                             }
                         }
                         // This case ends with break rather than return. The effect is the same
