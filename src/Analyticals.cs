@@ -237,13 +237,13 @@ namespace SolnoMex
         public object BalanceCum(string PlanAna, string Periode, string StartAccount = "", string EndAccount = "", string StartAccountG = "", string EndAccountG = "", byte Typeofbal = 0, string Total = "")
         {
             decimal fAMOUNT = 0;
-            string tostr = "";
+            string lcGeneralAccountFilter = "";
             string lcStartAccountE = "";
             string lcEndAccountE = "";
             decimal lfAmount;
             string lcAmount = "";
-            string lcPlanAnaSectionLength = "";
-            string lcNumberAnalytical = "";
+            string lcPlanCode = "";
+            string lcSectionLength = "";
             string lcAnaNumber = "";
             string lcYear = "";
             //amounts
@@ -289,18 +289,18 @@ namespace SolnoMex
             // alone means no filter at all.
             if (StartAccountG.Trim() != "" && EndAccountG.Trim() != "")
             {
-                tostr = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
+                lcGeneralAccountFilter = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
             }
             else
             {
-                tostr = "";
+                lcGeneralAccountFilter = "";
             }
-            lcPlanAnaSectionLength = PlanAna.Trim();
+            lcPlanCode = PlanAna.Trim();
             try
             {
                 // A non-numeric plan code is logged and ends the balance here, as the UnTrim calls
                 // below need the section length.
-                lcNumberAnalytical = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength));
+                lcSectionLength = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanCode));
             }
             catch (Exception e)
             {
@@ -311,7 +311,7 @@ namespace SolnoMex
             {
                 // Account bounds are padded to the plan's section length so they compare correctly
                 // with the fixed-width NUMBER keys.
-                lcStartAccountE = Tools.Tools.UnTrim(lcStartAccountE, Convert.ToInt32(lcNumberAnalytical));
+                lcStartAccountE = Tools.Tools.UnTrim(lcStartAccountE, Convert.ToInt32(lcSectionLength));
             }
             else
             {
@@ -319,7 +319,7 @@ namespace SolnoMex
             }
             if (lcEndAccountE.Trim() != "")
             {
-                lcEndAccountE = Tools.Tools.UnTrim(lcEndAccountE, Convert.ToInt32(lcNumberAnalytical));
+                lcEndAccountE = Tools.Tools.UnTrim(lcEndAccountE, Convert.ToInt32(lcSectionLength));
             }
             else
             {
@@ -327,19 +327,19 @@ namespace SolnoMex
             }
             // The plan code is prefixed to both bounds because NUMBER keys begin with the section;
             // empty bounds give the section alone as both limits.
-            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanAnaSectionLength + lcStartAccountE.ToUpper(), lcPlanAnaSectionLength + lcEndAccountE.ToUpper(), "NO COMMENT");
+            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanCode + lcStartAccountE.ToUpper(), lcPlanCode + lcEndAccountE.ToUpper(), "NO COMMENT");
             m_CurrentDB.ActivateQuery("BROWSEANF");
             m_CurrentDB.MoveTop();
             // The first account number is read before the loop so the inner query key can be built
             // from it; it is refreshed after each MoveNext on ANF.
-            lcAnaNumber = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+            lcAnaNumber = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
             lcYear = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
             while (m_CurrentDB.SelectionEof() != true)
             {
                 // Movement keys are account + year + period, so the range runs from this account's
                 // start suffix up to the given period; with Typeofbal 1 the start suffix "000"
                 // reaches before any year.
-                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanAnaSectionLength, tostr, 0, lcAnaNumber + (Typeofbal == 1 ? "000" : lcYear + lcTypeOfBal), lcAnaNumber + lcYear + Periode, "");
+                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanCode, lcGeneralAccountFilter, 0, lcAnaNumber + (Typeofbal == 1 ? "000" : lcYear + lcTypeOfBal), lcAnaNumber + lcYear + Periode, "");
                 m_CurrentDB.ActivateQuery("BROWSEANT");
                 m_CurrentDB.MoveTop();
                 while (m_CurrentDB.SelectionEof() != true)
@@ -387,7 +387,7 @@ namespace SolnoMex
                     // from rereading the NUMBER field past the end.
                     if (m_CurrentDB.SelectionEof() != true)
                     {
-                        lcAnaNumber = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+                        lcAnaNumber = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
                     }
                 }
                 catch
@@ -416,20 +416,20 @@ namespace SolnoMex
         /// <returns>Balance of the account develops today by integrating an analytical account</returns>
         public object BalanceCum2(string PlanAna, string Periode, string StartAccount = "", string EndAccount = "", string StartAccountG = "", string EndAccountG = "", byte Typeofbal = 0, string PlanAna2 = "", string StartAccount2 = "", string EndAccount2 = "")
         {
-            string lcGeneralNumberIntern = "";
+            string lcGeneralAccountFilter = "";
             string lcStartAccountE = "";
             string lcEndAccountE = "";
-            decimal fAmount_1;
-            string lcPlanAnaSectionLength = "";
-            string lcPlanAnaSectionLength2 = "";
-            string lcNumberAnalytical = "";
-            string lcNumberAnalytical2 = "";
-            string lcDebitAmountInStr = "";
+            decimal lfMovementAmount;
+            string lcPlanCode = "";
+            string lcPlanCode2 = "";
+            string lcSectionLength = "";
+            string lcSectionLength2 = "";
+            string lcAnaAccountKey = "";
             string lcAmount = "";
             string lcStartAccountNum = "";
             string lcEndAccountNum = "";
             string lcZonAna = "";
-            string lcAnaNum;
+            string lcBookYearKey;
             decimal lfAmountPlus;
             decimal lfAmountMinus;
             string lcTypeOfBal = "";
@@ -467,28 +467,28 @@ namespace SolnoMex
             }
             if (StartAccountG.Trim() != "" && EndAccountG.Trim() != "")
             {
-                lcGeneralNumberIntern = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
+                lcGeneralAccountFilter = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
             }
             else
             {
-                lcGeneralNumberIntern = "";
+                lcGeneralAccountFilter = "";
             }
 
-            lcPlanAnaSectionLength = PlanAna.Trim();
-            lcPlanAnaSectionLength2 = PlanAna2.Trim();
+            lcPlanCode = PlanAna.Trim();
+            lcPlanCode2 = PlanAna2.Trim();
             try
             {
                 // The secondary plan's section length is resolved first, so a bad primary plan
                 // code still leaves the secondary length set; an empty plan code leaves its length
                 // empty and the later Convert.ToInt32 calls throw FormatException, which is
                 // logged.
-                if ((lcPlanAnaSectionLength2 != null) && lcPlanAnaSectionLength2 != "")
+                if ((lcPlanCode2 != null) && lcPlanCode2 != "")
                 {
-                    lcNumberAnalytical2 = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength2));
+                    lcSectionLength2 = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanCode2));
                 }
-                if ((lcPlanAnaSectionLength != null) && lcPlanAnaSectionLength != "")
+                if ((lcPlanCode != null) && lcPlanCode != "")
                 {
-                    lcNumberAnalytical = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength));
+                    lcSectionLength = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanCode));
                 }
             }
             catch (FormatException e)
@@ -500,12 +500,12 @@ namespace SolnoMex
                 ObdalinObject64.Log.Error = "error converting to in";
             }
 
-            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanAnaSectionLength + lcStartAccountE.ToUpper(), lcPlanAnaSectionLength + lcEndAccountE.ToUpper(), "NO COMMENT");
+            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanCode + lcStartAccountE.ToUpper(), lcPlanCode + lcEndAccountE.ToUpper(), "NO COMMENT");
             m_CurrentDB.ActivateQuery("BROWSEANF");
             m_CurrentDB.MoveTop();
             try
             {
-                lcDebitAmountInStr = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+                lcAnaAccountKey = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
             }
             catch (FormatException e)
             {
@@ -515,7 +515,7 @@ namespace SolnoMex
             {
                 ObdalinObject64.Log.Error = "error converting to in";
             }
-            lcAnaNum = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
+            lcBookYearKey = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
             lfAmountPlus = 0;
             lfAmountMinus = 0;
             try
@@ -523,7 +523,7 @@ namespace SolnoMex
                 // BROWSEANT2 is the lookup query over the secondary plan that
                 // IsCrossWithTheSecondaryPlan seeks in; it must be built before the BROWSEANT loop
                 // starts, and its keys are secondary account + year + period.
-                m_CurrentDB.AddQuery("ANT", "BROWSEANT2", "GLANA" + lcPlanAnaSectionLength2, lcGeneralNumberIntern, 0, Tools.Tools.UnTrim(lcStartAccountNum, Convert.ToInt32(lcNumberAnalytical2)) + (Typeofbal == 1 ? "000" : lcAnaNum + lcTypeOfBal), Tools.Tools.UnTrim(lcEndAccountNum, Convert.ToInt32(lcNumberAnalytical2)) + lcAnaNum + Periode, "");
+                m_CurrentDB.AddQuery("ANT", "BROWSEANT2", "GLANA" + lcPlanCode2, lcGeneralAccountFilter, 0, Tools.Tools.UnTrim(lcStartAccountNum, Convert.ToInt32(lcSectionLength2)) + (Typeofbal == 1 ? "000" : lcBookYearKey + lcTypeOfBal), Tools.Tools.UnTrim(lcEndAccountNum, Convert.ToInt32(lcSectionLength2)) + lcBookYearKey + Periode, "");
             }
             catch (FormatException e)
             {
@@ -538,14 +538,14 @@ namespace SolnoMex
             m_CurrentDB.ActivateAlias("ANF");
             while (m_CurrentDB.SelectionEof() != true)
             {
-                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanAnaSectionLength, lcGeneralNumberIntern, 0, lcDebitAmountInStr + (Typeofbal == 1 ? "000" : lcAnaNum + lcTypeOfBal), lcDebitAmountInStr + lcAnaNum + Periode, "");
+                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanCode, lcGeneralAccountFilter, 0, lcAnaAccountKey + (Typeofbal == 1 ? "000" : lcBookYearKey + lcTypeOfBal), lcAnaAccountKey + lcBookYearKey + Periode, "");
                 m_CurrentDB.ActivateQuery("BROWSEANT");
                 m_CurrentDB.MoveTop();
                 while (m_CurrentDB.SelectionEof() != true)
                 {
                     // Movements with no secondary section are skipped entirely, so they count
                     // neither as debit nor as credit.
-                    lcZonAna = m_CurrentDB.sx_GetString("ANT->ZONANA" + lcPlanAnaSectionLength2).Trim();
+                    lcZonAna = m_CurrentDB.sx_GetString("ANT->ZONANA" + lcPlanCode2).Trim();
                     if (lcZonAna != "")
                     {
                         try
@@ -553,16 +553,16 @@ namespace SolnoMex
                             // The cross check seeks on the movement's own book year and period, so
                             // only movements whose secondary account, year and period all exist in
                             // BROWSEANT2 are summed.
-                            if (IsCrossWithTheSecondaryPlan(Tools.Tools.UnTrim(lcZonAna, Convert.ToInt32(lcNumberAnalytical2)), Tools.Tools.ValYear(Convert.ToInt32(m_CurrentDB.sx_GetString("ANT->BOOKYEAR"))), m_CurrentDB.sx_GetString("ANT->PERIOD")) == true)
+                            if (IsCrossWithTheSecondaryPlan(Tools.Tools.UnTrim(lcZonAna, Convert.ToInt32(lcSectionLength2)), Tools.Tools.ValYear(Convert.ToInt32(m_CurrentDB.sx_GetString("ANT->BOOKYEAR"))), m_CurrentDB.sx_GetString("ANT->PERIOD")) == true)
                             {
-                                fAmount_1 = m_CurrentDB.sx_GetDouble(lcAmount);
-                                if (fAmount_1 > 0)
+                                lfMovementAmount = m_CurrentDB.sx_GetDouble(lcAmount);
+                                if (lfMovementAmount > 0)
                                 {
-                                    lfAmountPlus += fAmount_1;
+                                    lfAmountPlus += lfMovementAmount;
                                 }
                                 else
                                 {
-                                    lfAmountMinus += fAmount_1;
+                                    lfAmountMinus += lfMovementAmount;
                                 }
                             }
                         }
@@ -589,7 +589,7 @@ namespace SolnoMex
                 /* update the current record */
                 try
                 {
-                    lcDebitAmountInStr = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+                    lcAnaAccountKey = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
                 }
                 catch (FormatException e)
                 {
@@ -621,24 +621,24 @@ namespace SolnoMex
         /// <returns>Accounting account balance-analytic account range with balance operator</returns>
         public object BalancePerEx(string PlanAna, string Periode, string StartAccount = "", string EndAccount = "", string StartAccountG = "", string EndAccountG = "", string PlanAna2 = "", string StartAccount2 = "", string EndAccount2 = "", byte Typeofbal = 0, string Total = "")
         {
-            string lcGeneralNumberIntern = "";
+            string lcGeneralAccountFilter = "";
             string lcStartAccountE = "";
             string lcStartAccountNum = "";
             string lcEndAccountE = "";
             string lcEndAccountNum = "";
-            string lcPlanAnaSectionLength = "";
-            string lcPlanAnaSectionLength2 = "";
-            string lcDebitAmountInStr = "";
+            string lcPlanCode = "";
+            string lcPlanCode2 = "";
+            string lcAnaAccountKey = "";
             string lcAmount = "";
-            string lcNumberAnalytical = "";
-            string lcNumberAnalytical2 = "";
+            string lcSectionLength = "";
+            string lcSectionLength2 = "";
             string lcZonAna = "";
             string lcTypeOfBal = "";
-            decimal lfAmount_1;
+            decimal lfMovementAmount;
             decimal lfAmountPlus = 0;
             decimal lfAmountMinus = 0;
             decimal lfDebitAmount = 0;
-            string lcAnaNum = "";
+            string lcBookYearKey = "";
 
             if (m_SocParam == null)
             {
@@ -675,19 +675,19 @@ namespace SolnoMex
             }
             if (StartAccountG.Trim() != "" && EndAccountG.Trim() != "")
             {
-                lcGeneralNumberIntern = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
+                lcGeneralAccountFilter = "ACCOUNTGL>='" + ToFilterLiteral(StartAccountG) + "' .AND. ACCOUNTGL<='" + ToFilterLiteral(EndAccountG) + "'";
             }
             else
             {
-                lcGeneralNumberIntern = "";
+                lcGeneralAccountFilter = "";
             }
 
-            lcPlanAnaSectionLength = PlanAna.Trim();
-            lcPlanAnaSectionLength2 = PlanAna2.Trim();
+            lcPlanCode = PlanAna.Trim();
+            lcPlanCode2 = PlanAna2.Trim();
             try
             {
-                lcNumberAnalytical = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength));
-                lcNumberAnalytical2 = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanAnaSectionLength2));
+                lcSectionLength = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanCode));
+                lcSectionLength2 = m_SocParam.AnalyticalSectionLength(Convert.ToInt32(lcPlanCode2));
             }
             catch (FormatException e)
             {
@@ -699,12 +699,12 @@ namespace SolnoMex
             }
 
 
-            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanAnaSectionLength + lcStartAccountE.ToUpper(), lcPlanAnaSectionLength + lcEndAccountE.ToUpper(), "NO COMMENT");
+            m_CurrentDB.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, lcPlanCode + lcStartAccountE.ToUpper(), lcPlanCode + lcEndAccountE.ToUpper(), "NO COMMENT");
             m_CurrentDB.ActivateQuery("BROWSEANF");
             m_CurrentDB.MoveTop();
             try
             {
-                lcDebitAmountInStr = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+                lcAnaAccountKey = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
             }
             catch (FormatException e)
             {
@@ -714,12 +714,12 @@ namespace SolnoMex
             {
                 ObdalinObject64.Log.Error = "error converting to in";
             }
-            lcAnaNum = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
+            lcBookYearKey = Tools.Tools.ValYear(m_SocParam.CurrentBookYearNum);
             try
             {
                 // Unlike BalanceCum2, the secondary lookup range always uses year + lcTypeOfBal as
                 // the start suffix, never "000".
-                m_CurrentDB.AddQuery("ANT", "BROWSEANT2", "GLANA" + lcPlanAnaSectionLength2, lcGeneralNumberIntern, 0, Tools.Tools.UnTrim(lcStartAccountNum, Convert.ToInt32(lcNumberAnalytical2)) + lcAnaNum + lcTypeOfBal, Tools.Tools.UnTrim(lcEndAccountNum, Convert.ToInt32(lcNumberAnalytical2)) + lcAnaNum + Periode, "");
+                m_CurrentDB.AddQuery("ANT", "BROWSEANT2", "GLANA" + lcPlanCode2, lcGeneralAccountFilter, 0, Tools.Tools.UnTrim(lcStartAccountNum, Convert.ToInt32(lcSectionLength2)) + lcBookYearKey + lcTypeOfBal, Tools.Tools.UnTrim(lcEndAccountNum, Convert.ToInt32(lcSectionLength2)) + lcBookYearKey + Periode, "");
             }
             catch (FormatException e)
             {
@@ -736,45 +736,45 @@ namespace SolnoMex
             {
                 // With Typeofbal 0 the start key ends in "000", so the range opens before any year
                 // and period of this account.
-                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanAnaSectionLength, lcGeneralNumberIntern, 0, lcDebitAmountInStr + (Typeofbal == 0 ? "000" : lcAnaNum + lcTypeOfBal), lcDebitAmountInStr + lcAnaNum + Periode, "");
+                m_CurrentDB.AddQuery("ANT", "BROWSEANT", "GLANA" + lcPlanCode, lcGeneralAccountFilter, 0, lcAnaAccountKey + (Typeofbal == 0 ? "000" : lcBookYearKey + lcTypeOfBal), lcAnaAccountKey + lcBookYearKey + Periode, "");
                 m_CurrentDB.ActivateQuery("BROWSEANT");
                 m_CurrentDB.MoveTop();
                 while (m_CurrentDB.SelectionEof() != true)
                 {
-                    lcZonAna = m_CurrentDB.sx_GetString("ANT->ZONANA" + lcPlanAnaSectionLength2).Trim();
+                    lcZonAna = m_CurrentDB.sx_GetString("ANT->ZONANA" + lcPlanCode2).Trim();
                     if (lcZonAna != "")
                     {
                         try
                         {
                             // Here the cross check uses the current book year rather than the
                             // movement's own BOOKYEAR field, unlike BalanceCum2.
-                            if (IsCrossWithTheSecondaryPlan(Tools.Tools.UnTrim(lcZonAna, Convert.ToInt32(lcNumberAnalytical2)), lcAnaNum, m_CurrentDB.sx_GetString("ANT->PERIOD")) == true)
+                            if (IsCrossWithTheSecondaryPlan(Tools.Tools.UnTrim(lcZonAna, Convert.ToInt32(lcSectionLength2)), lcBookYearKey, m_CurrentDB.sx_GetString("ANT->PERIOD")) == true)
                             {
-                                lfAmount_1 = m_CurrentDB.sx_GetDouble(lcAmount);
+                                lfMovementAmount = m_CurrentDB.sx_GetDouble(lcAmount);
                                 // "D" keeps only positive amounts and "C" keeps only negative
                                 // ones; any other value, including empty, keeps both.
                                 switch (Total)
                                 {
                                     case "D":
-                                        if (lfAmount_1 < 0)
+                                        if (lfMovementAmount < 0)
                                         {
-                                            lfAmount_1 = 0;
+                                            lfMovementAmount = 0;
                                         }
                                         break;
                                     case "C":
-                                        if (lfAmount_1 > 0)
+                                        if (lfMovementAmount > 0)
                                         {
-                                            lfAmount_1 = 0;
+                                            lfMovementAmount = 0;
                                         }
                                         break;
                                 }
-                                if (lfAmount_1 > 0)
+                                if (lfMovementAmount > 0)
                                 {
-                                    lfAmountPlus += lfAmount_1;
+                                    lfAmountPlus += lfMovementAmount;
                                 }
                                 else
                                 {
-                                    lfAmountMinus += lfAmount_1;
+                                    lfAmountMinus += lfMovementAmount;
                                 }
                             }
                         }
@@ -797,7 +797,7 @@ namespace SolnoMex
                 /* update the current record */
                 try
                 {
-                    lcDebitAmountInStr = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcNumberAnalytical));
+                    lcAnaAccountKey = Tools.Tools.UnTrim(m_CurrentDB.sx_GetString("NUMBER"), Convert.ToInt32(lcSectionLength));
                 }
                 catch (FormatException e)
                 {
@@ -831,25 +831,25 @@ namespace SolnoMex
 
             //longs
             int currentrec;
-            bool nfound = false;
+            bool keyFound = false;
             // The record number must be read before switching queries, because after SeekKey the
             // active record belongs to BROWSEANT2.
             currentrec = m_CurrentDB.RecNo();
             m_CurrentDB.ActivateQuery("BROWSEANT2");
             if (m_CurrentDB.SeekKey(Name + Year + _Period))
             {
-                nfound = true;
+                keyFound = true;
             }
             else
             {
-                nfound = false;
+                keyFound = false;
             }
             m_CurrentDB.ActivateQuery("BROWSEANT");
             // Without this MoveAbsolute the caller's MoveNext would continue from a different
             // record and skip or repeat movements.
             m_CurrentDB.MoveAbsolute(currentrec);
 
-            return nfound;
+            return keyFound;
         }
 
 
@@ -1007,7 +1007,7 @@ namespace SolnoMex
                 // periods plus the opening slot.
                 for (int i = 0; i <= this.SocParam.NbrPerByYear(this.m_SocParam.CurrentBookYearNum.ToString()) + 1; i++)
                 {
-                    string nPeriod = this.m_SocParam.PerLib(this.m_SocParam.CurrentBookYearNum.ToString());
+                    string periodLabel = this.m_SocParam.PerLib(this.m_SocParam.CurrentBookYearNum.ToString());
                     if ((t == null))
                     {
                         t = new string[1];
@@ -1018,11 +1018,11 @@ namespace SolnoMex
                     }
                     // When a slot lies beyond the label string, the whole concatenated label
                     // string is stored in that entry instead of an 8-character slice.
-                    if (i * 8 + 8 <= nPeriod.Length)
+                    if (i * 8 + 8 <= periodLabel.Length)
                     {
-                        nPeriod = nPeriod.Substring(i * 8, 8);
+                        periodLabel = periodLabel.Substring(i * 8, 8);
                     }
-                    t[i] = nPeriod;
+                    t[i] = periodLabel;
                 }
 
                 return t;
@@ -1279,45 +1279,45 @@ namespace SolnoMex
             while (m_CurrentDB.SelectionEof() != true)
             {
                 Range cell1 = ActiveSheet.Cells[nItems, Column] as Range;
-                string strt = "0";
-                object value_Section = m_CurrentDB.GetFieldValue("ANF->TYPE");
-                if (value_Section != null)
+                string cellText = "0";
+                object fieldValue = m_CurrentDB.GetFieldValue("ANF->TYPE");
+                if (fieldValue != null)
                 {
-                    strt = value_Section.ToString();
+                    cellText = fieldValue.ToString();
                 }
 
                 // A null TYPE field falls back to section 0 for the section name.
-                cell1.FormulaArray = ParamAna.SectionName(Convert.ToInt32(strt));
+                cell1.FormulaArray = ParamAna.SectionName(Convert.ToInt32(cellText));
 
                 cell1 = ActiveSheet.Cells[nItems, Column + 1] as Range;
 
                 cell1.HorizontalAlignment = XlHAlign.xlHAlignLeft;
-                strt = "";
-                value_Section = m_CurrentDB.GetFieldValue("ANF->NUMBER");
+                cellText = "";
+                fieldValue = m_CurrentDB.GetFieldValue("ANF->NUMBER");
 
-                if (value_Section != null)
+                if (fieldValue != null)
                 {
-                    cell1.FormulaArray = value_Section;
+                    cell1.FormulaArray = fieldValue;
                 }
 
                 cell1 = ActiveSheet.Cells[nItems, Column + 2] as Range;
-                strt = "";
-                value_Section = m_CurrentDB.GetFieldValue("ANF->NAME1");
-                if (value_Section != null)
+                cellText = "";
+                fieldValue = m_CurrentDB.GetFieldValue("ANF->NAME1");
+                if (fieldValue != null)
                 {
-                    strt = value_Section.ToString();
+                    cellText = fieldValue.ToString();
                 }
-                cell1.FormulaArray = strt;
+                cell1.FormulaArray = cellText;
 
                 cell1 = ActiveSheet.Cells[nItems, Column + 3] as Range;
-                strt = "";
-                value_Section = m_CurrentDB.GetFieldValue("ANF->CATEGORY");
-                if (value_Section != null)
+                cellText = "";
+                fieldValue = m_CurrentDB.GetFieldValue("ANF->CATEGORY");
+                if (fieldValue != null)
                 {
-                    strt = value_Section.ToString();
+                    cellText = fieldValue.ToString();
                 }
 
-                cell1.FormulaArray = strt;
+                cell1.FormulaArray = cellText;
                 m_CurrentDB.MoveNext();
                 nItems++;
             }
@@ -1351,46 +1351,46 @@ namespace SolnoMex
         private string MsgT(int NumMsg)
         {//message
 
-            string AppMsg = "";
-            string FRMsg = "";
-            string EngMsg = "";
+            string englishText = "";
+            string dutchText = "";
+            string frenchText = "";
             switch (NumMsg)
             {
                 case 40:
-                    EngMsg = "Dossier ";
-                    FRMsg = "Dossier ";
-                    AppMsg = "Dossier ";
+                    frenchText = "Dossier ";
+                    dutchText = "Dossier ";
+                    englishText = "Dossier ";
                     break;
                 case 50:
-                    EngMsg = "Exercice ";
-                    FRMsg = "Boekjaar ";
-                    AppMsg = "Bookyear ";
+                    frenchText = "Exercice ";
+                    dutchText = "Boekjaar ";
+                    englishText = "Bookyear ";
                     break;
                 case 80:
-                    EngMsg = "à";
-                    FRMsg = "tot";
-                    AppMsg = "to";
+                    frenchText = "à";
+                    dutchText = "tot";
+                    englishText = "to";
                     break;
                 case 100:
-                    EngMsg = "Liste des comptes analytiques";
-                    FRMsg = "Lijst van de analytische rekeningen";
-                    AppMsg = "Cost accounts list";
+                    frenchText = "Liste des comptes analytiques";
+                    dutchText = "Lijst van de analytische rekeningen";
+                    englishText = "Cost accounts list";
                     break;
 
             }
             string MsgTReturn = "";
             // "N" and "E" pick their texts; any other language code, including the default "F",
-            // uses EngMsg.
+            // uses frenchText.
             switch (WbLanguage)
             {
                 case "N":
-                    MsgTReturn = FRMsg;
+                    MsgTReturn = dutchText;
                     break;
                 case "E":
-                    MsgTReturn = AppMsg;
+                    MsgTReturn = englishText;
                     break;
                 default:
-                    MsgTReturn = EngMsg;
+                    MsgTReturn = frenchText;
                     break;
             }
             return MsgTReturn;
