@@ -183,8 +183,7 @@ namespace SolnoMex
         ///<summary> return the bjectanalytics </summary> 
         public Analytical Item(string Range)
         {
-            Analytical analytical = null;
-            return analytical;
+            return null;
         }
 
         ///<summary> create the export in Excel and display it </summary> 
@@ -215,11 +214,11 @@ namespace SolnoMex
         {
             
             int i, j;
-            string lastNumber="", strTitle;
-            decimal m_curAmount;
+            string sectionKey="", strTitle;
+            decimal entryAmount;
             bool proceed;
-            int cellcolumnmoved = 0;
-            int cellrowmoved = 0;
+            int anchorColumn = 0;
+            int anchorRow = 0;
             int cols2header = 0;
             Microsoft.Vbe.Interop.Forms.TextBox frm = null;
 
@@ -258,11 +257,11 @@ namespace SolnoMex
                 m_ExcelApp.SheetsInNewWorkbook = 2;
                 m_ExcelApp.Workbooks.Add(System.Type.Missing);
             }
-            if (m_pObj_callBack != (object)null)
+            if (m_pObj_callBack != null)
             {
                 try
                 {
-                    frm = (Microsoft.Vbe.Interop.Forms.TextBox)m_pObj_callBack;
+                    frm = m_pObj_callBack;
                 }
                 catch
                 { }
@@ -273,22 +272,22 @@ namespace SolnoMex
             {
                 if (Options.ClearSheet)
                     Options.EraseContentAndFormatSheet(m_ExcelApp);
-                cellrowmoved = m_ExcelApp.ActiveWindow.ActiveCell.Row;
-                cellcolumnmoved = m_ExcelApp.ActiveWindow.ActiveCell.Column;
+                anchorRow = m_ExcelApp.ActiveWindow.ActiveCell.Row;
+                anchorColumn = m_ExcelApp.ActiveWindow.ActiveCell.Column;
             }
             // When a new sheet is added, the anchor is cell (1,1). When writing into the current
             // sheet, the anchor is the active cell.
-            if (cellrowmoved == 0)
-                cellrowmoved = 1;
-            if (cellcolumnmoved == 0)
-                cellcolumnmoved = 1;
+            if (anchorRow == 0)
+                anchorRow = 1;
+            if (anchorColumn == 0)
+                anchorColumn = 1;
             Microsoft.Office.Interop.Excel.Worksheet oWs; oWs = (Microsoft.Office.Interop.Excel.Worksheet)m_ExcelApp.ActiveSheet;
             Microsoft.Office.Interop.Excel.Range     oRng; oRng = oWs.Cells[1, 1];
-            string nintFmt = oRng.NumberFormat;
+            string oldCellFormat = oRng.NumberFormat;
             cellnumber = 0;
             // Dynamic columns start two columns to the right of the active cell, after the fixed
             // ACCOUNT and NAME columns.
-            cols2header = cellcolumnmoved + 2; //  position of first dynamic colun input after fixed (ACCOUNT, NAME) columns  
+            cols2header = anchorColumn + 2; //  position of first dynamic colun input after fixed (ACCOUNT, NAME) columns  
 
             // Alerts, screen updating and automatic calculation are turned off for the bulk
             // writes. They are restored only at the normal end, so an early return or exception
@@ -299,12 +298,12 @@ namespace SolnoMex
             if (Options.WithTitle)
             {
                 //First showing fixed titles: ACCOUNT, NAME
-                Microsoft.Office.Interop.Excel.Range m_oCell = oWs.Cells[(cellrowmoved + 3), cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
-                m_oCell.FormulaArray = "ACCOUNT";
-                m_oCell.Interior.ColorIndex = 15;
-                m_oCell = oWs.Cells[(cellrowmoved + 3), cellcolumnmoved+1] as Microsoft.Office.Interop.Excel.Range;
-                m_oCell.FormulaArray = "NAME";
-                m_oCell.Interior.ColorIndex = 15;
+                Microsoft.Office.Interop.Excel.Range titleCell = oWs.Cells[(anchorRow + 3), anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                titleCell.FormulaArray = "ACCOUNT";
+                titleCell.Interior.ColorIndex = 15;
+                titleCell = oWs.Cells[(anchorRow + 3), anchorColumn+1] as Microsoft.Office.Interop.Excel.Range;
+                titleCell.FormulaArray = "NAME";
+                titleCell.Interior.ColorIndex = 15;
 
                 //Now showing the dynamic titles
                 for (i = 1; i <= FieldS.Count; i++)
@@ -318,46 +317,46 @@ namespace SolnoMex
                             strTitle = strTitle.Substring(0, 6);
                         if (strTitle == "ZONANA")
                         {
-                            Marshal.ReleaseComObject(m_oCell);
-                            m_oCell = oWs.Cells[(cellrowmoved + 3), cols2header] as Microsoft.Office.Interop.Excel.Range;
-                            m_oCell.FormulaArray = FieldS.Item(i).Caption + "(" + FieldS.Item(i).Name + ")";
+                            Marshal.ReleaseComObject(titleCell);
+                            titleCell = oWs.Cells[(anchorRow + 3), cols2header] as Microsoft.Office.Interop.Excel.Range;
+                            titleCell.FormulaArray = FieldS.Item(i).Caption + "(" + FieldS.Item(i).Name + ")";
                         }
                         else
                         {
-                            Marshal.ReleaseComObject(m_oCell);
-                            m_oCell = oWs.Cells[(cellrowmoved + 3), cols2header] as Microsoft.Office.Interop.Excel.Range;
-                            m_oCell.FormulaArray = FieldS.Item(i).Name;
+                            Marshal.ReleaseComObject(titleCell);
+                            titleCell = oWs.Cells[(anchorRow + 3), cols2header] as Microsoft.Office.Interop.Excel.Range;
+                            titleCell.FormulaArray = FieldS.Item(i).Name;
                             try
                             {
                                 // AddComment fails when the cell already has a comment. That
                                 // failure is ignored, and the caption is then appended to the
                                 // existing comment text.
-                                m_oCell.AddComment();
+                                titleCell.AddComment();
                             }
                             catch
                             {
                             }
-                            m_oCell.Comment.Text(m_oCell.Comment.Text().ToString() + m_FieldS.Item(i).Caption);
+                            titleCell.Comment.Text(titleCell.Comment.Text().ToString() + m_FieldS.Item(i).Caption);
                         }
-                        m_oCell.Interior.ColorIndex = 15;
+                        titleCell.Interior.ColorIndex = 15;
                         cols2header++;
                     }
                 }
-                Marshal.ReleaseComObject(m_oCell);
+                Marshal.ReleaseComObject(titleCell);
             }
             //
             // setting format of account and name column as text
             //
-            Microsoft.Office.Interop.Excel.Range oRng1 = oWs.Columns[cellcolumnmoved, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
+            Microsoft.Office.Interop.Excel.Range oRng1 = oWs.Columns[anchorColumn, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
             oRng1.NumberFormat = "@";
             Marshal.ReleaseComObject(oRng1);
-            oRng1 = oWs.Columns[cellcolumnmoved + 1, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
+            oRng1 = oWs.Columns[anchorColumn + 1, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
             oRng1.NumberFormat = "@";
             Marshal.ReleaseComObject(oRng1);
 
             // The column counter is reset before each pass over the visible fields, so the titles,
             // formats and data stay in the same columns.
-            cols2header = cellcolumnmoved + 2;
+            cols2header = anchorColumn + 2;
             for (i = 1; i <= FieldS.Count; i++)
             {
                 if (FieldS.Item(i).Visible)
@@ -374,10 +373,10 @@ namespace SolnoMex
                 }
             }
 
-            cols2header = cellcolumnmoved + 2;
+            cols2header = anchorColumn + 2;
             // The data starts four rows below the anchor cell. The rows in between hold the
             // company name, the book-year name, a blank row and the title row.
-            cellnumber = cellrowmoved + 4;
+            cellnumber = anchorRow + 4;
 
             proceed = false;
 
@@ -393,19 +392,19 @@ namespace SolnoMex
                 pBookYear = Tools.Tools.ValYear(SocParam.CurrentBookYearNum);
             //########################################################################################################################
 
-            int tmpOsition = 0;
+            int planNumber = 0;
             try
             {
-                tmpOsition = Convert.ToInt32(FilterAnf);
+                planNumber = Convert.ToInt32(FilterAnf);
             }
             catch
             {
             }
-            string strInt32 = SocParam.AnalyticalSectionLength(tmpOsition);
+            string sectionLengthText = SocParam.AnalyticalSectionLength(planNumber);
             int SectionLength = 0;
             try
             {
-                SectionLength = Convert.ToInt32(strInt32);
+                SectionLength = Convert.ToInt32(sectionLengthText);
             }
             catch
             {
@@ -413,11 +412,11 @@ namespace SolnoMex
             // The section number is padded with spaces to the plan's section length so it matches
             // the key layout of the entry index. If the length cannot be parsed, SectionLength
             // stays 0.
-            lastNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', SectionLength);
+            sectionKey = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', SectionLength);
             strTitle = Db.sx_GetString("NAME1");
 
-            int m_Progress = Db.SelectionRecCount;
-            int tmpProgr = 0;
+            int sectionCount = Db.SelectionRecCount;
+            int sectionsDone = 0;
             Microsoft.Office.Interop.Excel.Range oCells = oWs.Cells;
 
             while (!Db.SelectionEof())
@@ -427,7 +426,7 @@ namespace SolnoMex
                 // periods "01".."12" gives the bounds "A1  2401" to "A1  2412". When AllBookyear
                 // is set, the year and periods are empty, so the range covers every entry of the
                 // section.
-                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, lastNumber + pBookYear + PeriodStart, lastNumber + pBookYear + periodEnd, "");
+                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, sectionKey + pBookYear + PeriodStart, sectionKey + pBookYear + periodEnd, "");
                 Db.ActivateQuery("BROWSEANT");
                 Db.MoveTop();
 
@@ -437,10 +436,10 @@ namespace SolnoMex
                     // only for visible fields, so trailing slots stay null and the target range
                     // always spans FieldS.Count + 2 columns from the start column.
                     object[] oArray = new object[m_FieldS.Count + 2];
-                    Microsoft.Office.Interop.Excel.Range oFRng = oCells[cellnumber, cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
-                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[cellnumber, (m_FieldS.Count + cellcolumnmoved + 1)] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oFRng = oCells[cellnumber, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[cellnumber, (m_FieldS.Count + anchorColumn + 1)] as Microsoft.Office.Interop.Excel.Range;
                     Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
-                    oArray[0] = lastNumber.Trim();
+                    oArray[0] = sectionKey.Trim();
                     oArray[1] = strTitle.Trim();
                     proceed = true;
                     // Index 2 is the first slot after the fixed account and name values in the row
@@ -449,7 +448,7 @@ namespace SolnoMex
                     cols2header = 2;
                     for (i = 1; i <= FieldS.Count; i++)
                     {
-                        m_curAmount = 0;
+                        entryAmount = 0;
                         oArray[cols2header] = "";
                         if (FieldS.Item(i).Visible)
                         {
@@ -465,35 +464,35 @@ namespace SolnoMex
                                     // The value is unboxed as double, so any other boxed numeric
                                     // type throws here. The exception is swallowed and the amount
                                     // stays 0.
-                                    if (one != null) m_curAmount = Convert.ToDecimal((double)one);
+                                    if (one != null) entryAmount = Convert.ToDecimal((double)one);
                                 }
                                 catch
                                 {
                                 }
                                 // Only positive amounts are written. Zero and negative amounts,
                                 // unreadable values and values that are not double all show as 0.
-                                oArray[cols2header] = (m_curAmount > 0 ? Math.Abs(m_curAmount) : 0);
+                                oArray[cols2header] = (entryAmount > 0 ? Math.Abs(entryAmount) : 0);
                             }
                             else if (FieldS.Item(i).Name == "AMOUNT" || FieldS.Item(i).Name == "ANOUNTEUR")
                             {
                                 object one = Db.GetFieldValue(FieldS.Item(i).Name);
                                 try
                                 {
-                                    if (one != null) m_curAmount = Convert.ToDecimal((double)one);
+                                    if (one != null) entryAmount = Convert.ToDecimal((double)one);
                                 }
                                 catch
                                 {
                                 }
-                                oArray[cols2header] = m_curAmount;
+                                oArray[cols2header] = entryAmount;
                             }
                             else if (FieldS.Item(i).Name == "DATE" || FieldS.Item(i).Name == "OLDDATE")
                             {
                                 try
                                 {
-                                    object m_DateInExcel = Db.GetFieldValue(FieldS.Item(i).Name);
-                                    if (m_DateInExcel != null)
+                                    object dateValue = Db.GetFieldValue(FieldS.Item(i).Name);
+                                    if (dateValue != null)
                                     {
-                                        oArray[cols2header] = m_DateInExcel;
+                                        oArray[cols2header] = dateValue;
                                     }
                                 }
                                 catch
@@ -537,7 +536,7 @@ namespace SolnoMex
                     if (cellnumber % 150 == 0)
                     {
                         if (frm != null)
-                            frm.Text = tmpProgr.ToString() + ";" + m_Progress.ToString();
+                            frm.Text = sectionsDone.ToString() + ";" + sectionCount.ToString();
                         // This break leaves only the entry loop. The check after the loop then
                         // leaves the section loop as well.
                         if (m_pCancelProcess)
@@ -552,10 +551,10 @@ namespace SolnoMex
                 // left the entry query active.
                 Db.ActivateAlias("ANF");
                 Db.MoveNext();
-                tmpProgr = tmpProgr + 1;
+                sectionsDone = sectionsDone + 1;
 
                 //##################################################Section length for plan tobe used for analysis#############
-                lastNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', SectionLength);
+                sectionKey = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', SectionLength);
                 strTitle = Db.sx_GetString("NAME1");
 
                 #region UpdateProgression
@@ -563,7 +562,7 @@ namespace SolnoMex
                 if (cellnumber % 150 == 0)
                 {
                     if (frm != null)
-                        frm.Text = tmpProgr.ToString() + ";" + m_Progress.ToString();
+                        frm.Text = sectionsDone.ToString() + ";" + sectionCount.ToString();
                     if (m_pCancelProcess)
                         break;
                 }
@@ -576,17 +575,17 @@ namespace SolnoMex
             }
             Marshal.ReleaseComObject(oCells);
 
-            cols2header = cellcolumnmoved + 2;
+            cols2header = anchorColumn + 2;
             for (j = 1; j <= FieldS.Count; j++)
             {
                 if (FieldS.Item(j).Visible)
                 {
                     Microsoft.Office.Interop.Excel.Range oRng2 = oWs.Columns[cols2header, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
-                    oRng2 = (Microsoft.Office.Interop.Excel.Range)oRng2.EntireColumn;
-                    FieldDef m_inFieldS = FieldS.Item(j);
-                    if (m_inFieldS.Format != "")
+                    oRng2 = oRng2.EntireColumn;
+                    FieldDef columnDef = FieldS.Item(j);
+                    if (columnDef.Format != "")
                     {
-                        oRng2.NumberFormat = m_inFieldS.Format;
+                        oRng2.NumberFormat = columnDef.Format;
                     }
                     if (FieldS.Item(j).Name == "DATE" || FieldS.Item(j).Name == "OLDDATE" || FieldS.Item(j).GetFieldType.CompareTo("Numeric") == 0)
                     {
@@ -605,9 +604,9 @@ namespace SolnoMex
             if (sheetName.Length > 31)
                 sheetName = sheetName.Remove(22, sheetName.Length - 31);
             oWs.Name = sheetName;
-            oWs.Cells[cellrowmoved, cellcolumnmoved].FormulaArray = LanguageSwitcher.Translate(1040, strLanguage) + SocParam.SocName;
+            oWs.Cells[anchorRow, anchorColumn].FormulaArray = LanguageSwitcher.Translate(1040, strLanguage) + SocParam.SocName;
 
-            Microsoft.Office.Interop.Excel.Range oRng3 = oWs.Cells[(int)cellrowmoved + 1, (int)cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
+            Microsoft.Office.Interop.Excel.Range oRng3 = oWs.Cells[anchorRow + 1, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
             oRng3.FormulaArray = LanguageSwitcher.Translate(1050, strLanguage) + SocParam.CurrentBookYearName;
             Marshal.ReleaseComObject(oRng3); oRng3 = null;
 
@@ -651,12 +650,12 @@ namespace SolnoMex
                 return;
             } 
             int i;
-            string strNumber, checknum = "1", str_BooYear1, str_BooYear2, strFieldname;
-            decimal nalue = 0;
-            decimal nallue = 0;
-            decimal m_curAmount;
-            int cellcolumnmoved=0;
-            int cellrowmoved=0;
+            string strNumber, sectionWidth = "1", startYearKey, endYearKey, strFieldname;
+            decimal debitTotal = 0;
+            decimal creditTotal = 0;
+            decimal entryAmount;
+            int anchorColumn=0;
+            int anchorRow=0;
 
 
             #region ctrl
@@ -699,13 +698,13 @@ namespace SolnoMex
                 m_ExcelApp.Sheets.Add(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
             else
             {
-                cellrowmoved = m_ExcelApp.ActiveWindow.ActiveCell.Row;
-                cellcolumnmoved = m_ExcelApp.ActiveWindow.ActiveCell.Column;
+                anchorRow = m_ExcelApp.ActiveWindow.ActiveCell.Row;
+                anchorColumn = m_ExcelApp.ActiveWindow.ActiveCell.Column;
             }
-            if (cellrowmoved == 0)
-                cellrowmoved = 1;
-            if (cellcolumnmoved == 0)
-                cellcolumnmoved = 1;
+            if (anchorRow == 0)
+                anchorRow = 1;
+            if (anchorColumn == 0)
+                anchorColumn = 1;
 
             // Initializing excel
             Microsoft.Office.Interop.Excel.Worksheet oWs; oWs = (Microsoft.Office.Interop.Excel.Worksheet)m_ExcelApp.ActiveSheet;
@@ -721,8 +720,8 @@ namespace SolnoMex
             if (Options.WithTitle)
             {
                 string[] fieldTab = new string[5];
-                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[(cellrowmoved + 3), cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
-                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[(cellrowmoved + 3), (cellcolumnmoved + 4)] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[(anchorRow + 3), anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[(anchorRow + 3), (anchorColumn + 4)] as Microsoft.Office.Interop.Excel.Range;
                 Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
                 fieldTab[0] = LanguageSwitcher.Translate(1120, strLanguage);
                 fieldTab[1] = LanguageSwitcher.Translate(1130, strLanguage);
@@ -731,14 +730,14 @@ namespace SolnoMex
                 fieldTab[4] = LanguageSwitcher.Translate(1140, strLanguage); //"Balance";
                 oRange.set_Value(System.Type.Missing, fieldTab);
                 Marshal.ReleaseComObject(oRange);
-                for (i = cellcolumnmoved; i <= (cellcolumnmoved + 4); i++)
+                for (i = anchorColumn; i <= (anchorColumn + 4); i++)
                 {
-                    Microsoft.Office.Interop.Excel.Range oCell = oWs.Cells[(cellrowmoved + 3), i] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oCell = oWs.Cells[(anchorRow + 3), i] as Microsoft.Office.Interop.Excel.Range;
                     oCell.Interior.ColorIndex = 15;
                     Marshal.ReleaseComObject(oCell);
                 }
             }
-            cellnumber = (int)cellrowmoved + 4;
+            cellnumber = anchorRow + 4;
             // The amount column depends on whether the first book year is in euro.
             if (SocParam.IsBookYearInEuro(0)) {
                 strFieldname = "AMOUNTEUR";
@@ -747,13 +746,13 @@ namespace SolnoMex
                 strFieldname = "AMOUNT";
             }
 
-            Microsoft.Office.Interop.Excel.Range oRng1 = oWs.Columns[cellcolumnmoved, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
+            Microsoft.Office.Interop.Excel.Range oRng1 = oWs.Columns[anchorColumn, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
             oRng1.NumberFormat = "@";
             Marshal.ReleaseComObject(oRng1); 
 
             try
             {
-                checknum = Convert.ToInt32(SocParam.AnalyticalSectionLength(Convert.ToInt32(FilterAnf))).ToString();
+                sectionWidth = Convert.ToInt32(SocParam.AnalyticalSectionLength(Convert.ToInt32(FilterAnf))).ToString();
             }
             catch
             {
@@ -761,18 +760,18 @@ namespace SolnoMex
             Db.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, FilterAnf + pScope[Type, 0].ToUpper(), FilterAnf + pScope[Type, 1].ToUpper(), "NO COMMENT");
             Db.ActivateQuery("BROWSEANF");
             Db.MoveTop();
-            strNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("ANF->NUMBER"), ' ', Convert.ToInt32(checknum));
+            strNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("ANF->NUMBER"), ' ', Convert.ToInt32(sectionWidth));
 
             SocParam.SigIndiceOfYear(0);
-            str_BooYear2 = Tools.Tools.ValYear(SocParam.CurrentBookYearNum);
-            str_BooYear1 = str_BooYear2;
+            endYearKey = Tools.Tools.ValYear(SocParam.CurrentBookYearNum);
+            startYearKey = endYearKey;
 
-            int m_Progress = Db.SelectionRecCount;
+            int sectionCount = Db.SelectionRecCount;
             // "00" is the only start period that widens the range back across earlier book years.
             // Any other value keeps both ends within the current book year.
             if (m_Deb_per == "00")
             {
-                str_BooYear1 = "0";
+                startYearKey = "0";
                 m_Deb_per = "00";
             }
             
@@ -781,49 +780,49 @@ namespace SolnoMex
                 // The key range runs from the start year and period to the current year and end
                 // period. When Deb_per is "00", the start year becomes "0", so the range begins
                 // below every book year and the balance is cumulative up to End_per.
-                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, strNumber + str_BooYear1 + m_Deb_per, strNumber + str_BooYear2 + m_End_per, "");
+                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, strNumber + startYearKey + m_Deb_per, strNumber + endYearKey + m_End_per, "");
                 Db.ActivateQuery("BROWSEANT");
                 Db.MoveTop();
                 while (!Db.SelectionEof())
                 {
-                    m_curAmount = 0;
+                    entryAmount = 0;
                     object one = Db.GetFieldValue(strFieldname);
                     if (one != null)
-                        m_curAmount = Convert.ToDecimal(one);
+                        entryAmount = Convert.ToDecimal(one);
                     // Positive amounts add to the debit total and zero or negative amounts add to
                     // the credit total. Example: entries 100, -30 and -20 give debit 100, credit
                     // 50 and balance 50.
-                    if (m_curAmount > 0)
-                        nalue += m_curAmount;
+                    if (entryAmount > 0)
+                        debitTotal += entryAmount;
                     else
-                        nallue += m_curAmount;
+                        creditTotal += entryAmount;
                     Db.MoveNext();
                }
                 Db.ActivateAlias("ANF");
                 object[] oArray1 = new object[5];
-                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[(int)cellnumber, (int)cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
-                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[(int)cellnumber, (int)(cellcolumnmoved + 4)] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[cellnumber, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[cellnumber, (anchorColumn + 4)] as Microsoft.Office.Interop.Excel.Range;
                 Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
-                oArray1[0] = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', Convert.ToInt32(checknum));
+                oArray1[0] = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', Convert.ToInt32(sectionWidth));
                 oArray1[1] = Db.sx_GetString("NAME1");
                 // The totals are written as preformatted strings. The number format applied to
                 // these columns afterwards does not change cells that already hold text.
-                oArray1[2] = Tools.Tools.FormatValueToExcelString(nalue, "#.##0,00");
-                oArray1[3] = Tools.Tools.FormatValueToExcelString(Math.Abs(nallue), "#.##0,00");
+                oArray1[2] = Tools.Tools.FormatValueToExcelString(debitTotal, "#.##0,00");
+                oArray1[3] = Tools.Tools.FormatValueToExcelString(Math.Abs(creditTotal), "#.##0,00");
                 // The balance is debit minus the absolute credit. The credit total is never
                 // positive, so this equals the sum of all amounts.
-                oArray1[4] = Tools.Tools.FormatValueToExcelString(nalue - Math.Abs(nallue), "#.##0,00");
+                oArray1[4] = Tools.Tools.FormatValueToExcelString(debitTotal - Math.Abs(creditTotal), "#.##0,00");
                 oRange.set_Value(System.Type.Missing, oArray1);
                 Marshal.ReleaseComObject(oRange);
 
                 Db.MoveNext();
                 // This reads the number after MoveNext while the section alias is active. It must
                 // follow MoveNext so that the next entry query targets the next section.
-                strNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("ANF->NUMBER"), ' ', Convert.ToInt32(checknum));
+                strNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("ANF->NUMBER"), ' ', Convert.ToInt32(sectionWidth));
                 // The totals are reset only after the row is written, so each row holds the sums
                 // for a single section.
-                nalue = 0;
-                nallue = 0;
+                debitTotal = 0;
+                creditTotal = 0;
 
 
                 // Cancellation is only honoured when the row number is a multiple of 50, so the
@@ -832,7 +831,7 @@ namespace SolnoMex
                     break;
                 cellnumber++;
             }
-            for (i = cellcolumnmoved + 2; i <= (cellcolumnmoved + 4); i++)
+            for (i = anchorColumn + 2; i <= (anchorColumn + 4); i++)
             {
                 Microsoft.Office.Interop.Excel.Range oRng2 = oWs.Columns[i, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
                 oRng2.NumberFormat = "#,##0.00";
@@ -840,20 +839,20 @@ namespace SolnoMex
                 oRng2.AutoFit();
                 Marshal.ReleaseComObject(oRng2); oRng2 = null;
             }
-            Microsoft.Office.Interop.Excel.Range oRng3 = oWs.Columns[cellcolumnmoved, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
+            Microsoft.Office.Interop.Excel.Range oRng3 = oWs.Columns[anchorColumn, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
             oRng3.AutoFit();
             Marshal.ReleaseComObject(oRng3); oRng3 = null;
-            Microsoft.Office.Interop.Excel.Range oRng4 = oWs.Columns[cellcolumnmoved + 1, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
+            Microsoft.Office.Interop.Excel.Range oRng4 = oWs.Columns[anchorColumn + 1, System.Type.Missing] as Microsoft.Office.Interop.Excel.Range;
             oRng4.AutoFit();
             Marshal.ReleaseComObject(oRng4); oRng4 = null;
             string sheetName = LanguageSwitcher.Translate(1060, strLanguage) + LanguageSwitcher.Translate(1150, strLanguage) + System.DateTime.Now.ToString("hh mm ss");
             if (sheetName.Length > 31)
                 sheetName = sheetName.Remove(22, sheetName.Length - 31);
             oWs.Name = sheetName;
-            oRng = oWs.Cells[cellrowmoved, cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
+            oRng = oWs.Cells[anchorRow, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
             oRng.FormulaArray = LanguageSwitcher.Translate(1040, strLanguage) + SocParam.SocName;
             Marshal.ReleaseComObject(oRng);
-            oRng = oWs.Cells[(cellrowmoved + 1), cellcolumnmoved] as Microsoft.Office.Interop.Excel.Range;
+            oRng = oWs.Cells[(anchorRow + 1), anchorColumn] as Microsoft.Office.Interop.Excel.Range;
             oRng.FormulaArray = LanguageSwitcher.Translate(1050, strLanguage) + SocParam.CurrentBookYearName;
             Marshal.ReleaseComObject(oRng);
             m_ExcelApp.ScreenUpdating = true;
