@@ -56,13 +56,13 @@ namespace SolnoMex
             int nIndex;
             // With sectionnum 3 the key is "ZONANA3". The whole NAME is compared, so section 1
             // does not match "ZONANA13".
-            string sNFilSearched = "ZONANA" + sectionnum.ToString();
+            string sectionZoneName = "ZONANA" + sectionnum.ToString();
 
             // Parameter zones are numbered from 1 up to SigGlParamZoneCount inclusive.
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                if (sName == sNFilSearched)
+                if (sName == sectionZoneName)
                     return m_Param.GetSigParamItemValue("GEN", "TIT1", nIndex);
             }
             // An empty string means no zone matched the section number.
@@ -77,12 +77,12 @@ namespace SolnoMex
         {
             int nIndex;
             // Same lookup as SectionName, but it returns USRTYP instead of TIT1.
-            string sNFilSearched = "ZONANA" + sectionnum.ToString();
+            string sectionZoneName = "ZONANA" + sectionnum.ToString();
 
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                if (sName == sNFilSearched)
+                if (sName == sectionZoneName)
                     return m_Param.GetSigParamItemValue("GEN", "USRTYP", nIndex);
             }
             return "";
@@ -97,12 +97,12 @@ namespace SolnoMex
             int nIndex;
             // Same lookup as SectionName. The length comes back as the stored string and is not
             // parsed.
-            string sNFilSearched = "ZONANA" + sectionnum.ToString();
+            string sectionZoneName = "ZONANA" + sectionnum.ToString();
 
             for (nIndex = 1; nIndex <= m_Param.SigGlParamZoneCount; nIndex++)
             {
                 string sName = m_Param.GetSigParamItemValue("GEN", "NAME", nIndex);
-                if (sName == sNFilSearched)
+                if (sName == sectionZoneName)
                     return m_Param.GetSigParamItemValue("GEN", "LEN", nIndex);
             }
             return "";
