@@ -159,7 +159,7 @@ namespace SolnoMex
                 // throwing, so callers must test for it.
                 if (Tools.Tools.ValidatePeriod(value, m_Param) == false)
                 {
-                    ThePeriodRange = "1000";
+                    ThePeriodRange = ConstVariables.ERROR_PERIOD;
                     return;
                 }
 
@@ -829,7 +829,6 @@ namespace SolnoMex
         {// This function checks if the analytical cross (secondary account) exists in the secondary plan or not<br/>
             // used for the reversal of the accounting
 
-            //longs
             int currentrec;
             bool keyFound = false;
             // The record number must be read before switching queries, because after SeekKey the
