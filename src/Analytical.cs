@@ -22,7 +22,7 @@ namespace SolnoMex
         string[,] pScope    = new string [4,2];
         string[] pRange     = new string[2];
         string m_ThePeriodRange = "";
-        string FilterAnf   = "";
+        string m_strPlanCode   = "";
         string m_strPeriodStart = "", m_strPeriodEnd = "";
 
         string pBookYear = "";
@@ -33,7 +33,7 @@ namespace SolnoMex
         bool m_bAllBookyear;
         Microsoft.Office.Interop.Excel.Application m_ExcelApp;
         Options m_Options;
-        int cellnumber;
+        int currentRow;
         string m_Deb_per;
         string m_End_per;
         string m_strNumber;
@@ -92,7 +92,7 @@ namespace SolnoMex
         {
             // The plan number is kept as text and prefixed to section keys, and it also selects
             // the GLANA index used for entries.
-            set { FilterAnf = value.ToString(); }
+            set { m_strPlanCode = value.ToString(); }
         }
         ///<summary> Books starting period </summary>
         public string PeriodStart
@@ -284,7 +284,7 @@ namespace SolnoMex
             Microsoft.Office.Interop.Excel.Worksheet oWs; oWs = (Microsoft.Office.Interop.Excel.Worksheet)m_ExcelApp.ActiveSheet;
             Microsoft.Office.Interop.Excel.Range     oRng; oRng = oWs.Cells[1, 1];
             string oldCellFormat = oRng.NumberFormat;
-            cellnumber = 0;
+            currentRow = 0;
             // Dynamic columns start two columns to the right of the active cell, after the fixed
             // ACCOUNT and NAME columns.
             cols2header = anchorColumn + 2; //  position of first dynamic colun input after fixed (ACCOUNT, NAME) columns  
@@ -376,11 +376,11 @@ namespace SolnoMex
             cols2header = anchorColumn + 2;
             // The data starts four rows below the anchor cell. The rows in between hold the
             // company name, the book-year name, a blank row and the title row.
-            cellnumber = anchorRow + 4;
+            currentRow = anchorRow + 4;
 
             proceed = false;
 
-            Db.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, FilterAnf + pScope[Type, 0].ToUpper(), FilterAnf + pScope[Type, 1].ToUpper(), "NO COMMENT");
+            Db.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, m_strPlanCode + pScope[Type, 0].ToUpper(), m_strPlanCode + pScope[Type, 1].ToUpper(), "NO COMMENT");
             Db.ActivateQuery("BROWSEANF");
             Db.MoveTop();
             //#####################################Adapt for when more than one book year is open ##################################
@@ -395,7 +395,7 @@ namespace SolnoMex
             int planNumber = 0;
             try
             {
-                planNumber = Convert.ToInt32(FilterAnf);
+                planNumber = Convert.ToInt32(m_strPlanCode);
             }
             catch
             {
@@ -426,7 +426,7 @@ namespace SolnoMex
                 // periods "01".."12" gives the bounds "A1  2401" to "A1  2412". When AllBookyear
                 // is set, the year and periods are empty, so the range covers every entry of the
                 // section.
-                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, sectionKey + pBookYear + PeriodStart, sectionKey + pBookYear + periodEnd, "");
+                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + m_strPlanCode, Filter, 0, sectionKey + pBookYear + PeriodStart, sectionKey + pBookYear + periodEnd, "");
                 Db.ActivateQuery("BROWSEANT");
                 Db.MoveTop();
 
@@ -436,8 +436,8 @@ namespace SolnoMex
                     // only for visible fields, so trailing slots stay null and the target range
                     // always spans FieldS.Count + 2 columns from the start column.
                     object[] oArray = new object[m_FieldS.Count + 2];
-                    Microsoft.Office.Interop.Excel.Range oFRng = oCells[cellnumber, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
-                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[cellnumber, (m_FieldS.Count + anchorColumn + 1)] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oFRng = oCells[currentRow, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                    Microsoft.Office.Interop.Excel.Range oTRng = oCells[currentRow, (m_FieldS.Count + anchorColumn + 1)] as Microsoft.Office.Interop.Excel.Range;
                     Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
                     oArray[0] = sectionKey.Trim();
                     oArray[1] = strTitle.Trim();
@@ -529,11 +529,11 @@ namespace SolnoMex
                     Marshal.ReleaseComObject(oTRng); oTRng = null;
                     Marshal.ReleaseComObject(oRange); oRange = null;
                     Db.MoveNext();
-                    cellnumber++;
+                    currentRow++;
 
                     #region UpdateProgression
                     // Update the progression of it is time
-                    if (cellnumber % 150 == 0)
+                    if (currentRow % 150 == 0)
                     {
                         if (frm != null)
                             frm.Text = sectionsDone.ToString() + ";" + sectionCount.ToString();
@@ -559,7 +559,7 @@ namespace SolnoMex
 
                 #region UpdateProgression
                 // Update the progression of it is time
-                if (cellnumber % 150 == 0)
+                if (currentRow % 150 == 0)
                 {
                     if (frm != null)
                         frm.Text = sectionsDone.ToString() + ";" + sectionCount.ToString();
@@ -571,7 +571,7 @@ namespace SolnoMex
                 // proceed is never reset within the loop. Once any section has written a row,
                 // sections without entries no longer advance the row counter.
                 if (!proceed)
-                    cellnumber++;
+                    currentRow++;
             }
             Marshal.ReleaseComObject(oCells);
 
@@ -712,7 +712,7 @@ namespace SolnoMex
             string oldFmt = oRng.NumberFormat;
             Marshal.ReleaseComObject(oRng);
 
-            cellnumber = 0;
+            currentRow = 0;
             m_ExcelApp.ScreenUpdating = false;
             m_ExcelApp.Calculation = Microsoft.Office.Interop.Excel.XlCalculation.xlCalculationManual;
             m_ExcelApp.DisplayAlerts = false;
@@ -737,7 +737,7 @@ namespace SolnoMex
                     Marshal.ReleaseComObject(oCell);
                 }
             }
-            cellnumber = anchorRow + 4;
+            currentRow = anchorRow + 4;
             // The amount column depends on whether the first book year is in euro.
             if (SocParam.IsBookYearInEuro(0)) {
                 strFieldname = "AMOUNTEUR";
@@ -752,12 +752,12 @@ namespace SolnoMex
 
             try
             {
-                sectionWidth = Convert.ToInt32(SocParam.AnalyticalSectionLength(Convert.ToInt32(FilterAnf))).ToString();
+                sectionWidth = Convert.ToInt32(SocParam.AnalyticalSectionLength(Convert.ToInt32(m_strPlanCode))).ToString();
             }
             catch
             {
             }
-            Db.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, FilterAnf + pScope[Type, 0].ToUpper(), FilterAnf + pScope[Type, 1].ToUpper(), "NO COMMENT");
+            Db.AddQuery("ANF", "BROWSEANF", "NUMBER", "", 0, m_strPlanCode + pScope[Type, 0].ToUpper(), m_strPlanCode + pScope[Type, 1].ToUpper(), "NO COMMENT");
             Db.ActivateQuery("BROWSEANF");
             Db.MoveTop();
             strNumber = Tools.Tools.InsertCharInString(Db.sx_GetString("ANF->NUMBER"), ' ', Convert.ToInt32(sectionWidth));
@@ -780,7 +780,7 @@ namespace SolnoMex
                 // The key range runs from the start year and period to the current year and end
                 // period. When Deb_per is "00", the start year becomes "0", so the range begins
                 // below every book year and the balance is cumulative up to End_per.
-                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + FilterAnf, Filter, 0, strNumber + startYearKey + m_Deb_per, strNumber + endYearKey + m_End_per, "");
+                Db.AddQuery("ANT", "BROWSEANT", "GLANA" + m_strPlanCode, Filter, 0, strNumber + startYearKey + m_Deb_per, strNumber + endYearKey + m_End_per, "");
                 Db.ActivateQuery("BROWSEANT");
                 Db.MoveTop();
                 while (!Db.SelectionEof())
@@ -800,8 +800,8 @@ namespace SolnoMex
                }
                 Db.ActivateAlias("ANF");
                 object[] oArray1 = new object[5];
-                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[cellnumber, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
-                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[cellnumber, (anchorColumn + 4)] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oFRng = oWs.Cells[currentRow, anchorColumn] as Microsoft.Office.Interop.Excel.Range;
+                Microsoft.Office.Interop.Excel.Range oTRng = oWs.Cells[currentRow, (anchorColumn + 4)] as Microsoft.Office.Interop.Excel.Range;
                 Microsoft.Office.Interop.Excel.Range oRange = oWs.Range[oFRng, oTRng];
                 oArray1[0] = Tools.Tools.InsertCharInString(Db.sx_GetString("NUMBER"), ' ', Convert.ToInt32(sectionWidth));
                 oArray1[1] = Db.sx_GetString("NAME1");
@@ -827,9 +827,9 @@ namespace SolnoMex
 
                 // Cancellation is only honoured when the row number is a multiple of 50, so the
                 // export keeps running until it reaches such a row.
-                if (cellnumber % 50 == 0 && m_pCancelProcess)
+                if (currentRow % 50 == 0 && m_pCancelProcess)
                     break;
-                cellnumber++;
+                currentRow++;
             }
             for (i = anchorColumn + 2; i <= (anchorColumn + 4); i++)
             {
